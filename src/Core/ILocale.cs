@@ -1,0 +1,10 @@
+namespace Core
+{
+	/// <summary>
+	/// The language the device is set to.
+	/// </summary>
+	public interface ILocale
+	{
+		string Language { get; }
+	}
+}

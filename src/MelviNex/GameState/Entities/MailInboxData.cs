@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Core.Data;
+using Core.Data.Entities;
+using Core.Data.Serialization;
+using Core.Flow;
+using Core.Logging;
+using Core.Text;
+using JsonFx.Json;
+using P31RestKit.Models;
+using MelviNex.DataEntities;
+using MelviNex.DataEntities.Modifiers;
+using MelviNex.GameState;
+using MelviNex.GameState.Entities.Messages;
+using QQService;
+
+namespace MelviNex.GameState.Entities {
+    /// <summary>
+    /// Mail held for one friend profile.
+    /// </summary>
+    public class MailInboxData : IEntityContainer, Core.Data.StateManager.IMaintainable {
+        public Guid                 friendProfileId;
+        public List<MailData>       mail = new List<MailData>();
+        
+        //------------
+        // don't NEED to null out the entity ref;
+        // marking to be removed is sufficient if
+        // we validate it before saving
+        public bool PerformMaintenance() {
+            // A null list after loading is replaced so the removal below has something to run on.
+            if ( mail == null )
+                mail = new List<MailData>();
+            // Mails failing their own check are dropped. The inbox itself always stays valid.
+            var i = mail.RemoveAll( e => !e.PerformMaintenance() );
+            if( i > 0 ) {
+                Core.Env.Logger.LogWarning( "Removed " + i + " invalid mails from " + friendProfileId );
+            }
+            return true;
+        }
+    }
+}
