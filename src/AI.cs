@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using MelviNex.DataEntities;
-using MelviNex.Utilities;
 using Core;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using MelviNex.DataEntities;
-using MelviNex.Utilities;
 using Core;
 using MelviNex.DataEntities.Abilities;
 

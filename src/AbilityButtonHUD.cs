@@ -2,11 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Core;
-using MelviNex.Debug.Development;
 using MelviNex.DataEntities;
 using MelviNex.DataEntities.Icons;
 using MelviNex.GameState.Entities;
-using MelviNex.Visual;
 
 /// <summary>
 /// Battle-bar button bound to the ability at abilityIndex in the class's uiAbilities list. It shows

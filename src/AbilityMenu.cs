@@ -4,12 +4,7 @@ using System.Linq;
 using UnityEngine;
 using MelviNex;
 using Core;
-using Core.Client;
-using Core.Client.Android;
-using MelviNex.Data.Entities;
 using MelviNex.DataEntities;
-using Core.Debug;
-using MelviNex.Environment;
 using MelviNex.GameState.Entities;
 
 /// <summary>

@@ -2,12 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using MelviNex;
 using Core;
-using Core.Debug;
-using Core.Client;
-using Core.Client.Android;
-using MelviNex.Data.Entities;
 using MelviNex.DataEntities;
-using MelviNex.Environment;
 using MelviNex.GameState.Entities;
 
 public class AbilityTier : MonoBehaviour

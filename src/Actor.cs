@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Core.Encounter;
 
 public class Actor : MonoBehaviour
 {
@@ -198,7 +197,7 @@ public class Actor : MonoBehaviour
     }
   }
 
-  public void AttackHit(Targetable target, List<MelviNex.DataEntities.ModifierType> modifiers, Ability sourceAbility, bool isAbilityHit, Projectile projectilePrefab, string projectileNodeName)
+  public void AttackHit(Targetable target, List<MelviNex.DataEntities.ModifierType> modifiers, Ability sourceAbility, bool isCollidable, Projectile projectilePrefab = null, string projectileNodeName = null)
   {
     if (projectilePrefab)
     {
@@ -206,7 +205,7 @@ public class Actor : MonoBehaviour
       Transform projectileAttachNode = string.IsNullOrEmpty(projectileNodeName) ? transform : Model.FindAttachNode(projectileNodeName);
       var projectile = PoolManager.Instance[projectilePrefab].Get(projectileAttachNode.position, projectileAttachNode.rotation) as Projectile;
       projectile.Ability = sourceAbility;
-      projectile.IsAbilityHit = isAbilityHit;
+      projectile.IsAbilityHit = isCollidable;
       projectile.FireAt(target, modifiers, Targetable);
     }
     else
@@ -217,7 +216,7 @@ public class Actor : MonoBehaviour
       {
         target.Actor.LastAbilityImpulse = sourceAbility.GetImpulse(target);
       }
-      CombatUtils.AttackHit(this, target, modifiers, sourceAbility, isAbilityHit);
+      CombatUtils.AttackHit(this, target, modifiers, sourceAbility, isCollidable);
     }
   }
 
@@ -267,7 +266,7 @@ public class Actor : MonoBehaviour
 		SetState( ability, true );
   }
 
-  public void ApplyModifiers(IEnumerable<MelviNex.DataEntities.ModifierType> modifiers, Targetable source, IModifierContext a_context)
+  public void ApplyModifiers(IEnumerable<MelviNex.DataEntities.ModifierType> modifiers, Targetable source = null, IModifierContext a_context = null)
   {
     foreach (var modifier in modifiers)
     {
@@ -275,7 +274,7 @@ public class Actor : MonoBehaviour
     }
   }
 
-  public void RevertModifiers(IEnumerable<MelviNex.DataEntities.ModifierType> modifiers, IModifierContext a_context)
+  public void RevertModifiers(IEnumerable<MelviNex.DataEntities.ModifierType> modifiers, IModifierContext a_context = null)
   {
     foreach (var modifier in modifiers)
     {
@@ -555,7 +554,7 @@ public class Actor : MonoBehaviour
     return false;
   }
 
-  public void FacePosition(Vector3 targetPosition, bool snap)
+  public void FacePosition(Vector3 targetPosition, bool snap = false)
   {
     // The target is flattened to the model's height so the rotation is yaw only. The sqrMagnitude
     // check avoids LookRotation on a zero vector.

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 
-using P31;
 using MelviNex.DataEntities;
 
 public class ActorModel : MonoBehaviour, IEffectSource, IAttachable

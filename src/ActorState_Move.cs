@@ -40,7 +40,7 @@ public class ActorState_Move : ActorState
                 Actor.SetState("idle");
             }
         }
-        else if (result == Actor.MoveResult.Failed)
+        else if (result == Actor.MoveResult.Fail)
         {
             Debug.LogWarning("Actor " + Actor.name + " failed to reach target");
             Actor.SetState("idle");

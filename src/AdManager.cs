@@ -132,9 +132,9 @@ public class AdManager : MonoBehaviour {
 		return ShowAd<T>(m_advertFullScreen, a_showActionButton, a_isVerifying);
 	}
 	
-	public bool ShowFullScreen(bool a_showActionButton, bool a_isVerifying)
+	public bool ShowFullScreen(bool a_showActionButton = false, bool loadOnEvent = false)
 	{
-		return ShowFullScreen<MarketingType>(a_showActionButton, a_isVerifying);
+		return ShowFullScreen<MarketingType>(a_showActionButton, loadOnEvent);
 	}
 	
 	private string SetLocalReminder(MarketingType marketingType)

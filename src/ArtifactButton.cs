@@ -1,10 +1,8 @@
 using System.Linq;
 using UnityEngine;
 using Core;
-using Core.Client;
 using MelviNex.DataEntities;
 using MelviNex.DataEntities.Icons;
-using MelviNex.Environment;
 using MelviNex.GameState.Entities;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using Core;
 using MelviNex.DataEntities;
-using MelviNex.Environment;
 using MelviNex.DataEntities.Artifacts;
 
 /// <summary>

@@ -1,8 +1,5 @@
 using UnityEngine;
 using Core;
-using Core.Debug;
-using Core.Client;
-using Core.Client.Android;
 using MelviNex.GameState.Entities;
 using MelviNex.DataEntities;
 using Core.Data.Entities;

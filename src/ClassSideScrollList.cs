@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using MelviNex.DataEntities;
 using MelviNex.DataEntities.Marketing;
-using MelviNex.Framework;
 using MelviNex.GameState.Entities;
 using Core;
 using MelviNex.Services.Data;

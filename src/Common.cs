@@ -19,7 +19,7 @@ public class Common {
 		target.Destroyable.TakeDamage(Player.Instance.Targetable, playerDamage, damageCategory, false, false);
 	}
 	
-	static public void DoDamageInstant(Targetable target, Targetable source, float damageRatio, DamageCategoryType damageCategory, bool isTicking, float critChanceBonus) {
+	static public void DoDamageInstant(Targetable target, Targetable source, float damageRatio, DamageCategoryType damageCategory, bool isTicking, float critChanceBonus = 0) {
 		if (!source || !source.Actor) {
 			Debug.LogError("Source must be an actor for DoDamageInstant: " + (source != null ? source.name : "<no source>"));
 			return;

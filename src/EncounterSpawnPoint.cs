@@ -47,7 +47,7 @@ public class EncounterSpawnPoint : SpawnPoint
         return
             !m_isLocked &&
             (m_encounter == null || m_encounter.CanSpawn()) &&
-            (string.IsNullOrEmpty(spawnAnimation) || m_encounter == null || m_encounter.IsPlayerInRoom || triggerType != TriggerType.StartUp) &&
+            (string.IsNullOrEmpty(spawnAnimation) || m_encounter == null || m_encounter.IsPlayerInRoom || triggerType != SpawnTriggerType.StartUp) &&
             base.CanSpawn();
     }
 	

@@ -1,6 +1,5 @@
 using UnityEngine;
 using MelviNex.DataEntities.Abilities;
-using MelviNex.DataEntities.Actors;
 
 public class FieldAbility : Ability
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.Helpers;
 using Core.Data.Entities;
-using Core.Scripts.Extensions;
 using MelviNex.DataEntities.Quests;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using MelviNex.GameState.Entities;
 using UnityEngine;
 using System.Collections;
-using MelviNex.DataEntities.GameProperties.XP;
+using static MelviNex.DataEntities.GameProperties.XP;
 using System.Collections.Generic;
 
 /// <summary>

@@ -26,12 +26,12 @@ public class PaperDollStockLayout : StockLayout
     /// </summary>
     void Awake()
     {
-        m_items = new Transform[(int)PaperDollSlot.Hand + 1];
+        m_items = new Transform[(int)PaperDollSlot.LeftHand + 1];
         m_items[(int)PaperDollSlot.Head] = m_head;
         m_items[(int)PaperDollSlot.UpperBody] = m_upperBody;
         m_items[(int)PaperDollSlot.LowerBody] = m_lowerBody;
-        m_items[(int)PaperDollSlot.Hold] = m_rightHand;
-        m_items[(int)PaperDollSlot.Hand] = m_leftHand;
+        m_items[(int)PaperDollSlot.RightHand] = m_rightHand;
+        m_items[(int)PaperDollSlot.LeftHand] = m_leftHand;
     }
 
     public override void UpdatePage(StockMenuPage a_page)

@@ -110,7 +110,7 @@ public class PlayerSpawnPoint : MonoBehaviour
         // This ensures all Awake()/OnEnable() function calls see the correct results
         // whether they are an artifact already being equipped or a newly equipped
         // artifact from loot, a quest, or a shrine
-        ArtifactLoadout loadout = Core.Service.Data.GameState.Profile.artifactLoadout;
+        ArtifactLoadoutData loadout = Core.Service.Data.GameState.Profile.artifactLoadout;
         foreach (ArtifactData artifactData in loadout.Artifacts)
         {
             artifactData.type.entity.OnPlayerSpawned(player);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Core;
-using Core.Services.Data;
 using MelviNex.DataEntities;
 using MelviNex.Services.Data;
 
@@ -276,7 +275,7 @@ public class SkinShop : MonoBehaviour
 		// the result it returns.
 		PurchaseResult result = Core.Service.Data.StoreService.Purchase(a_skinType, Player.Wallet);
 
-		if(result == PurchaseResult.OK)
+		if(result == PurchaseResult.Success)
 		{
 			// Gold events report the skin name, while money events report entityId.
 			Core.Env.Reporting.Event(ReportingEvents.PurchaseSkinSuccessful, ReportingArgs.Skin, a_skinType.name.ToString());

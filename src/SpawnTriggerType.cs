@@ -4,5 +4,6 @@
 public enum SpawnTriggerType
 {
     Proximity,
-    Manual
+    Manual,
+    StartUp
 }

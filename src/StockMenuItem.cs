@@ -3,21 +3,17 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using LinqExtensions;
 using AttributeType = MelviNex.DataEntities.AttributeType;
 using ClassType = MelviNex.DataEntities.ClassType;
 using FriendData = MelviNex.GameState.Entities.FriendData;
-using MailDefinition = MelviNex.DataEntities.MailDefinition;
 using IconType = MelviNex.DataEntities.IconType;
 using ItemData = MelviNex.GameState.Entities.ItemData;
 using ArtifactData = MelviNex.GameState.Entities.ArtifactData;
 using PlayerProfile = MelviNex.GameState.Entities.PlayerProfile;
-using StockType = MelviNex.GameState.Entities.StockType;
 using WeaponData = MelviNex.GameState.Entities.WeaponData;
 using ArmourData = MelviNex.GameState.Entities.ArmourData;
 using CharacterData = MelviNex.GameState.Entities.CharacterData;
 using GameState = MelviNex.GameState;
-using GameObjectType = MelviNex.DataEntities.GameObjectType;
 using Core;
 
 /// <summary>
@@ -63,7 +59,7 @@ public class StockMenuItem : MonoBehaviour
 	[SerializeField]   private float   m_tintAlpha          = 0.45f;
 	[SerializeField]	private float   m_restrictInfoTime = 3.0f;
 	
-	private StockItem       m_stockItem   = null;
+	private StockItem       m_stockItem;
 	private ItemData  m_itemData    = null;
 	private ArtifactData  m_artifactData  = null;
 	private bool            m_restricted  = false;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using StockType = MelviNex.GameState.Entities.StockType;
 using IconType = MelviNex.DataEntities.IconType;
 
 /// <summary>
@@ -22,7 +21,7 @@ public class StockMenuPage : MonoBehaviour
 	[SerializeField] private Color      m_selectedTintColor    = Color.white;
 	[SerializeField] private Color      m_highlightedTintColor = Color.white;
 	
-	private StockPage       m_stockPage   = null;
+	private StockPage       m_stockPage;
 	
 	private bool m_selected = false;
     private bool m_highlighted = false;

@@ -78,10 +78,10 @@ public class TitleDialogueBox : MonoBehaviour
 	/// <summary>
 	/// Single-button variant. Button 1 is centred and button 2 is hidden with no delegate.
 	/// </summary>
-	public void ShowDialogueBox(string a_text, DialogueDelegate a_button1Action, string a_button1Text, bool prioritise)
+	public void ShowDialogueBox(string a_text, DialogueDelegate a_button1Action, string a_button1Text, bool isCancelable)
 	{
 		m_button1.transform.localPosition = m_button1DefaultPos.localPosition;
-		if (m_panel.State != UIBistateInteractiveState.On || prioritise)
+		if (m_panel.State != UIBistateInteractiveState.On || isCancelable)
 		{
 			m_text.Text = a_text;
 
@@ -109,7 +109,7 @@ public class TitleDialogueBox : MonoBehaviour
 	/// <summary>
 	/// Variant with no buttons, so it can only be dismissed by calling Close.
 	/// </summary>
-	public void ShowDialogueBox(string a_text, bool prioritise)
+	public void ShowDialogueBox(string a_text, bool prioritise = true)
 	{
 		m_button1.transform.localPosition = m_button1DefaultPos.localPosition;
 		if (m_panel.State != UIBistateInteractiveState.On || prioritise)

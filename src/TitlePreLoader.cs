@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using MelviNex.GameState;
-using MelviNex.Data;
-using MelviNexDataSet = FileDataSet;
 using MelviNex.GameState.Entities;
 using System.IO;
 

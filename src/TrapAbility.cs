@@ -1,4 +1,3 @@
-using MelviNex.Data;
 using MelviNex.DataEntities.Abilities;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using MelviNex.DataEntities.Icons;
-using MelviNex.DataEntities.Strings;
 
 public class UICharacterClassButton : MonoBehaviour 
 {

@@ -174,7 +174,7 @@ namespace Core {
 			Context.GroupKey = groupKey;
 		}
 
-		public static void RegisterStateManager<TType, TManager>(TManager manager) 
+		public static void RegisterStateManager<TType, TManager>(TManager manager = null) 
 			where TType : class, IStateEntity, new()
 			where TManager : class, IStateManager<TType>, new() {
 			Context.StateManagers[typeof(TType)] = manager != null ? manager : new TManager();

@@ -1,4 +1,3 @@
-using MelviNex.Systems.Generators;
 using Core.Services;
 
 namespace Core

@@ -1,6 +1,4 @@
 using MelviNex.GameState.Entities;
-using MelviNex.GameState.Entities.Items;
-using MelviNex.References;
 
 namespace MelviNex.DataEntities { 
     /// <summary>

@@ -11,7 +11,7 @@ namespace MelviNex.DataEntities
     [JsonPolymorphic]
     public abstract class ModifierType : RootEntity
     {
-        public abstract void Apply(Targetable target, Targetable source, IModifierContext a_context);
+        public abstract void Apply(Targetable target, Targetable source = null, IModifierContext a_context = null);
 
         public override string ToString()
         {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Core.Data.Annotations;
-using MelviNex.Data;
 using System.Linq;
 using Core.Data.Entities;
 

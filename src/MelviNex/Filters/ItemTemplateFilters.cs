@@ -10,9 +10,9 @@ namespace MelviNex.Filters
     /// Keeps templates whose purchasable flag equals the argument, so false selects the
     /// non-purchasable ones.
     /// </summary>
-    public static IEnumerable<ItemTemplateType> GetAllPurchasable(this IEnumerable<ItemTemplateType> a_templates, bool a_purchasable)
+    public static IEnumerable<ItemTemplateType> GetAllPurchasable(this IEnumerable<ItemTemplateType> a_templates, bool throwException)
     {
-      return a_templates.Where(a => a.purchasable == a_purchasable);
+      return a_templates.Where(a => a.purchasable == throwException);
     }
 
     public static IEnumerable<ItemTemplateType> ForItemCategory(this IEnumerable<ItemTemplateType> list, ItemCategoryType itemType)

@@ -17,7 +17,6 @@ using MelviNex.GameState.Entities.Auditing;
 using MelviNex.Services.Remoting.Results;
 using Core.Helpers;
 using Core.Services;
-using Core.Services.Error;
 using UnityEngine;
 
 namespace MelviNex.GameState {
@@ -603,7 +602,7 @@ namespace MelviNex.GameState {
         /// SaveThreshold of commits has been counted. OnCommitStart is raised before any check, so
         /// audit blocking begins even on the early-return paths.
         /// </summary>
-        public void Commit(CommitPolicyType commitPolicy, Action completeCallback) {
+        public void Commit(CommitPolicyType commitPolicy, Action completeCallback = null) {
 
             OnCommitStart();
             if(Profile == null) {
@@ -906,12 +905,12 @@ namespace MelviNex.GameState {
         /// <summary>
         /// Performs the profile check.
         /// </summary>
-        /// <param name="useServerIfConfict">If set to <c>true</c> use server if conflict.</param>
-        /// <param name="completeCallback">Complete callback.</param>
-        public void PerformProfileCheck(bool useServerIfConfict, Action<bool> completeCallback) {
+        /// <param name="silentCheck">If set to <c>true</c> use server if conflict.</param>
+        /// <param name="onComplete">Complete callback.</param>
+        public void PerformProfileCheck(bool silentCheck, Action<bool> onComplete) {
 
             // An overlapping call returns without raising any event and without invoking
-            // completeCallback.
+            // onComplete.
             if(CommitInProgress || ProfileCheckInProgress) {
                 Env.Logger.LogWarning("Cannot perform version check while save is in progress");
                 return;
@@ -928,13 +927,13 @@ namespace MelviNex.GameState {
                         // Registered, lets check profile status
                         DoCheckProfileStatus(((profileError, profileLoadedFromServer) => {
                             hasVerifiedProfile = string.IsNullOrEmpty(profileError);
-                            if(completeCallback != null) completeCallback(profileLoadedFromServer);
+                            if(onComplete != null) onComplete(profileLoadedFromServer);
                             ProfileCheckInProgress = false;
                             OnProfileCheckComplete(profileError, false);
                         }), (handler, useServer, useLocal) => {
-                            // useServerIfConfict picks the server version straight away, and
+                            // silentCheck picks the server version straight away, and
                             // OnProfileConflict is never raised.
-                            if(useServerIfConfict) {
+                            if(silentCheck) {
                                 handler.Handle();
                                 useServer();
                             } else {
@@ -946,7 +945,7 @@ namespace MelviNex.GameState {
                         });
                     } else {
                         hasVerifiedProfile = false;
-                        if(completeCallback != null) completeCallback(false);
+                        if(onComplete != null) onComplete(false);
                         ProfileCheckInProgress = false;
                         OnProfileCheckComplete(error, false);
                     }
@@ -955,12 +954,12 @@ namespace MelviNex.GameState {
                 // The second argument is true whenever the server version was loaded, and it is
                 // passed to both the callback and the event.
                 DoCheckProfileStatus(((error, restartRequired) => {
-                    if(completeCallback != null) completeCallback(restartRequired);
+                    if(onComplete != null) onComplete(restartRequired);
                     hasVerifiedProfile = string.IsNullOrEmpty(error);
                     ProfileCheckInProgress = false;
                     OnProfileCheckComplete(error, restartRequired);
                 }), (handler, useServer, useLocal) => {
-                    if(useServerIfConfict) {
+                    if(silentCheck) {
                         handler.Handle();
                         useServer();
                     } else {

@@ -12,6 +12,10 @@ namespace Core.Data.Repositories {
 			return Env.DataSet.GetAllByType(type);
 		}
 
+		public IRootEntity Get(Type type, string entityId) {
+			return GetAll(type).FirstOrDefault(e => e.entityId == entityId);
+		}
+
 		#endregion
 		
 		/// <summary>

@@ -2,7 +2,6 @@ using Core.Data.Database;
 using Core.Data.Repositories;
 using Core.Data.Entities;
 using System;
-using Core.Data.Management;
 
 namespace Core.Data.StateManager {
     public class JsonStateManager<T> : StateManager<T> where T : class, IStateEntity, new() {

@@ -2,7 +2,6 @@ using Core.Data.Database;
 using Core.Data.Repositories;
 using Core.Data.Entities;
 using System;
-using Core.Data.Management;
 
 namespace Core.Data.StateManager {
 	public abstract class StateManager<T> : IStateManager<T> where T: class,IStateEntity, new () {
@@ -106,7 +105,7 @@ namespace Core.Data.StateManager {
 		}
 		
 		
-		public bool LoadOrCreate(bool performMaintenance) {
+		public bool LoadOrCreate(bool performMaintenance = true) {
 			byte[] data = null;
 
 			if(Env.DiskStorage.HasKey(StorageKey))

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MelviNex.Utility;
 using Core.Data.Annotations;
 using Core.Data.Entities;
 

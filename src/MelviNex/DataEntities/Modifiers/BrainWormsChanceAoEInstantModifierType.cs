@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using Core.Data.Annotations;
 using Core.Data.Entities;
-using Core.Data.Stats;
 using MelviNex;
 
 namespace MelviNex.DataEntities.Modifiers

@@ -5,7 +5,6 @@ using UnityEngine;
 using Core.Data;
 using Core.Data.Annotations;
 using Core.Data.Entities;
-using Core.Data.Stats;
 using MelviNex;
 
 namespace MelviNex.DataEntities.Modifiers

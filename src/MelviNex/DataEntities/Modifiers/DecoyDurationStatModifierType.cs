@@ -1,6 +1,5 @@
 using System;
 using Core.Data.Annotations;
-using JsonExSerializer;
 using UnityEngine;
 
 namespace MelviNex.DataEntities.Modifiers

@@ -1,6 +1,4 @@
 using Core.Data.Annotations;
-using MelviNex.Data;
-using MelviNex.Utilities;
 
 namespace MelviNex.DataEntities.Modifiers
 {

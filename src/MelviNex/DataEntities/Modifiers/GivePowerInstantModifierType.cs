@@ -1,7 +1,6 @@
 using UnityEngine;
 using Core.Data.Annotations;
 using Core.Data.Entities;
-using Core.Data.Stats;
 
 namespace MelviNex.DataEntities.Modifiers
 {

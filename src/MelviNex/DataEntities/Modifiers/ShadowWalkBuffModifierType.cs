@@ -1,7 +1,5 @@
 using Core.Data.Entities;
 using Core.Data.Annotations;
-using MelviNex.Data;
-using MelviNex.Utilities;
 using System.Collections.Generic;
 
 namespace MelviNex.DataEntities.Modifiers

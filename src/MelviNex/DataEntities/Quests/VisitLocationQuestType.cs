@@ -1,6 +1,5 @@
 using Core.Data.Annotations;
 using Core.Data.Entities;
-using MelviNex.Models;
 using System;
 using System.Collections.Generic;
 

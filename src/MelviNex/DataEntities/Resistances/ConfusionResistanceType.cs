@@ -34,7 +34,7 @@ namespace MelviNex.DataEntities.Resistances
                 return;
             }
 
-            target.Actor.confusionDurationMultiplier.AddMultiplier(this.multiplier);
+            target.Actor.confusionDurationMultiplier.RemoveMultiplier(this.multiplier);
         }
 
         #endregion

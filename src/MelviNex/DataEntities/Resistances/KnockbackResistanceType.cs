@@ -34,7 +34,7 @@ namespace MelviNex.DataEntities.Resistances
                 return;
             }
 
-            target.Actor.knockbackDurationMultiplier.AddMultiplier(this.multiplier);
+            target.Actor.knockbackDurationMultiplier.RemoveMultiplier(this.multiplier);
         }
 
         #endregion

@@ -34,7 +34,7 @@ namespace MelviNex.DataEntities.Resistances
                 return;
             }
 
-            target.Actor.stunDurationMultiplier.AddMultiplier(this.multiplier);
+            target.Actor.stunDurationMultiplier.RemoveMultiplier(this.multiplier);
         }
 
         #endregion

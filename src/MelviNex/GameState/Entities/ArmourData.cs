@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Core.Data.Entities;
-using Core.Data.Serialization;
 using MelviNex.DataEntities;
 using MelviNex.DataEntities.Modifiers;
 

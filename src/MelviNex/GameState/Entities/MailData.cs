@@ -1,17 +1,11 @@
 using System;
 using Core.Data;
 using Core.Data.Entities;
-using Core.Data.Serialization;
-using Core.Flow;
-using Core.Logging;
-using Core.Text;
 using JsonFx.Json;
-using P31RestKit.Models;
 using MelviNex.DataEntities;
 using MelviNex.DataEntities.Modifiers;
 using MelviNex.GameState;
 using MelviNex.GameState.Entities.Messages;
-using QQService;
 
 namespace MelviNex.GameState.Entities {
     /// <summary>

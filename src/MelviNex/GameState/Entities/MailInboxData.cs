@@ -3,17 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.Data;
 using Core.Data.Entities;
-using Core.Data.Serialization;
-using Core.Flow;
-using Core.Logging;
-using Core.Text;
 using JsonFx.Json;
-using P31RestKit.Models;
 using MelviNex.DataEntities;
 using MelviNex.DataEntities.Modifiers;
 using MelviNex.GameState;
 using MelviNex.GameState.Entities.Messages;
-using QQService;
 
 namespace MelviNex.GameState.Entities {
     /// <summary>

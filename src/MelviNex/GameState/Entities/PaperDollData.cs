@@ -2,17 +2,10 @@ using System;
 using System.Collections.Generic;
 using Core.Data;
 using Core.Data.Entities;
-using Core.Data.Serialization;
-using Core.Flow;
-using Core.Logging;
-using Core.Text;
-using Core.Timing;
 using JsonFx.Json;
-using P31RestKit.Models;
 using MelviNex.DataEntities;
 using MelviNex.DataEntities.Modifiers;
 using MelviNex.GameState;
-using QQService;
 
 namespace MelviNex.GameState.Entities {
     /// <summary>

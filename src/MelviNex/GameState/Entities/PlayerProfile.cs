@@ -133,7 +133,7 @@ namespace MelviNex.GameState.Entities {
         /// adds nothing. An item with no gold value can never be afforded. activeCharacter must be
         /// non-null here.
         /// </summary>
-        public bool CanAfford (IPurchasable a_purchasable, IWallet a_wallet) {
+        public bool CanAfford (IPurchasable a_purchasable, IWallet a_wallet = null) {
             int goldAvailable = activeCharacter.gold + (a_wallet != null ? a_wallet.gold : 0);
             if (!a_purchasable.goldValue.HasValue) return false;
             return a_purchasable.goldValue.Value <= goldAvailable;

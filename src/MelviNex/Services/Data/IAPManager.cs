@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using System.IO;
-using MelviNex.Core;
+using Core;
 using MelviNex.DataEntities;
 
 namespace MelviNex.Services.Data

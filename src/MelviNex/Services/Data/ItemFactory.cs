@@ -3,17 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Core;
 using Core.Data.Entities;
-using Core.Data.Sets;
-using Core.Env;
 using Core.Helpers;
 using Core.Services;
 using MelviNex.DataEntities;
 using MelviNex.DataEntities.Attributes;
 using MelviNex.Filters;
 using MelviNex.GameState.Entities;
-using MelviNex.Services.Remoting.GameServer.Requests;
-using MelviNex.Services.Remoting.GameServer.Results;
-using MelviNex.Tools;
 using ItemType = MelviNex.DataEntities.ItemType;
 using Math = Core.Helpers.Math;
 

@@ -2,7 +2,6 @@ using System.Linq;
 using Core;
 using MelviNex.DataEntities;
 using MelviNex.GameState.Entities;
-using MelviNex.Services.Remoting.GameServer.Requests;
 
 namespace MelviNex.Services.Data
 {

@@ -1,11 +1,7 @@
 using Core;
-using Core.Env;
 using Core.Remoting;
 using MelviNex.DataEntities;
 using MelviNex.GameState.Entities;
-using MelviNex.Services.Remoting.GameServer.Results;
-using ReportingEvents = MelviNex.Services.Reporting.ReportingEvents;
-using ReportingArgs = MelviNex.Services.Reporting.ReportingArgs;
 
 namespace MelviNex.Services.Data
 {

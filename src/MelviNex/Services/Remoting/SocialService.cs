@@ -3,15 +3,11 @@ using MelviNex.GameState.Entities;
 using Core.Services;
 using Core.Types;
 using Core.Remoting;
-using Core.Services.Rest;
-using Core.Managers;
-using Core.Exceptions.Services.Social;
 using MelviNex.Services.Remoting.Results.Social;
 using System.Collections.Generic;
 using Core.Helpers;
 using MelviNex.DataEntities;
 using Core;
-using Core.DataEntities;
 
 namespace MelviNex.Services.Remoting
 {
@@ -158,7 +154,7 @@ namespace MelviNex.Services.Remoting
 					RequestAsyncBytes( (WebServiceResponse response, byte[] content) =>
 					{
 						Env.Logger.LogInfo("Finshed request for friend " + closureFriend.profileId);
-						if(response == WebServiceResponse.Success)
+						if(response == WebServiceResponse.ok)
 						{
 							try
 							{

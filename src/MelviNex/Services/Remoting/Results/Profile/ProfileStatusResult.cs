@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Core.Remoting;
-using MelviNex.Messages;
 using JsonFx.Json;
 using MelviNex.DataEntities;
 using MelviNex.GameState.Entities;

@@ -1,7 +1,6 @@
 using MelviNex;
 using System;
 using Core.Remoting;
-using Core.Services.Util;
 using Core.Services;
 
 namespace MelviNex.Services.Remoting.Results.Profile

@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using System.Linq;
+using MelviNex.DataEntities;
+
+/// <summary>
+/// One encounter placed in a room by EncounterType.Spawn. Its spawn points are the room's
+/// EncounterSpawnPoints that point back at it. It keeps the actors they spawned, the targets its
+/// AIs share, and reports each death and its completion.
+/// </summary>
+public abstract class Encounter
+{
+	public delegate void OnEncounterActorDelegate(Actor actor);
+	public delegate void OnEncounterCompleteDelegate(Encounter encounter);
+
+	public event OnEncounterActorDelegate OnEncounterActorAddedEvent;
+	public event OnEncounterActorDelegate OnEncounterActorDieEvent;
+	public event OnEncounterCompleteDelegate OnEncounterCompleteEvent;
+
+	EncounterType m_encounterType;
+	SpawnRoom m_spawnRoom;
+	List<Actor> m_aliveActors = new List<Actor>();
+	List<Targetable> m_potentialTargets = new List<Targetable>();
+
+	protected Encounter(EncounterType a_encounterType, SpawnRoom a_spawnRoom)
+	{
+		m_encounterType = a_encounterType;
+		m_spawnRoom = a_spawnRoom;
+
+		if (EncounterManager.Instance != null)
+		{
+			EncounterManager.Instance.AddEncounter(this);
+		}
+	}
+
+	public EncounterType EncounterType { get { return m_encounterType; } }
+	public SpawnRoom SpawnRoom { get { return m_spawnRoom; } }
+	public IEnumerable<Actor> AliveActors { get { return m_aliveActors; } }
+	public ICollection<Targetable> PotentialTargets { get { return m_potentialTargets; } }
+
+	public bool IsPlayerInRoom
+	{
+		get { return Player.Instance != null && m_spawnRoom.IsActorInRoom(Player.Instance); }
+	}
+
+	/// <summary>
+	/// The room's spawn points that belong to this encounter.
+	/// </summary>
+	IEnumerable<EncounterSpawnPoint> SpawnPoints
+	{
+		get { return m_spawnRoom.EncounterSpawnPoints.Where(p => p.Encounter == this); }
+	}
+
+	/// <summary>
+	/// Whether one of this encounter's spawn points may spawn its next actor now.
+	/// </summary>
+	public abstract bool CanSpawn();
+
+	public void AddPotentialTarget(Targetable a_target)
+	{
+		if (!m_potentialTargets.Contains(a_target))
+		{
+			m_potentialTargets.Add(a_target);
+		}
+	}
+
+	public virtual void AddActiveActor(Actor a_actor)
+	{
+		m_aliveActors.Add(a_actor);
+		a_actor.Destroyable.OnDie += OnActorDie;
+
+		if (OnEncounterActorAddedEvent != null)
+		{
+			OnEncounterActorAddedEvent(a_actor);
+		}
+	}
+
+	/// <summary>
+	/// The encounter is complete once its last actor has died and none is left queued.
+	/// </summary>
+	void OnActorDie(Destroyable a_destroyable)
+	{
+		a_destroyable.OnDie -= OnActorDie;
+
+		Actor actor = a_destroyable.Actor;
+		m_aliveActors.Remove(actor);
+
+		if (OnEncounterActorDieEvent != null)
+		{
+			OnEncounterActorDieEvent(actor);
+		}
+
+		if (m_aliveActors.Count == 0 && !SpawnPoints.Any(p => p.QueuedActors.Count > 0))
+		{
+			if (OnEncounterCompleteEvent != null)
+			{
+				OnEncounterCompleteEvent(this);
+			}
+		}
+	}
+}

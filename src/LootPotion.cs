@@ -1,0 +1,6 @@
+/// <summary>
+/// A health potion pickup.
+/// </summary>
+public class LootPotion : Loot
+{
+}
