@@ -436,7 +436,7 @@ public class ClassSideScrollList : MonoBehaviour
 
     private ClassType GetPromoClass()
     {
-        IMarketingType trialMarketing = Service.Data.MarketingService.GetNextOfType<ClassTrialMarketingType>();
+        MarketingType trialMarketing = Service.Data.MarketingService.GetNextOfType<ClassTrialMarketingType>();
         ClassTrialMarketingType trial = trialMarketing as ClassTrialMarketingType;
 
         if (trial != null)
@@ -445,7 +445,7 @@ public class ClassSideScrollList : MonoBehaviour
         }
         else
         {
-            IMarketingType saleMarketing = Service.Data.MarketingService.GetNextOfType<ClassSaleMarketingType>();
+            MarketingType saleMarketing = Service.Data.MarketingService.GetNextOfType<ClassSaleMarketingType>();
             ClassSaleMarketingType sale = saleMarketing as ClassSaleMarketingType;
 
             if (sale != null)

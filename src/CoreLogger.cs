@@ -34,6 +34,7 @@ public class CoreLogger : ILogger {
 	
 	#region ILogger implementation
 	public void Log (object message) {
+		Debug.Log(timestamp + message);
 	}
 	public void LogError (object message) {
 		Debug.LogError(timestamp + message);
@@ -42,6 +43,8 @@ public class CoreLogger : ILogger {
 		Debug.LogWarning(timestamp + message);
 	}
 	public void LogInfo (object message) {
+		if (logInfo)
+			Debug.Log(timestamp + message);
 	}
 	#endregion
 }

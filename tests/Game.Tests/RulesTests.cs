@@ -29,7 +29,7 @@ namespace Game.Tests
 		[Fact]
 		public void TaskTimersCountAgainstTheServerClock()
 		{
-			Env.RegisterSystems(new SystemsFactory(new CoreSystems(null, null, new AndroidLocalNotifier(), null, null, null, new EditorCloudStorage(), null)), "test");
+			Boot.Start();
 			DateTime start = Env.Clock.UtcNow.AddSeconds(-90.5);
 
 			Assert.Equal(30, Tasks.timeRemaining(start, 120));

@@ -10,7 +10,7 @@ namespace MelviNex.DataEntities
     [Serializable]
     [DisplayName("Marketing")]
     [JsonPolymorphic]
-    public abstract class MarketingType : RootEntity, IMarketingType
+    public abstract class MarketingType : RootEntity
     {
 
         [DisplayName("Start")]

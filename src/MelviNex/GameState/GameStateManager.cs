@@ -694,7 +694,7 @@ namespace MelviNex.GameState {
         public void RevertToServer() {
             OnRevertToServerStart();
             DoServerLoadAsync( error => {
-                OnRegistrationComplete(error);
+                OnRevertToServerComplete(error);
             });
         }
 
@@ -1026,6 +1026,7 @@ namespace MelviNex.GameState {
                 if(response.Ok) {
 
                     ProcessServerStatus(response.Result);
+                    IsTrusted = response.Result.isTrusted;
 
                     // A newer data set on the server ends the check before any timestamps are
                     // compared or mail is processed.
@@ -1246,12 +1247,10 @@ namespace MelviNex.GameState {
                             return;
                         }
                         // The server has sent us a public profile data url that we must download
-                        var bytes = Env.WebClient.GetBytes(response.Result.PrivateProfileUrl);
-
                         Service.Remote.ProfileService.DownloadProfile(
                             response.Result.PrivateProfileUrl,
                         data => {
-                            if(ProfileManager.Load(bytes, true)) {
+                            if(ProfileManager.Load(data, true)) {
                                 Env.Logger.LogInfo("Saving new server profile to the device");
                                 ProfileManager.Commit();
                                 // The server's save time is stored, so the next status check sees
@@ -1404,11 +1403,13 @@ namespace MelviNex.GameState {
             if(!hasVerifiedProfile) {
                 Env.Logger.Log("Cannot save the profile until the client has been verified with the server");
                 completeCallback("Client has not verified profile with the server");
+                return;
             }
 
             if(DataUpdateRequired) {
                 Env.Logger.Log("Cannot save while waiting on a data update");
                 completeCallback("Client requires a data update before saving to the server");
+                return;
             }
 
 

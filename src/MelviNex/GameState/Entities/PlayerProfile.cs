@@ -321,9 +321,7 @@ namespace MelviNex.GameState.Entities {
         }
 
         public bool ProcessMailContainer (IMailContainer container) {
-            // Because || short-circuits, mail is processed only when the container had no
-            // messages.
-            return ProcessMessages (container.Messages) || ProcessMail (container.Mail);
+            return ProcessMessages (container.Messages) | ProcessMail (container.Mail);
         }
 
         #endregion

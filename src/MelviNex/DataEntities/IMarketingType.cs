@@ -1,9 +1,0 @@
-namespace MelviNex.DataEntities
-{
-    /// <summary>
-    /// Any marketing entry, as the class list holds it before testing its kind.
-    /// </summary>
-    public interface IMarketingType
-    {
-    }
-}
