@@ -8,18 +8,20 @@ using Xunit;
 namespace Game.Tests
 {
 	// Starts the game as the host does: the first scene, then frames until the title scene has started.
-	// Each fresh install gets its own folder for the device's files.
+	// Each fresh install gets its own folder for the device's files; a root given again starts that device again.
 	static class Boot
 	{
-		public static void Start(bool freshInstall = true)
+		public static string Start(string root = null)
 		{
 			Engine.Reset();
-			if (freshInstall)
-				Engine.Root = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			// A start is a new process: the data set's properties are read again.
+			typeof(MelviNex.DataEntities.GameProperties).GetField("m_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+			Engine.Root = root ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 			TitleStart.Reset();
 			Program.RegisterScenes();
 			Application.LoadLevel("title_preload");
 			Assert.True(Program.RunUntil(Program.TitleStarted, 60), "the title scene did not start");
+			return Engine.Root;
 		}
 	}
 }

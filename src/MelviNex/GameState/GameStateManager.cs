@@ -1189,6 +1189,7 @@ namespace MelviNex.GameState {
                                 Profile.firstName = response.Result.FirstName;
                                 Profile.lastName = response.Result.LastName;
                                 Profile.friends = response.Result.friends;
+                                hasVerifiedProfile = true;
                                 
                                 // Commit the data
                                 Commit(CommitPolicyType.Immediate, null);

@@ -1,0 +1,191 @@
+using System;
+using System.IO;
+using System.Linq;
+using Core;
+using GameServer;
+using MelviNex.DataEntities;
+using MelviNex.GameState;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The profile against the game's server stand-in, on a free loopback port. It serves the data set with its own
+	// address, so a device that has taken the data-set update talks to it.
+	public class ServerTests : IDisposable
+	{
+		readonly GameServerStandIn server = new GameServerStandIn();
+
+		public ServerTests()
+		{
+			string prefix = GameServerStandIn.FreeLoopbackPrefix();
+			server.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(server.DataFolder);
+			foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "data")))
+				File.WriteAllText(Path.Combine(server.DataFolder, Path.GetFileName(file)), File.ReadAllText(file).Replace("http://127.0.0.1:5080/", prefix));
+			server.Start(prefix);
+		}
+
+		public void Dispose()
+		{
+			server.Stop();
+		}
+
+		static GameStateManager Game { get { return Service.Data.GameState; } }
+
+		ServerProfile OnServer { get { return server.GetProfile(Game.ProfileId); } }
+
+		// Starts a device on the baked data set, updates it from the server and starts it again.
+		string Device(string root = null)
+		{
+			root = Boot.Start(root);
+			MelviNexDataSet.SetServerUrl(server.Url);
+			bool? updated = null;
+			MelviNexDataSet.Update("dev", Application.temporaryCachePath + "/data/", ok => updated = ok);
+			Assert.True(Program.RunUntil(() => updated != null, 10) && updated.Value);
+			Boot.Start(root);
+			Assert.True(Program.RunUntil(() => Game.hasVerifiedProfile && !Game.CommitInProgress, 10));
+			return root;
+		}
+
+		string Check()
+		{
+			string result = null;
+			bool ended = false;
+			GameStateManager.OnProfileCheckCompleteHandler done = (error, updated) => { result = error; ended = true; };
+			Game.OnProfileCheckComplete += done;
+			Game.PerformProfileCheck(true, null);
+			Assert.True(Program.RunUntil(() => ended && !Game.CommitInProgress && !Game.LoadInProgress, 10));
+			Game.OnProfileCheckComplete -= done;
+			return result;
+		}
+
+		void Commit(CommitPolicyType policy)
+		{
+			bool done = false;
+			Game.Commit(policy, () => done = true);
+			Assert.True(Program.RunUntil(() => done && !Game.CommitInProgress, 10));
+		}
+
+		[Fact]
+		public void ANewInstallTakesTheDataSetThenRegistersAndSavesItsProfile()
+		{
+			Device();
+
+			Assert.Equal(server.DataSetChecksum, MelviNexDataSet.Checksum);
+			Assert.Equal(server.Url, GameProperties.Instance.server.url);
+			Assert.True(Game.isRegistered);
+			Assert.Equal(1, OnServer.SaveCount);
+			Assert.Equal("title", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void CommitsReachTheServerAsTheirPolicySays()
+		{
+			Device();
+			Commit(CommitPolicyType.LocalOnly);
+			Assert.Equal(1, OnServer.SaveCount);
+
+			Commit(CommitPolicyType.Immediate);
+			Assert.Equal(2, OnServer.SaveCount);
+			Assert.Equal(OnServer.LastSaveUtc.Value.Ticks, GameStateManager.LastSaveUTC.Value.Ticks);
+
+			int second = 0;
+			Game.Commit(CommitPolicyType.Immediate, null);
+			Game.Commit(CommitPolicyType.Shop, () => second++);
+			Assert.True(Program.RunUntil(() => !Game.CommitInProgress, 10));
+			Assert.Equal(3, OnServer.SaveCount);
+			Assert.Equal(0, second);
+		}
+
+		[Fact]
+		public void RevertingBringsBackTheServerCopy()
+		{
+			Device();
+			Game.Profile.classCredits += 7;
+			Commit(CommitPolicyType.LocalOnly);
+			string reverted = "unset";
+			Game.OnRevertToServerComplete += error => reverted = error;
+
+			Game.RevertToServer();
+
+			Assert.True(Program.RunUntil(() => reverted != "unset", 10));
+			Assert.Null(reverted);
+			Assert.Equal(0, Game.Profile.classCredits);
+			Assert.Equal(1, OnServer.PrivateDownloads);
+		}
+
+		[Fact]
+		public void AReinstallFindsItsProfileThroughTheCloud()
+		{
+			string root = Device();
+			Guid id = Game.ProfileId;
+			Game.SyncWithCloud();
+			foreach (string file in Directory.GetFiles(Path.Combine(root, "persistent")).Where(f => Path.GetFileName(f) != "cloud.store"))
+				File.Delete(file);
+			Directory.Delete(Path.Combine(root, "cache"), true);
+
+			Device(root);
+
+			Assert.Equal(id, Game.ProfileId);
+			Assert.Single(server.Profiles);
+		}
+
+		[Fact]
+		public void FriendsMailAndGiftsReachTheOtherProfile()
+		{
+			string first = Device();
+			Service.Data.CharacterManager.CreateAndAddToProfile();
+			Commit(CommitPolicyType.CreateCharacter);
+			Guid firstId = Game.ProfileId;
+			Device();
+			Service.Data.CharacterManager.CreateAndAddToProfile();
+			Commit(CommitPolicyType.CreateCharacter);
+			server.MakeFriends(firstId, Game.ProfileId);
+
+			Assert.Null(Check());
+			var friend = Game.Profile.friends.Single(f => f.profileId == firstId);
+			var sword = Game.Profile.characters[0].paperDoll.items[0];
+			string sent = "unset";
+			Service.Data.MailService.OnSendMailComplete += (error, to, attachment) => sent = error;
+			Service.Data.MailService.SendMail(friend, sword);
+			Assert.True(Program.RunUntil(() => sent != "unset", 10));
+			Assert.Null(sent);
+
+			Boot.Start(first);
+			string fetched = "unset";
+			Service.Data.MailService.OnFetchMailComplete += error => fetched = error;
+			Service.Data.MailService.FetchMail();
+			Assert.True(Program.RunUntil(() => fetched != "unset" && !Game.CommitInProgress, 10));
+			Assert.Equal(sword.name, Game.Profile.mail.Single().mail.Single().attachment.name);
+
+			int gold = Game.Profile.characters[0].gold;
+			server.SendGift(firstId, 100, 0);
+			Assert.Null(Check());
+			Assert.Equal(gold + 100, Game.Profile.characters[0].gold);
+		}
+
+		[Fact]
+		public void ServerErrorsEndTheCheckAndHoldSavesBack()
+		{
+			Device();
+			string address = GameProperties.Instance.server.url;
+			GameProperties.Instance.server.url = GameServerStandIn.FreeLoopbackPrefix();
+			Assert.Equal("badResponse", Check());
+			Assert.False(Game.hasVerifiedProfile);
+			GameProperties.Instance.server.url = address;
+
+			Core.Remoting.Response<MelviNex.Services.Remoting.Results.Profile.ProfileStatusResult> reply = null;
+			Service.Remote.ProfileService.GetProfileStatus(Game.ProfileId, Guid.NewGuid(), 1, "dev", Env.DeviceType, r => reply = r, e => { });
+			Assert.True(Program.RunUntil(() => reply != null, 10));
+			Assert.False(reply.Ok);
+			Assert.Equal("InvalidAccountToken", reply.ErrorCode);
+
+			server.DataSetVersion = 2;
+			Assert.Equal("Data update required", Check());
+			Assert.True(Game.DataUpdateRequired);
+			Commit(CommitPolicyType.Immediate);
+			Assert.Equal(1, OnServer.SaveCount);
+		}
+	}
+}
