@@ -70,7 +70,8 @@ public static class Program
 
 	static void BuildTitle()
 	{
-		Wire(Add<UIPanelManager>("UIPanelManager"));
+		var panels = Wire(Add<UIPanelManager>("UIPanelManager"));
+		Wire(panels.gameObject.AddComponent<ButtonNotificationManager>());
 		Wire(Add<TitleManager>("TitleManager"));
 		var dialogue = Wire(Add<TitleDialogueBox>("TitleDialogueBox"));
 		var start = Add<TitleStart>("TitleStart");

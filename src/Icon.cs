@@ -4,6 +4,7 @@ using MelviNex.DataEntities;
 /// <summary>
 /// Draws one cell of an icon sheet on the sprite of the same object. Setting null hides the sprite.
 /// </summary>
+[RequireComponent(typeof(SpriteRoot))]
 public class Icon : MonoBehaviour
 {
 	private IconType m_iconType;

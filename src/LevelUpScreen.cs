@@ -35,8 +35,6 @@ public class LevelUpScreen : MonoBehaviour
 		m_character = Core.Service.Data.GameState.Profile.activeCharacter;
 		SetCharacterInfo();
 		SetLevelInfo();
-		// Cleared only after the text is built, so the previous level shows only on this pass.
-		m_levelUpToken = 0;
 	}
 	
 	private void OnButtonPress(IUIObject obj)
@@ -49,7 +47,7 @@ public class LevelUpScreen : MonoBehaviour
 		m_portrait.IconType = m_character.characterClass.entity.icon;
 		// While a level-up is pending this shows the level before it; the coroutine later swaps in
 		// the current level.
-		m_characterInfo.Text = string.Format("{0} {1} {2}", Core.Service.GetLocalisedString("LEVEL"), m_levelUpToken == 0 ? m_character.level : m_character.level-1, Core.Service.GetLocalisedString(m_character.characterClass.entity.name));
+		m_characterInfo.Text = string.Format("{0} {1} {2}", Core.Service.GetLocalisedString("LEVEL"), m_levelUpToken == 0 ? m_character.level : m_character.level-m_levelUpToken, Core.Service.GetLocalisedString(m_character.characterClass.entity.name));
 	}
 
 

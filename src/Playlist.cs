@@ -64,5 +64,6 @@ public class Playlist : MonoBehaviour
 
         // Waits out what is left of the current clip.
         yield return new WaitForSeconds(m_audioSource.clip.length - m_audioSource.time);
+        StartCoroutine(NextTrack());
     }
 }

@@ -185,6 +185,14 @@ public class UIStartQuestButton : MonoBehaviour {
 		} else {
 			hurrySummonsType = Core.Env.DataSet.Get<PremiumPurchaseType>("hurrySummonsStandard");
 			baseHurrySummonsTime = Mathf.CeilToInt((float)System.TimeSpan.FromSeconds(slot.timeRemaining ?? 0).TotalMinutes) + " " + Core.Service.GetLocalisedString("MINUTES").ToLower();
+			m_dialogueBox.ShowDialogueBox(
+				string.Format(Core.Service.GetLocalisedString("SUMMONS_HURRY_DIALOGUE_BOX"), baseHurrySummonsTime, hurrySummonsType.goldValue.Value.ToString("N0")),
+				HurrySummonsConfirm,
+				Core.Service.GetLocalisedString("SUMMONS_HURRY"),
+				() => Core.Env.Reporting.Event(ReportingEvents.HurrySummonsCancelled),
+				Core.Service.GetLocalisedString("CANCEL"),
+				false
+				);
 		}
 	}
 
@@ -194,6 +202,13 @@ public class UIStartQuestButton : MonoBehaviour {
 	}
 
 	void HurrySummonsConfirm() {
+		PurchaseResult result = Core.Service.Data.StoreService.Purchase(Core.Env.DataSet.Get<PremiumPurchaseType>("hurrySummonsStandard"), Player.Wallet);
+		if(result == PurchaseResult.Success) {
+			FreeHurrySummonsConfirm();
+			Core.Service.Data.GameState.Commit(CommitPolicyType.HurrySummons);
+		} else if(result == PurchaseResult.NotEnoughFunds) {
+			GoldCurrencyPackMenu.Instance.ShowInsufficentGoldPrompt(() => Core.Env.Reporting.Event(ReportingEvents.HurrySummonsPurchaseMoreGold));
+		}
 	}
 
 	void EmptyAction() {

@@ -2,6 +2,7 @@
 // Sprites draw nothing; they keep their hidden state, colour, size and UVs.
 using UnityEngine;
 
+[RequireComponent(typeof(MeshRenderer))]
 public class SpriteRoot : MonoBehaviour
 {
 	public enum ANCHOR_METHOD

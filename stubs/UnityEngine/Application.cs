@@ -77,7 +77,7 @@ namespace UnityEngine
 
 		public static NetworkReachability internetReachability
 		{
-			get { return NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
+			get { return Engine.InternetReachability ?? (NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable); }
 		}
 
 		public static SystemLanguage systemLanguage
@@ -206,9 +206,12 @@ namespace UnityEngine
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-		// No art ships with the scripts: a blank object of the asked type, named after the path, the same one per path.
+		// No art ships with the scripts: a blank object of the asked type, named after the path, the same one per path; a
+		// blank prefab gives a blank component of each kind asked of it.
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			if (path == null)
+				return null;
 			if (s_loaded.TryGetValue(path, out Object found) && found && systemTypeInstance.IsInstanceOfType(found))
 				return found;
 			Object blank;
@@ -221,6 +224,10 @@ namespace UnityEngine
 			else
 				return null;
 			blank.name = Path.GetFileName(path);
+			if (blank is GameObject placeholder)
+				placeholder.m_placeholder = true;
+			else if (blank is Component part)
+				part.gameObject.m_placeholder = true;
 			s_loaded[path] = blank;
 			return blank;
 		}

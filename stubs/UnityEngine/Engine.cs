@@ -56,6 +56,9 @@ namespace UnityEngine
 				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
 		}
 
+		// What Application.internetReachability answers; null: whether this machine has a network.
+		public static NetworkReachability? InternetReachability { get; set; }
+
 		// The key reads as down (Input.GetKeyDown) during the next frame.
 		public static void PressKey(KeyCode key) { Input.Press(key); }
 
@@ -154,6 +157,9 @@ namespace UnityEngine
 			Time.ResetClock();
 			QuitRequested = false;
 			Random.seed = 0;
+			AudioListener.volume = 1f;
+			AudioListener.pause = false;
+			InternetReachability = null;
 			Application.s_loadedLevel = -1;
 			Application.s_loadedLevelName = "";
 		}

@@ -12,6 +12,8 @@ namespace UnityEngine
 		[NonSerialized] internal string m_tag = "Untagged";
 		[NonSerialized] internal bool m_keepOnLoad;
 		[NonSerialized] internal bool m_inScene;
+		// Made by Resources.Load for missing art: it has whatever component is asked of it, blank.
+		[NonSerialized] internal bool m_placeholder;
 
 		public GameObject() : this("New Game Object") { }
 
@@ -187,7 +189,7 @@ namespace UnityEngine
 			foreach (Component c in m_components)
 				if (!c.m_destroyed && type.IsInstanceOfType(c))
 					return c;
-			return null;
+			return m_placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract ? AddComponent(type) : null;
 		}
 
 		public Component GetComponent(string type)

@@ -60,11 +60,11 @@ namespace MelviNex.GameState.Entities
         }
 
         /// <summary>
-        /// Ready means only that a quest chain is assigned; the wait time is not checked here.
+        /// Ready means a quest chain is assigned and its wait has passed.
         /// </summary>
         public bool isReady
         {
-            get { return isEmpty == false; }
+            get { return isEmpty == false && Tasks.isReady(waitStartUTC, waitTime); }
         }
 
         public int? timeRemaining
