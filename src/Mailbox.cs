@@ -56,9 +56,12 @@ public class Mailbox : MonoBehaviour, IStockContainer
 		throw new NotSupportedException();
 	}
 
+	/// <summary>
+	/// The slot is always empty, so a tap only clears the item selection.
+	/// </summary>
 	public void OnInput(StockItem a_item)
 	{
-		throw new NotImplementedException("mailbox input (issue 10)");
+		m_stockManager.ItemSelection = new StockItemSelection();
 	}
 
 	public object GetItemData(StockItem a_item)

@@ -20,7 +20,7 @@ namespace Game.Tests
 			Engine.RethrowExceptions = false;
 		}
 
-		static CharacterData Hero(int gold)
+		internal static CharacterData Hero(int gold)
 		{
 			Boot.Start();
 			var hero = Service.Data.CharacterManager.CreateAndAddToProfile(Env.DataSet.Get<ClassType>("warrior"), Difficulty.NORMAL);
@@ -30,14 +30,14 @@ namespace Game.Tests
 			return hero;
 		}
 
-		static ItemData Item(string template)
+		internal static ItemData Item(string template)
 		{
 			ItemData item = Env.DataSet.Get<ItemTemplateType>(template).BuildItem();
 			item.Identify();
 			return item;
 		}
 
-		static T Child<T>(Component parent, string name) where T : Component
+		internal static T Child<T>(Component parent, string name) where T : Component
 		{
 			var go = new GameObject(name);
 			go.transform.parent = parent.transform;
@@ -45,7 +45,7 @@ namespace Game.Tests
 		}
 
 		// A prefab (an asset, outside the scene): its icons sit on sprites.
-		static T Prefab<T>() where T : Component
+		internal static T Prefab<T>() where T : Component
 		{
 			var prefab = Resources.Load<T>(typeof(T).Name + ++s_prefabs);
 			if (prefab is StockMenuItem item)
@@ -63,7 +63,7 @@ namespace Game.Tests
 		}
 
 		// Menus by name: stash, bank, doll, shop, reward; the first one is selected.
-		static StockManager Panel(params string[] menus)
+		internal static StockManager Panel(params string[] menus)
 		{
 			var root = new GameObject("StockPanel");
 			root.SetActive(false);
@@ -118,17 +118,17 @@ namespace Game.Tests
 			return manager;
 		}
 
-		static StockMenu Menu(StockManager manager, string name)
+		internal static StockMenu Menu(StockManager manager, string name)
 		{
 			return manager.transform.Find(name).GetComponent<StockMenu>();
 		}
 
-		static T Get<T>(object target, string field)
+		internal static T Get<T>(object target, string field)
 		{
 			return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 		}
 
-		static void Press(IUIObject button)
+		internal static void Press(IUIObject button)
 		{
 			button.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
 		}
@@ -138,7 +138,7 @@ namespace Game.Tests
 			Press(Get<UIButton>(menu.GetMenuItem(slot), "m_moveButton"));
 		}
 
-		static void Drag(StockMenuItem from, Component onto)
+		internal static void Drag(StockMenuItem from, Component onto)
 		{
 			from.UIButton.DragDrop(EZDragDropEvent.Begin, null);
 			from.UIButton.DragDrop(EZDragDropEvent.Dropped, onto.gameObject);

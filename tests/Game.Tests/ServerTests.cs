@@ -12,61 +12,8 @@ namespace Game.Tests
 {
 	// The profile against the game's server stand-in, on a free loopback port. It serves the data set with its own
 	// address, so a device that has taken the data-set update talks to it.
-	public class ServerTests : IDisposable
+	public class ServerTests : ServerTestBase
 	{
-		readonly GameServerStandIn server = new GameServerStandIn();
-
-		public ServerTests()
-		{
-			string prefix = GameServerStandIn.FreeLoopbackPrefix();
-			server.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(server.DataFolder);
-			foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "data")))
-				File.WriteAllText(Path.Combine(server.DataFolder, Path.GetFileName(file)), File.ReadAllText(file).Replace("http://127.0.0.1:5080/", prefix));
-			server.Start(prefix);
-		}
-
-		public void Dispose()
-		{
-			server.Stop();
-		}
-
-		static GameStateManager Game { get { return Service.Data.GameState; } }
-
-		ServerProfile OnServer { get { return server.GetProfile(Game.ProfileId); } }
-
-		// Starts a device on the baked data set, updates it from the server and starts it again.
-		string Device(string root = null)
-		{
-			root = Boot.Start(root);
-			MelviNexDataSet.SetServerUrl(server.Url);
-			bool? updated = null;
-			MelviNexDataSet.Update("dev", Application.temporaryCachePath + "/data/", ok => updated = ok);
-			Assert.True(Program.RunUntil(() => updated != null, 10) && updated.Value);
-			Boot.Start(root);
-			Assert.True(Program.RunUntil(() => Game.hasVerifiedProfile && !Game.CommitInProgress, 10));
-			return root;
-		}
-
-		string Check()
-		{
-			string result = null;
-			bool ended = false;
-			GameStateManager.OnProfileCheckCompleteHandler done = (error, updated) => { result = error; ended = true; };
-			Game.OnProfileCheckComplete += done;
-			Game.PerformProfileCheck(true, null);
-			Assert.True(Program.RunUntil(() => ended && !Game.CommitInProgress && !Game.LoadInProgress, 10));
-			Game.OnProfileCheckComplete -= done;
-			return result;
-		}
-
-		void Commit(CommitPolicyType policy)
-		{
-			bool done = false;
-			Game.Commit(policy, () => done = true);
-			Assert.True(Program.RunUntil(() => done && !Game.CommitInProgress, 10));
-		}
-
 		[Fact]
 		public void ANewInstallTakesTheDataSetThenRegistersAndSavesItsProfile()
 		{
