@@ -44,6 +44,7 @@ public static class Program
 	{
 		Engine.RegisterScene("title_preload", BuildPreload);
 		Engine.RegisterScene("title", BuildTitle);
+		MapScene.Register();
 	}
 
 	/// <summary>

@@ -43,6 +43,11 @@ public class Common {
 			damage *= sourceActor.critDamage;
 		}
 		
+		//Armour ?
+		if (!isTicking && target.Actor) {
+			damage = AbsorbByArmour(target.Actor, damage);
+		}
+		
 		//Damage Done...
 		target.Destroyable.TakeDamage(source, damage, damageCategory, isCrit, isTicking);
 		
@@ -58,6 +63,24 @@ public class Common {
 		if (target.Destroyable.IsDead && sourceActor.OnKill != null) {
 			sourceActor.OnKill(target, sourceActor);
 		}
+	}
+	
+	/// <summary>
+	/// The hit lands on the head, torso, legs or shield with the chance of that part's coverage (else
+	/// on no armour), and the part's armour value is taken off the damage, down to zero. For example
+	/// torso coverage 0.5 and value 4: half the hits of 10 take 6.
+	/// </summary>
+	static float AbsorbByArmour(Actor target, float damage) {
+		ModifiableFloat[] coverages = { target.headArmourCoverage, target.torsoArmourCoverage, target.legsArmourCoverage, target.shieldArmourCoverage };
+		ModifiableFloat[] values = { target.headArmourValue, target.torsoArmourValue, target.legsArmourValue, target.shieldArmourValue };
+		float roll = UnityEngine.Random.value;
+		for (int i = 0; i < coverages.Length; ++i) {
+			roll -= coverages[i];
+			if (roll < 0.0f) {
+				return Mathf.Max(0.0f, damage - values[i]);
+			}
+		}
+		return damage;
 	}
 
 

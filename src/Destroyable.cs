@@ -134,6 +134,24 @@ public class Destroyable : MonoBehaviour
 		GiveHealth(a_ratio * maxHealth);
 	}
 
+	/// <summary>
+	/// Brings the dead back with no health; the OnResurrect handlers give it back (for the player,
+	/// its class's resurrect modifiers).
+	/// </summary>
+	public void Resurrect()
+	{
+		if (!m_isDead)
+		{
+			return;
+		}
+
+		m_isDead = false;
+		if (OnResurrect != null)
+		{
+			OnResurrect();
+		}
+	}
+
 	private void Die()
 	{
 		if (OnDie != null)

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using MelviNex.DataEntities;
 
@@ -7,7 +6,12 @@ using MelviNex.DataEntities;
 /// </summary>
 public class DialogManager : MonoBehaviour
 {
+	[SerializeField] private SpriteText m_text;
+	[SerializeField] private Icon m_portrait;
+
 	private static DialogManager m_instance;
+
+	private float m_timeRemaining;
 
 	public static DialogManager Instance
 	{
@@ -15,16 +19,41 @@ public class DialogManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows text for time seconds.
+	/// Shows text for time seconds with the portrait (none when null). A High line replaces the
+	/// line showing.
 	/// </summary>
 	public void SpawnDialogue(string text, float time, DialogueData.DisplayPriority priority, IconType portrait)
 	{
-		throw new NotImplementedException("dialogue (issue 14)");
+		m_text.Text = text;
+		m_text.Hide(false);
+		m_portrait.IconType = portrait;
+		m_timeRemaining = time;
 	}
 
 	void Awake()
 	{
 		m_instance = this;
+	}
+
+	void Start()
+	{
+		if (m_timeRemaining <= 0.0f)
+		{
+			m_text.Hide(true);
+		}
+	}
+
+	void Update()
+	{
+		if (m_timeRemaining > 0.0f)
+		{
+			m_timeRemaining -= Time.deltaTime;
+			if (m_timeRemaining <= 0.0f)
+			{
+				m_text.Hide(true);
+				m_portrait.IconType = null;
+			}
+		}
 	}
 
 	void OnDestroy()

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using MelviNex.DataEntities;
 
 /// <summary>
@@ -20,6 +21,7 @@ public abstract class Encounter
 	SpawnRoom m_spawnRoom;
 	List<Actor> m_aliveActors = new List<Actor>();
 	List<Targetable> m_potentialTargets = new List<Targetable>();
+	Dictionary<Targetable, float> m_targetSeenTimes = new Dictionary<Targetable, float>();
 
 	protected Encounter(EncounterType a_encounterType, SpawnRoom a_spawnRoom)
 	{
@@ -55,11 +57,62 @@ public abstract class Encounter
 	/// </summary>
 	public abstract bool CanSpawn();
 
+	/// <summary>
+	/// A target stays shared for the AI memory duration after it was last seen or hit.
+	/// </summary>
 	public void AddPotentialTarget(Targetable a_target)
 	{
 		if (!m_potentialTargets.Contains(a_target))
 		{
 			m_potentialTargets.Add(a_target);
+		}
+		m_targetSeenTimes[a_target] = Time.time;
+	}
+
+	/// <summary>
+	/// Run every frame by the EncounterManager: spawns what the spawn points' triggers allow (StartUp
+	/// at once, Proximity once the player is near the room, Manual once the player has entered
+	/// it), lets the AIs look for targets and forgets the targets gone or not seen for a while.
+	/// </summary>
+	public void Update()
+	{
+		Player player = Player.Instance;
+		foreach (var spawnPoint in SpawnPoints)
+		{
+			if (spawnPoint.triggerType == SpawnTriggerType.StartUp)
+			{
+				spawnPoint.TrySpawn();
+			}
+			else if (spawnPoint.triggerType == SpawnTriggerType.Proximity)
+			{
+				if (player != null && m_spawnRoom.IsActorNearRoom(player))
+				{
+					spawnPoint.TrySpawn();
+				}
+			}
+			else if (player != null && m_spawnRoom.IsActorInRoom(player))
+			{
+				spawnPoint.Trigger();
+			}
+		}
+
+		foreach (var actor in m_aliveActors.ToArray())
+		{
+			AI ai = actor.GetComponent<AI>();
+			if (ai != null && ai.enabled)
+			{
+				ai.UpdatePotentialTargets();
+			}
+		}
+
+		float memory = GameProperties.Instance.ai.encounterMemoryDuration;
+		foreach (var target in m_potentialTargets.ToArray())
+		{
+			if (!target || target.Destroyable == null || target.Destroyable.IsDead || Time.time - m_targetSeenTimes[target] > memory)
+			{
+				m_potentialTargets.Remove(target);
+				m_targetSeenTimes.Remove(target);
+			}
 		}
 	}
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Map-scene singleton that holds the encounters placed in the map.
+/// Map-scene singleton that holds the encounters placed in the map and runs them every frame.
 /// </summary>
 public class EncounterManager : MonoBehaviour
 {
@@ -22,6 +22,23 @@ public class EncounterManager : MonoBehaviour
 	public void AddEncounter(Encounter a_encounter)
 	{
 		m_encounters.Add(a_encounter);
+		a_encounter.OnEncounterCompleteEvent += OnEncounterComplete;
+	}
+
+	void Update()
+	{
+		foreach (var encounter in m_encounters.ToArray())
+		{
+			encounter.Update();
+		}
+	}
+
+	void OnEncounterComplete(Encounter a_encounter)
+	{
+		if (Quest.Instance != null)
+		{
+			Quest.Instance.OnEncounterInstanceComplete(a_encounter);
+		}
 	}
 
 	void Awake()

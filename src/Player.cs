@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using MelviNex.DataEntities;
 using MelviNex.Services.Data;
@@ -87,6 +88,34 @@ public class Player : Actor
 			return;
 		}
 		base.FinishedMovingToTarget(target);
+	}
+
+	/// <summary>
+	/// A free resurrect (from the resurrect artifact) is spent at once on death, once the other
+	/// death handlers have run.
+	/// </summary>
+	public override void OnDie(Destroyable source)
+	{
+		base.OnDie(source);
+		if (freeResurrects > 0)
+		{
+			--freeResurrects;
+			Invoke("Resurrect", 0.0f);
+		}
+	}
+
+	/// <summary>
+	/// The class's resurrect modifiers give back health and power.
+	/// </summary>
+	public override void OnResurrect()
+	{
+		base.OnResurrect();
+		ApplyModifiers(classType.resurrectAbility.Select(m => m.entity));
+	}
+
+	private void Resurrect()
+	{
+		Destroyable.Resurrect();
 	}
 
 	protected override void Awake()
