@@ -33,7 +33,7 @@ public class Common {
 		// Random spread is rounded to whole points before the ratio applies, e.g. base 10, spread
 		// 4, roll 0.6 gives 10 + round(2.4) = 12.
 		float damage = sourceActor.attackBaseDamage + Mathf.Round(UnityEngine.Random.value * sourceActor.attackRandomDamage);	
-		damage *= damageRatio;
+		damage *= damageRatio * sourceActor.attackDamageMultiplier;
 		
 		//Critical Hit ?
 		bool isCrit = false;

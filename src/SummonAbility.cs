@@ -27,5 +27,7 @@ public class SummonAbility : StandardAttackAbility
         m_actorInstance = SummonAbilityType.actor.entity.Spawn(Actor.transform);
         // The summon fights on the caster's team.
         m_actorInstance.Targetable.team = Actor.Targetable.team;
+        // It takes the caster's spawn point, so its AI shares the caster's encounter.
+        m_actorInstance.SpawnPoint = Actor.SpawnPoint;
     }
 }

@@ -21,6 +21,11 @@ namespace Game.Tests
 		// any) spawned at the origin.
 		public static Player Build(string classId = "warrior", params string[] abilities)
 		{
+			return Build(Difficulty.NORMAL, classId, abilities);
+		}
+
+		public static Player Build(Difficulty difficulty, string classId, params string[] abilities)
+		{
 			Boot.Start();
 			string[] layers = { "Actor", "Player", "Enemy", "Neutral", "Ground" };
 			for (int i = 0; i < layers.Length; i++)
@@ -29,10 +34,6 @@ namespace Game.Tests
 				Model(actor.model);
 			foreach (var classType in Env.DataSet.GetSet<ClassType>())
 				Model(classType.model);
-			// The data set's combo attacks name no projectile with null, which the stand-in cannot load.
-			foreach (var combo in Env.DataSet.GetSet<AbilityType>().OfType<MelviNex.DataEntities.Abilities.ComboAttackAbilityType>())
-				foreach (var attack in combo.attacks)
-					attack.projectile = attack.projectile ?? "";
 			Prefab<Projectile>("projectile_arrow");
 			Prefab<Projectile>("projectile_firebolt");
 			foreach (var area in new Component[] { Prefab<Trap>("trap_caltrops"), Prefab<Field>("field_banner") })
@@ -56,7 +57,10 @@ namespace Game.Tests
 			Camera.tag = "MainCamera";
 			Camera.transform.position = new Vector3(0, 30, 0);
 			Camera.transform.rotation = Quaternion.Euler(90, 0, 0);
-			Program.Wire(Program.Add<GameManager>("GameManager")).playerCamera = Camera;
+			var manager = new GameObject("GameManager");
+			manager.SetActive(false);
+			Program.Wire(manager.AddComponent<GameManager>()).playerCamera = Camera;
+			manager.SetActive(true);
 			Program.Add<UIManager>("UIManager");
 			var sound = new GameObject("SoundManager");
 			sound.SetActive(false);
@@ -78,7 +82,7 @@ namespace Game.Tests
 				Program.Set(input, name + "IndicatorPrefab", Resources.Load<GameObject>("indicator_" + name));
 			Program.Wire(input);
 
-			var hero = Service.Data.CharacterManager.CreateAndAddToProfile(Env.DataSet.Get<ClassType>(classId), Difficulty.NORMAL);
+			var hero = Service.Data.CharacterManager.CreateAndAddToProfile(Env.DataSet.Get<ClassType>(classId), difficulty);
 			Service.Data.CharacterManager.SetActive(hero);
 			if (abilities.Length > 0)
 				hero.abilities = abilities.Select(a => (Core.Data.Entities.EntityRef<AbilityType>)Env.DataSet.Get<AbilityType>(a)).ToList();
@@ -122,7 +126,7 @@ namespace Game.Tests
 		}
 
 		// A model prefab (blank, its components made when asked for) as the art holds it: its state set, and clips of half a second whose events fire midway.
-		static void Model(string name)
+		internal static void Model(string name)
 		{
 			var prefab = Resources.Load<GameObject>(name);
 			var model = prefab.GetComponent<ActorModel>();
