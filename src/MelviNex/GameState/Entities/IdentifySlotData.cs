@@ -125,9 +125,10 @@ namespace MelviNex.GameState.Entities
         return null;
       }
       
+      ItemData collected = item;
       item.Identify();
       Clear();
-      return item;
+      return collected;
     }
     
     /// <summary>

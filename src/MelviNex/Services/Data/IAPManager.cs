@@ -39,6 +39,7 @@ namespace MelviNex.Services.Data
         private PurchaseResult purchaseResult;
         private Action<string> failsafePurchaseCallback;
         private bool billingSupported = false;
+        private int starts = 0; // shops that started the manager and have not stopped it
 
         private static Dictionary<string, int> pq = null;
         private Regex rxPairs = new Regex(@"\""(?<jsonKey>[^\""]+)\""[ ]{0,}(:|=)[ ]{0,}\""(?<jsonVal>[^\""]+)\""", RegexOptions.Singleline | RegexOptions.IgnoreCase);
@@ -230,7 +231,7 @@ namespace MelviNex.Services.Data
                 this.purchaseCallback(error, this.purchaseResult);
                 this.purchaseResult = null;
             }
-            else if (this.failsafePurchaseCallback != null)
+            else if (this.failsafePurchaseCallback != null && string.IsNullOrEmpty(error))
             {
                 this.failsafePurchaseCallback(this.purchaseResult.productId);
                 this.purchaseResult = null;
@@ -268,6 +269,10 @@ namespace MelviNex.Services.Data
         public void StartManager(Action<string> failsafeCallback)
         {
             failsafePurchaseCallback = failsafeCallback;
+            if (starts++ > 0)
+            {
+                return;
+            }
 
             IABAndroidManager.purchaseSucceededEvent += purchaseSucceededEvent;
             IABAndroidManager.purchaseFailedEvent += purchaseFailedEvent;
@@ -286,6 +291,12 @@ namespace MelviNex.Services.Data
         /// </summary>
         public void StopManager()
         {
+            starts = Math.Max(0, starts - 1);
+            if (starts > 0)
+            {
+                return;
+            }
+
             if (fetchCallback != null)
             {
                 fetchCallback(ErrorInterrupted);
