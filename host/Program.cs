@@ -73,6 +73,19 @@ public static class Program
 	{
 		var panels = Wire(Add<UIPanelManager>("UIPanelManager"));
 		Wire(panels.gameObject.AddComponent<ButtonNotificationManager>());
+		var goldPacks = Add<UIPanel>("GoldPackPanel");
+		goldPacks.transform.parent = panels.transform;
+		goldPacks.deactivateAllOnDismiss = true;
+		var goldMenu = goldPacks.gameObject.AddComponent<GoldCurrencyPackMenu>();
+		Set(goldMenu, "m_panel", goldPacks);
+		var packButtons = new UIButton[3];
+		for (int i = 0; i < packButtons.Length; i++)
+		{
+			packButtons[i] = Add<UIButton>("Pack" + i);
+			packButtons[i].transform.parent = goldPacks.transform;
+		}
+		Set(goldMenu, "m_packButtons", packButtons);
+		Wire(goldMenu);
 		Wire(Add<TitleManager>("TitleManager"));
 		var dialogue = Wire(Add<TitleDialogueBox>("TitleDialogueBox"));
 		var start = Add<TitleStart>("TitleStart");

@@ -1,6 +1,6 @@
 // Stand-in for the EZ GUI plug-in, written from the game's callers: panels and the panel manager.
 // Transitions happen at once. A panel is showing from BringIn until Dismiss; with
-// deactivateAllOnDismiss it is also deactivated while dismissed.
+// deactivateAllOnDismiss it is also deactivated while dismissed, and from its start until brought in.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,6 +13,13 @@ public class UIPanelBase : MonoBehaviour
 	public bool IsShowing
 	{
 		get { return m_showing; }
+	}
+
+	// A panel starts dismissed: one that deactivates on dismiss goes inactive unless it was brought in first.
+	protected virtual void Start()
+	{
+		if (!m_showing && deactivateAllOnDismiss)
+			gameObject.SetActiveRecursively(false);
 	}
 
 	public virtual void BringIn()
