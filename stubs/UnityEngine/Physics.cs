@@ -473,7 +473,16 @@ namespace UnityEngine
 			if (!m_hasPath || m_stopped || dt <= 0f)
 			{
 				if (!m_stopped && !m_hasPath)
+				{
+					// A velocity set without a path (a push) moves the agent for this frame.
+					if (dt > 0f && m_velocity != Vector3.zero)
+					{
+						m_nextPosition = nextPosition + m_velocity * dt;
+						if (updatePosition)
+							transform.position = m_nextPosition.Value;
+					}
 					m_velocity = Vector3.zero;
+				}
 				return;
 			}
 			Vector3 pos = nextPosition;

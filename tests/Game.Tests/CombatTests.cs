@@ -161,6 +161,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AKnockbackPushesTheTargetAwayForItsTime()
+		{
+			var enemy = Fight("warrior", "auto_sword", "skeleton", 20);
+			Run(() =>
+			{
+				Vector3 start = enemy.transform.position;
+				Hit(enemy, new MelviNex.DataEntities.Modifiers.KnockbackInstantModifierType { speed = 10, duration = 1 });
+				Assert.IsType<ActorState_Stunned>(enemy.CurrentState);
+				Engine.RunFrames(28);
+				Assert.IsType<ActorState_Stunned>(enemy.CurrentState);
+				Assert.True(Vector3.Distance(start, enemy.transform.position) > 2f);
+				Engine.RunFrames(4);
+				Assert.True(enemy.IsIdle());
+			});
+		}
+
+		[Fact]
 		public void ATimedBuffRaisesAStatAndRevertsAtItsEnd()
 		{
 			var enemy = Fight("warrior", "auto_sword", "goblin_king", 20);
