@@ -57,6 +57,10 @@ public class ArenaQuest : Quest
 		{
 			CompleteQuest();
 		}
+		else
+		{
+			OnQuestProgress();
+		}
 	}
 	
 	public override string ProgressString {

@@ -9,8 +9,8 @@ public static class EncounterUtils
 	/// Picks one spawn point from available for each actor, in the actors' order. A point fits an
 	/// actor when its spawnRole is the actor's role and its overrideActorCategory is empty or names
 	/// the actor's category; a point that names the category is preferred. The picked points are
-	/// removed from available. Returns null, leaving available as it was, if an actor has no
-	/// fitting point left. isWave is not read.
+	/// removed from available, but for a wave, whose waves all spawn at the same points. Returns
+	/// null, leaving available as it was, if an actor has no fitting point left.
 	/// </summary>
 	public static List<EncounterSpawnPoint> GetSpawnPointsForEncounterActors(List<ActorType> actors, ref List<EncounterSpawnPoint> available, bool isWave)
 	{
@@ -31,7 +31,10 @@ public static class EncounterUtils
 			spawns.Add(spawn);
 		}
 
-		available = remaining;
+		if (!isWave)
+		{
+			available = remaining;
+		}
 		return spawns;
 	}
 }

@@ -9,6 +9,7 @@ using UnityEngine;
 public class FindTreasureQuest : Quest
 {
 	int m_NumQuestObjectsFound;
+	int m_NumQuestObjectsPlaced;
 
 	public FindTreasureQuestType FindTreasureQuestType { get { return questType as FindTreasureQuestType; } }
 
@@ -72,6 +73,7 @@ public class FindTreasureQuest : Quest
 			}
 		}
 
+		m_NumQuestObjectsPlaced = totalCount;
 		Debug.LogWarning(String.Format("Total Quest Items Placed: {0}", totalCount.ToString()));
 	}
 
@@ -92,7 +94,7 @@ public class FindTreasureQuest : Quest
 		}
 
 
-		if (m_NumQuestObjectsFound >= FindTreasureQuestType.treasures.Count())
+		if (m_NumQuestObjectsFound >= m_NumQuestObjectsPlaced)
 		{
 			CompleteQuest();
 		}
@@ -103,7 +105,7 @@ public class FindTreasureQuest : Quest
 		get
 		{
 			// {0} is filled with the found count and {1} with the required treasure count.
-			return string.Format(base.ProgressString, m_NumQuestObjectsFound, FindTreasureQuestType.treasures.Count());
+			return string.Format(base.ProgressString, m_NumQuestObjectsFound, m_NumQuestObjectsPlaced);
 		}
 	}
 }

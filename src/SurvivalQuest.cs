@@ -62,6 +62,10 @@ public class SurvivalQuest : Quest
         {
             CompleteQuest();
         }
+        else
+        {
+            OnQuestProgress();
+        }
     }
         
     
