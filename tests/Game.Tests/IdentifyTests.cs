@@ -36,23 +36,6 @@ namespace Game.Tests
 			return text;
 		}
 
-		// The gold pack menu as the title scene holds it: a panel of the panel manager, dismissed (inactive) until shown.
-		static GoldCurrencyPackMenu GoldMenu()
-		{
-			var go = new GameObject("GoldPackPanel");
-			go.SetActive(false);
-			go.transform.parent = UIPanelManager.instance.transform;
-			var panel = go.AddComponent<UIPanel>();
-			panel.deactivateAllOnDismiss = true;
-			var menu = go.AddComponent<GoldCurrencyPackMenu>();
-			Program.Set(menu, "m_panel", panel);
-			Program.Set(menu, "m_packButtons", new[] { Child<UIButton>(menu, "Pack0"), Child<UIButton>(menu, "Pack1"), Child<UIButton>(menu, "Pack2") });
-			Program.Wire(menu);
-			go.SetActive(true);
-			panel.Dismiss();
-			return menu;
-		}
-
 		// The blacksmith beside the stash menu: three slot buttons and the free hurry tutorial.
 		static UIBlacksmithSlotButton[] Blacksmith(StockMenu stash)
 		{
@@ -119,7 +102,7 @@ namespace Game.Tests
 		{
 			var hero = Hero(10);
 			Engine.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			GoldCurrencyPackMenu gold = GoldMenu();
+			GoldCurrencyPackMenu gold = GoldCurrencyPackMenu.Instance;
 			ItemData sword = Unidentified("tpl_shop_sword_4");
 			hero.stash.Add(sword, 0, 0);
 			StockMenu stash = Menu(Panel("stash"), "stash");
@@ -190,7 +173,7 @@ namespace Game.Tests
 		public void ALockedSlotIsUnlockedForItsPriceAndTheGoldMenuOpensWhenShort()
 		{
 			var hero = Hero(1000);
-			GoldCurrencyPackMenu gold = GoldMenu();
+			GoldCurrencyPackMenu gold = GoldCurrencyPackMenu.Instance;
 			UIBlacksmithSlotButton[] slots = Blacksmith(Menu(Panel("stash"), "stash"));
 			Assert.Equal(Service.GetLocalisedString("UNLOCK"), SlotText(slots[1]));
 
