@@ -101,12 +101,14 @@ namespace UnityEngine
 				}
 			s_fixedAccumulator += Time.deltaTime;
 			int fixedSteps = 0;
+			Time.s_fixedStep = true;
 			while (s_fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f && fixedSteps++ < 10)
 			{
 				s_fixedAccumulator -= Time.fixedDeltaTime;
 				CallAll("FixedUpdate");
 				Physics.StepTriggers();
 			}
+			Time.s_fixedStep = false;
 			if (fixedSteps >= 10)
 				s_fixedAccumulator = 0f;
 			CallAll("Update");
@@ -440,7 +442,10 @@ namespace UnityEngine
 		static int s_frameCount;
 
 		public static float time { get { return s_time; } }
-		public static float deltaTime { get { return s_deltaTime; } }
+		// In FixedUpdate, deltaTime is the fixed step.
+		internal static bool s_fixedStep;
+
+		public static float deltaTime { get { return s_fixedStep ? fixedDeltaTime : s_deltaTime; } }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get { return s_realtime; } }
 		public static int frameCount { get { return s_frameCount; } }

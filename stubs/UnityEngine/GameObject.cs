@@ -76,11 +76,14 @@ namespace UnityEngine
 			OnActiveChanged(was);
 		}
 
+		// Awake/OnEnable or OnDisable for each object of the tree whose state changes, the root's included.
 		public void SetActiveRecursively(bool state)
 		{
-			bool was = activeInHierarchy;
 			SetSelfRecursively(state);
-			OnActiveChanged(was);
+			if (state)
+				Activate();
+			else
+				Deactivate();
 		}
 
 		void SetSelfRecursively(bool state)
@@ -123,9 +126,9 @@ namespace UnityEngine
 					mb.Disable();
 					Engine.StopCoroutines(mb, null);
 				}
+			// Every child, whatever its own flag (SetActiveRecursively clears it first): one already disabled is passed over.
 			foreach (Transform child in transform.m_children.ToArray())
-				if (child.gameObject.m_activeSelf)
-					child.gameObject.Deactivate();
+				child.gameObject.Deactivate();
 		}
 
 		internal void RegisterTree()

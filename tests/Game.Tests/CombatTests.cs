@@ -187,7 +187,10 @@ namespace Game.Tests
 				float speed = enemy.moveSpeed;
 				Hit(enemy, buff);
 				Assert.Equal(speed * 1.5f, (float)enemy.moveSpeed, 3);
-				Engine.RunFrames(3 * 30 + 5);
+				// It lasts its 3 s of game time, counted in fixed steps.
+				Engine.RunFrames(3 * 30 - 5);
+				Assert.Equal(speed * 1.5f, (float)enemy.moveSpeed, 3);
+				Engine.RunFrames(10);
 				Assert.Equal(speed, (float)enemy.moveSpeed, 3);
 			});
 		}

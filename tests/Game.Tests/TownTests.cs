@@ -46,16 +46,21 @@ namespace Game.Tests
 		[Fact]
 		public void AnAbilityIsUnlockedWithAPointAndRefusedWithNone()
 		{
-			Boot.Start();
+			string device = Boot.Start();
 			Engine.RethrowExceptions = true;
 			var hero = Hero();
 			hero.abilityPoints = 1;
 			var buttonPrefab = Program.Wire(Resources.Load<AbilityButton>("town/AbilityButton"));
 			var tierPrefab = Resources.Load<AbilityTier>("town/AbilityTier");
 			Program.Set(tierPrefab, "m_buttonPrefab", buttonPrefab);
-			var menu = Make<AbilityMenu>("Training");
+			// The Training panel: the menu, which commits what is learnt when the panel is left.
+			var training = Program.Add<UIPanel>("Training");
+			training.deactivateAllOnDismiss = true;
+			var menu = Make<AbilityMenu>("AbilityMenu");
+			menu.transform.parent = training.transform;
 			Program.Set(menu, "m_tierPrefab", tierPrefab);
-			menu.gameObject.SetActive(true);
+			Program.Set(menu.gameObject.AddComponent<TitleGameStateTransaction>(), "m_commitPolicy", CommitPolicyType.UnlockAbility);
+			UIPanelManager.instance.BringIn(training);
 			Engine.Step(0.03f);
 
 			var buttons = menu.TiersAnchor.GetComponentsInChildren<AbilityButton>();
@@ -90,6 +95,12 @@ namespace Game.Tests
 			hero.abilityPoints = 2;
 			count.gameObject.SetActive(true);
 			Assert.Equal("Abilities (2)", Get<SpriteText>(count, "m_text").Text);
+
+			// Leaving Training closes the menu and commits the learnt ability: a restart finds it.
+			Assert.True(UIPanelManager.instance.MoveBack());
+			Assert.Empty(menu.TiersAnchor.GetComponentsInChildren<AbilityButton>());
+			Boot.Start(device);
+			Assert.True(Service.Data.GameState.Profile.characters.Single().HasAbility(Env.DataSet.Get<AbilityType>("warrior_charge_1")));
 		}
 
 		[Fact]
