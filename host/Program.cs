@@ -58,6 +58,7 @@ public static class Program
 		core.logInfo = true;
 		core.useLocalData = false;
 		core.useGamePropertiesServerUrl = true;
+		core.allowDataUpdate = true;
 		return core;
 	}
 

@@ -15,9 +15,7 @@ namespace Game.Tests
 		public static string Start(string root = null)
 		{
 			Engine.Reset();
-			// A start is a new process: the data set's properties are read again, and nothing is subscribed to
-			// the billing plug-in's static events.
-			typeof(MelviNex.DataEntities.GameProperties).GetField("m_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			// A start is a new process: nothing is subscribed to the billing plug-in's static events.
 			foreach (FieldInfo field in typeof(IABAndroidManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 				field.SetValue(null, null);
 			Engine.Root = root ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));

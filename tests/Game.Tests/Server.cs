@@ -35,14 +35,12 @@ namespace Game.Tests
 
 		protected ServerProfile OnServer { get { return server.GetProfile(Game.ProfileId); } }
 
-		// Starts a device on the baked data set, updates it from the server and starts it again.
+		// Starts a device on the baked data set, points it at the server and starts it again: that start takes the
+		// server's data set.
 		protected string Device(string root = null)
 		{
 			root = Boot.Start(root);
 			MelviNexDataSet.SetServerUrl(server.Url);
-			bool? updated = null;
-			MelviNexDataSet.Update("dev", Application.temporaryCachePath + "/data/", ok => updated = ok);
-			Assert.True(Program.RunUntil(() => updated != null, 10) && updated.Value);
 			Boot.Start(root);
 			Assert.True(Program.RunUntil(() => Game.hasVerifiedProfile && !Game.CommitInProgress, 10));
 			return root;

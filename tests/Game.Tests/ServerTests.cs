@@ -15,7 +15,7 @@ namespace Game.Tests
 	public class ServerTests : ServerTestBase
 	{
 		[Fact]
-		public void ANewInstallTakesTheDataSetThenRegistersAndSavesItsProfile()
+		public void ANewInstallTakesTheDataSetRegistersAndRestartsIntoANewerOne()
 		{
 			Device();
 
@@ -24,6 +24,23 @@ namespace Game.Tests
 			Assert.True(Game.isRegistered);
 			Assert.Equal(1, OnServer.SaveCount);
 			Assert.Equal("title", Application.loadedLevelName);
+
+			// The server switches to a newer data set; it reads its data folder when it starts.
+			string file = Path.Combine(server.DataFolder, "json_datastore_GameProperties.store");
+			File.WriteAllText(file, File.ReadAllText(file).Replace("\"dataSetVersion\":1", "\"dataSetVersion\":2"));
+			server.DataSetVersion = 2;
+			server.Stop();
+			server.Start(server.Url);
+			Assert.Equal("Data update required", Check());
+			Application.LoadLevel("title");
+			Assert.True(Program.RunUntil(() => TitleDialogueBox.Instance && TitleDialogueBox.Instance.Panel.IsShowing, 10));
+
+			TitleDialogueBox.Instance.OnButton1Press();
+
+			Assert.True(Program.RunUntil(Program.TitleStarted, 10));
+			Assert.Equal(server.DataSetChecksum, MelviNexDataSet.Checksum);
+			Assert.Equal(2, GameProperties.Instance.server.dataSetVersion);
+			Assert.False(Game.DataUpdateRequired);
 		}
 
 		[Fact]
@@ -128,9 +145,6 @@ namespace Game.Tests
 			Assert.False(reply.Ok);
 			Assert.Equal("InvalidAccountToken", reply.ErrorCode);
 
-			server.DataSetVersion = 2;
-			Assert.Equal("Data update required", Check());
-			Assert.True(Game.DataUpdateRequired);
 			Commit(CommitPolicyType.Immediate);
 			Assert.Equal(1, OnServer.SaveCount);
 		}

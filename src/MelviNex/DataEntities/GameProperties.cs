@@ -18,19 +18,13 @@ namespace MelviNex.DataEntities
     public class GameProperties : RootEntity
     {
         [JsonIgnore]
-        private static GameProperties m_instance;
-
-        [JsonIgnore]
         public static GameProperties Instance
         {
             get
             {
-                // Cached on first read and never refreshed, so later changes to the data set are
-                // not seen. First() throws if the set has no GameProperties entry.
-                if (m_instance == null)
-                    m_instance = Env.DataSet.GetSet<GameProperties>().First();
-
-                return m_instance;
+                // Read from the data set loaded now, so a data set loaded again is the one seen.
+                // First() throws if the set has no GameProperties entry.
+                return Env.DataSet.GetSet<GameProperties>().First();
             }
         }
 
