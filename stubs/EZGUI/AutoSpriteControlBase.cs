@@ -116,7 +116,6 @@ public class UIBtnChangePanel : UIButton
 public class UIProgressBar : AutoSpriteControlBase
 {
 	protected float m_value;
-	protected GameObject m_node;
 
 	public float Value
 	{
@@ -126,6 +125,5 @@ public class UIProgressBar : AutoSpriteControlBase
 
 	public void AttachToNode(GameObject go)
 	{
-		m_node = go;
 	}
 }

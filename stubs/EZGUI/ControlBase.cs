@@ -29,13 +29,6 @@ public class ControlBase : MonoBehaviour, IUIObject
 		set { m_isDraggable = value; }
 	}
 
-	// The object under the dragged control, which receives its drag-and-drop messages too.
-	public GameObject DropTarget
-	{
-		get { return m_dropTarget; }
-		set { m_dropTarget = value; }
-	}
-
 	public void SetValueChangedDelegate(EZValueChangedDelegate del)
 	{
 		changeDelegate = del;
@@ -44,21 +37,6 @@ public class ControlBase : MonoBehaviour, IUIObject
 	public void AddValueChangedDelegate(EZValueChangedDelegate del)
 	{
 		changeDelegate += del;
-	}
-
-	public void RemoveValueChangedDelegate(EZValueChangedDelegate del)
-	{
-		changeDelegate -= del;
-	}
-
-	public void SetInputDelegate(EZInputDelegate del)
-	{
-		inputDelegate = del;
-	}
-
-	public void AddInputDelegate(EZInputDelegate del)
-	{
-		inputDelegate += del;
 	}
 
 	public void OnInput(POINTER_INFO ptr)
@@ -90,7 +68,7 @@ public class ControlBase : MonoBehaviour, IUIObject
 		if (!m_isDraggable)
 			return;
 		m_dropTarget = dropTarget;
-		OnEZDragDrop_Internal(new EZDragDropParams(evt, this, new POINTER_INFO()));
+		OnEZDragDrop_Internal(new EZDragDropParams(evt, this));
 	}
 
 	// As the plug-in does, the event goes by SendMessage("OnEZDragDrop") to the drop target and to

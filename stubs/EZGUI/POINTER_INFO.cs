@@ -29,7 +29,6 @@ public interface IEZDragDrop
 
 public interface IUIObject : IEZDragDrop
 {
-	bool controlIsEnabled { get; set; }
 	void OnInput(POINTER_INFO ptr);
 }
 
@@ -45,12 +44,10 @@ public struct EZDragDropParams
 {
 	public EZDragDropEvent evt;
 	public IUIObject dragObj;
-	public POINTER_INFO ptr;
 
-	public EZDragDropParams(EZDragDropEvent e, IUIObject obj, POINTER_INFO p)
+	public EZDragDropParams(EZDragDropEvent e, IUIObject obj)
 	{
 		evt = e;
 		dragObj = obj;
-		ptr = p;
 	}
 }

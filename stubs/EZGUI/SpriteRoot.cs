@@ -1,5 +1,5 @@
 // Stand-in for the EZ GUI plug-in (its SpriteManager 2 sprite core), written from the game's callers.
-// Sprites draw nothing; they keep their hidden state, colour, size and UVs.
+// Sprites draw nothing; they keep their hidden state, colour and size.
 using UnityEngine;
 
 [RequireComponent(typeof(MeshRenderer))]
@@ -7,16 +7,6 @@ public class SpriteRoot : MonoBehaviour
 {
 	public enum ANCHOR_METHOD
 	{
-		UPPER_LEFT,
-		UPPER_CENTER,
-		UPPER_RIGHT,
-		MIDDLE_LEFT,
-		MIDDLE_CENTER,
-		MIDDLE_RIGHT,
-		BOTTOM_LEFT,
-		BOTTOM_CENTER,
-		BOTTOM_RIGHT,
-		TEXTURE_OFFSET,
 	}
 
 	public bool hideAtStart;
@@ -25,7 +15,6 @@ public class SpriteRoot : MonoBehaviour
 	public Color color = Color.white;
 
 	protected bool m_hidden;
-	protected Rect uvRect;
 
 	public Color Color
 	{
@@ -56,7 +45,6 @@ public class SpriteRoot : MonoBehaviour
 
 	public virtual void SetUVs(Rect uv)
 	{
-		uvRect = uv;
 	}
 }
 

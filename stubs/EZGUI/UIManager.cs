@@ -56,7 +56,6 @@ public class EZAnimation
 {
 	public enum EASING_TYPE
 	{
-		Linear,
 		ExponentialOut,
 	}
 
@@ -64,14 +63,7 @@ public class EZAnimation
 
 	public static Interpolator GetInterpolator(EASING_TYPE type)
 	{
-		if (type == EASING_TYPE.ExponentialOut)
-			return ExponentialOut;
-		return Linear;
-	}
-
-	private static float Linear(float time, float start, float delta, float duration)
-	{
-		return delta * time / duration + start;
+		return ExponentialOut;
 	}
 
 	private static float ExponentialOut(float time, float start, float delta, float duration)
@@ -86,12 +78,8 @@ public class EZAnimation
 // already has: nothing is changed.
 public class PunchScale : EZAnimation
 {
-	public GameObject subject;
-	public Vector3 magnitude;
-	public float duration;
-
 	public static PunchScale Do(GameObject sub, Vector3 mag, float dur)
 	{
-		return new PunchScale { subject = sub, magnitude = mag, duration = dur };
+		return new PunchScale();
 	}
 }

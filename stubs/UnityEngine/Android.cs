@@ -18,36 +18,13 @@ namespace UnityEngine
 			Debug.Log("AndroidJava " + what + " " + m_className + "." + name + "(" + (args == null ? "" : string.Join(", ", args)) + ") - no Java here");
 		}
 
-		public void Call(string methodName, params object[] args) { Log("Call", methodName, args); }
-
-		public T Call<T>(string methodName, params object[] args)
-		{
-			Log("Call", methodName, args);
-			return Blank<T>(methodName);
-		}
-
 		public void CallStatic(string methodName, params object[] args) { Log("CallStatic", methodName, args); }
-
-		public T CallStatic<T>(string methodName, params object[] args)
-		{
-			Log("CallStatic", methodName, args);
-			return Blank<T>(methodName);
-		}
-
-		public T Get<T>(string fieldName)
-		{
-			Log("Get", fieldName, null);
-			return Blank<T>(fieldName);
-		}
 
 		public T GetStatic<T>(string fieldName)
 		{
 			Log("GetStatic", fieldName, null);
 			return Blank<T>(fieldName);
 		}
-
-		public void Set<T>(string fieldName, T val) { Log("Set", fieldName, new object[] { val }); }
-		public void SetStatic<T>(string fieldName, T val) { Log("SetStatic", fieldName, new object[] { val }); }
 
 		// A Java object answer is another stand-in object; other answers are their default.
 		static T Blank<T>(string name)

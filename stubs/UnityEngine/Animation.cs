@@ -11,7 +11,6 @@ namespace UnityEngine
 	{
 		Default = 0,
 		Once = 1,
-		Clamp = 1,
 		Loop = 2,
 		PingPong = 4,
 		ClampForever = 8
@@ -19,28 +18,13 @@ namespace UnityEngine
 
 	public enum AnimationCullingType
 	{
-		AlwaysAnimate,
-		BasedOnRenderers,
-		BasedOnClipBounds,
-		BasedOnUserBounds
+		BasedOnRenderers
 	}
 
 	public enum PlayMode
 	{
 		StopSameLayer = 0,
 		StopAll = 4
-	}
-
-	public enum QueueMode
-	{
-		CompleteOthers = 0,
-		PlayNow = 2
-	}
-
-	public enum AnimationBlendMode
-	{
-		Blend,
-		Additive
 	}
 
 	public sealed class AnimationEvent
@@ -61,7 +45,6 @@ namespace UnityEngine
 
 		// Settable here: with no art, the host gives a clip its length.
 		public float length { get; set; }
-		public float frameRate { get; set; } = 30f;
 		public WrapMode wrapMode { get; set; }
 		public AnimationEvent[] events { get { return m_events.ToArray(); } set { m_events = new List<AnimationEvent>(value ?? new AnimationEvent[0]); } }
 
@@ -90,7 +73,6 @@ namespace UnityEngine
 		public float weight { get; set; }
 		public int layer { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public AnimationBlendMode blendMode { get; set; }
 
 		public bool enabled
 		{
@@ -102,12 +84,6 @@ namespace UnityEngine
 					m_queued = false;
 			}
 		}
-
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
-		public float normalizedSpeed { get { return length > 0f ? speed / length : 0f; } set { speed = value * length; } }
-
-		public void AddMixingTransform(Transform mix) { }
-		public void AddMixingTransform(Transform mix, bool recursive) { }
 
 		internal WrapMode Wrap
 		{
@@ -123,8 +99,6 @@ namespace UnityEngine
 	{
 		[NonSerialized] readonly List<AnimationState> m_states = new List<AnimationState>();
 
-		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 		public bool animatePhysics { get; set; }
 		public AnimationCullingType cullingType { get; set; }
@@ -152,9 +126,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int GetClipCount() { return m_states.Count; }
-		public AnimationClip GetClip(string name) { return this[name]?.clip; }
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			if (clip == null)
@@ -172,26 +143,6 @@ namespace UnityEngine
 			state.wrapMode = clip.wrapMode;
 		}
 
-		public void RemoveClip(string clipName) { m_states.RemoveAll(s => s.name == clipName); }
-
-		public bool isPlaying
-		{
-			get
-			{
-				foreach (AnimationState s in m_states)
-					if (s.enabled)
-						return true;
-				return false;
-			}
-		}
-
-		public bool IsPlaying(string name)
-		{
-			AnimationState s = this[name];
-			return s != null && s.enabled;
-		}
-
-		public bool Play() { return clip != null && Play(clip.name); }
 		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
 
 		public bool Play(string animation, PlayMode mode)
@@ -209,7 +160,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void CrossFade(string animation) { CrossFade(animation, 0.3f, PlayMode.StopSameLayer); }
 		public void CrossFade(string animation, float fadeLength) { CrossFade(animation, fadeLength, PlayMode.StopSameLayer); }
 
 		public void CrossFade(string animation, float fadeLength, PlayMode mode)
@@ -236,15 +186,7 @@ namespace UnityEngine
 		}
 
 		public AnimationState PlayQueued(string animation) { return Queue(animation, false, 0f); }
-		public AnimationState PlayQueued(string animation, QueueMode queue) { return queue == QueueMode.PlayNow ? PlayNow(animation) : Queue(animation, false, 0f); }
-		public AnimationState CrossFadeQueued(string animation) { return Queue(animation, true, 0.3f); }
 		public AnimationState CrossFadeQueued(string animation, float fadeLength) { return Queue(animation, true, fadeLength); }
-
-		AnimationState PlayNow(string animation)
-		{
-			Play(animation);
-			return this[animation];
-		}
 
 		// Starts when the states now playing have ended (at once when none plays).
 		AnimationState Queue(string animation, bool fade, float fadeLength)
@@ -276,13 +218,6 @@ namespace UnityEngine
 				StopState(s);
 		}
 
-		public void Stop(string name)
-		{
-			AnimationState s = this[name];
-			if (s != null)
-				StopState(s);
-		}
-
 		static void StopState(AnimationState s)
 		{
 			s.enabled = false;
@@ -296,15 +231,6 @@ namespace UnityEngine
 			foreach (AnimationState s in m_states)
 				s.time = 0f;
 		}
-
-		public void Rewind(string name)
-		{
-			AnimationState s = this[name];
-			if (s != null)
-				s.time = 0f;
-		}
-
-		public void Sample() { }
 
 		public IEnumerator GetEnumerator() { return m_states.ToArray().GetEnumerator(); }
 

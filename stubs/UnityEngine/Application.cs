@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (written from the game's callers): Application (levels, paths, platform), Debug, Screen,
-// SystemInfo, QualitySettings, Input, Resources and their enums.
+// Stand-in for the Unity engine (written from the game's callers): Application (levels, paths, reachability, language), Debug,
+// Screen, SystemInfo, QualitySettings, Input, Resources and their enums.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -8,19 +8,9 @@ using System.Net.NetworkInformation;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxEditor = 16
-	}
-
 	public enum NetworkReachability
 	{
 		NotReachable,
-		ReachableViaCarrierDataNetwork,
 		ReachableViaLocalAreaNetwork
 	}
 
@@ -30,14 +20,12 @@ namespace UnityEngine
 		French = 14,
 		German = 15,
 		Italian = 21,
-		Spanish = 34,
-		Unknown = 42
+		Spanish = 34
 	}
 
 	public enum LogType
 	{
 		Error,
-		Assert,
 		Warning,
 		Log,
 		Exception
@@ -45,7 +33,6 @@ namespace UnityEngine
 
 	public sealed class Application
 	{
-		internal static int s_loadedLevel = -1;
 		internal static string s_loadedLevelName = "";
 
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -54,17 +41,10 @@ namespace UnityEngine
 
 		public static void RegisterLogCallback(LogCallback handler) { s_logCallback = handler; }
 
-		// The game runs as the Android build inside the editor: not on a device.
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxEditor; } }
-		public static bool isEditor { get { return true; } }
-		public static bool isPlaying { get { return true; } }
-
-		public static int loadedLevel { get { return s_loadedLevel; } }
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
 
 		// Loads at the start of the next frame (Engine.Step), from the scene table (Engine.RegisterScene).
 		public static void LoadLevel(string name) { Engine.LoadLevel(name, false); }
-		public static void LoadLevel(int index) { Engine.LoadLevel(index >= 0 && index < Engine.SceneNames.Count ? Engine.SceneNames[index] : index.ToString(), false); }
 		public static void LoadLevelAdditive(string name) { Engine.LoadLevel(name, true); }
 
 		public static void Quit()
@@ -110,19 +90,11 @@ namespace UnityEngine
 
 	public sealed class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
-
 		public static void Log(object message) { Write(LogType.Log, message); }
-		public static void Log(object message, Object context) { Write(LogType.Log, message); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
-		public static void Break() { }
 
 		static void Write(LogType type, object message)
 		{
@@ -137,8 +109,6 @@ namespace UnityEngine
 		public static int width { get { return 1280; } }
 		public static int height { get { return 720; } }
 		public static float dpi { get { return 240f; } }
-		public static bool fullScreen { get { return true; } set { } }
-		public static int sleepTimeout { get; set; }
 	}
 
 	public sealed class SystemInfo
@@ -159,7 +129,6 @@ namespace UnityEngine
 			}
 		}
 		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
 	}
 
 	public sealed class QualitySettings
@@ -169,11 +138,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
-		Escape = 27,
-		Space = 32,
-		Return = 13,
-		Menu = 319
+		Escape = 27
 	}
 
 	public sealed class Input
@@ -182,11 +147,6 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> s_next = new HashSet<KeyCode>();
 
 		public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
-		public static Vector3 mousePosition { get; internal set; }
-		public static int touchCount { get { return 0; } }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
 
 		// Engine.PressKey: the key reads as down during the next frame.
 		internal static void Press(KeyCode key) { s_next.Add(key); }
@@ -203,7 +163,6 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> s_loaded = new Dictionary<string, Object>();
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
 		// No art ships with the scripts: a blank object of the asked type, named after the path, the same one per path; a

@@ -8,17 +8,6 @@ namespace UnityEngine
 	{
 		// Settable here: with no sound data, the host gives a clip its length.
 		public float length { get; set; }
-		public int samples { get { return (int)(length * frequency); } }
-		public int channels { get; set; } = 1;
-		public int frequency { get; set; } = 44100;
-		public bool isReadyToPlay { get { return true; } }
-	}
-
-	public enum AudioRolloffMode
-	{
-		Logarithmic,
-		Linear,
-		Custom
 	}
 
 	public sealed class AudioSource : Behaviour
@@ -29,12 +18,7 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public float time { get; set; }
-		public float minDistance { get; set; } = 1f;
-		public float maxDistance { get; set; } = 500f;
-		public AudioRolloffMode rolloffMode { get; set; }
 		public bool isPlaying { get { return m_playing; } }
 
 		public void Play()
@@ -45,9 +29,7 @@ namespace UnityEngine
 			time = 0f;
 		}
 
-		public void Play(ulong delay) { Play(); }
 		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 
 		public void Stop()
 		{
@@ -56,9 +38,6 @@ namespace UnityEngine
 		}
 
 		public void Pause() { m_playing = false; }
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 
 		internal override void EngineUpdate(float dt)
 		{
@@ -77,39 +56,11 @@ namespace UnityEngine
 	public sealed class AudioListener : Behaviour
 	{
 		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	public enum AudioReverbPreset
 	{
-		Off,
-		Generic,
-		PaddedCell,
-		Room,
-		Bathroom,
-		Livingroom,
-		Stoneroom,
-		Auditorium,
-		Concerthall,
-		Cave,
-		Arena,
-		Hangar,
-		CarpetedHallway,
-		Hallway,
-		StoneCorridor,
-		Alley,
-		Forest,
-		City,
-		Mountains,
-		Quarry,
-		Plain,
-		ParkingLot,
-		SewerPipe,
-		Underwater,
-		Drugged,
-		Dizzy,
-		Psychotic,
-		User
+		StoneCorridor
 	}
 
 	public sealed class AudioReverbFilter : Behaviour

@@ -43,9 +43,6 @@ namespace UnityEngine
 		// Names of layers 0-31 (LayerMask.NameToLayer): Unity's built-in ones; the host names the game's layers.
 		public static string[] LayerNames { get { return LayerMask.s_names; } }
 
-		// Set by Application.Quit, for the host to stop its loop.
-		public static bool QuitRequested { get; private set; }
-
 		// Unity logs an exception thrown by a script and goes on; when true, it is also thrown out of Step (tests).
 		public static bool RethrowExceptions { get; set; }
 
@@ -78,8 +75,6 @@ namespace UnityEngine
 				s_sceneOrder.Add(name);
 			s_scenes[name] = build;
 		}
-
-		public static IList<string> SceneNames { get { return s_sceneOrder.AsReadOnly(); } }
 
 		// One frame: pending level load, Start, FixedUpdate, Update, Invoke timers, coroutines, animation/audio/
 		// navigation, LateUpdate, then the objects destroyed during the frame.
@@ -155,12 +150,9 @@ namespace UnityEngine
 			s_fixedAccumulator = 0f;
 			Physics.StepTriggers();
 			Time.ResetClock();
-			QuitRequested = false;
 			Random.seed = 0;
 			AudioListener.volume = 1f;
-			AudioListener.pause = false;
 			InternetReachability = null;
-			Application.s_loadedLevel = -1;
 			Application.s_loadedLevelName = "";
 		}
 
@@ -263,7 +255,6 @@ namespace UnityEngine
 				s_destroyQueue.RemoveAll(p => !p.Key);
 			}
 			int index = s_sceneOrder.IndexOf(name);
-			Application.s_loadedLevel = index;
 			Application.s_loadedLevelName = name;
 			// The whole scene is built before any Awake runs, as when Unity loads a scene.
 			HashSet<GameObject> before = new HashSet<GameObject>(s_objects, ReferenceEqualityComparer.Instance);
@@ -287,25 +278,12 @@ namespace UnityEngine
 		// Application.Quit: OnApplicationQuit to every behaviour.
 		internal static void Quit()
 		{
-			QuitRequested = true;
 			foreach (MonoBehaviour mb in Behaviours())
 				if (Messages.Has(mb, "OnApplicationQuit"))
 					Messages.Call(mb, "OnApplicationQuit");
 		}
 
-		// Sends OnApplicationPause(paused) and OnApplicationFocus(!paused), as the device does on leaving or returning.
-		public static void SendPause(bool paused)
-		{
-			foreach (MonoBehaviour mb in Behaviours())
-			{
-				if (Messages.Has(mb, "OnApplicationPause"))
-					Messages.Call(mb, "OnApplicationPause", paused);
-				if (Messages.Has(mb, "OnApplicationFocus"))
-					Messages.Call(mb, "OnApplicationFocus", !paused);
-			}
-		}
-
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null)
 			{
@@ -317,7 +295,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine c = new Coroutine { m_owner = owner, m_routine = routine, m_methodName = methodName };
+			Coroutine c = new Coroutine { m_owner = owner, m_routine = routine };
 			s_coroutines.Add(c);
 			Advance(c);
 			return c;
@@ -346,7 +324,7 @@ namespace UnityEngine
 			}
 			object wait = c.m_routine.Current;
 			if (wait is IEnumerator nested)
-				wait = StartCoroutine(c.m_owner, nested, null);
+				wait = StartCoroutine(c.m_owner, nested);
 			c.m_wait = wait;
 			if (wait is WaitForSeconds w)
 				c.m_resumeAt = Time.time + w.m_seconds;
@@ -385,10 +363,10 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> match)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in s_coroutines.ToArray())
-				if (c.m_owner == (object)owner && (match == null || match(c)))
+				if (c.m_owner == (object)owner)
 				{
 					c.m_done = true;
 					s_coroutines.Remove(c);
@@ -441,7 +419,6 @@ namespace UnityEngine
 
 		public static float time { get { return s_time; } }
 		public static float deltaTime { get { return s_deltaTime; } }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get { return s_realtime; } }
 		public static int frameCount { get { return s_frameCount; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -450,7 +427,6 @@ namespace UnityEngine
 		internal static void Advance(float dt)
 		{
 			s_frameCount++;
-			unscaledDeltaTime = dt;
 			s_deltaTime = dt * timeScale;
 			s_time += s_deltaTime;
 			s_realtime += dt;
@@ -460,7 +436,6 @@ namespace UnityEngine
 		{
 			s_time = s_deltaTime = s_realtime = 0f;
 			s_frameCount = 0;
-			unscaledDeltaTime = 0f;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
 		}

@@ -19,12 +19,6 @@ namespace UnityEngine
 
 		public GameObject(string name) : this(name, true) { }
 
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type t in components)
-				AddComponent(t);
-		}
-
 		// register false: an object outside the scene (a loaded prefab or a copy being built).
 		internal GameObject(string name, bool register)
 		{
@@ -43,13 +37,6 @@ namespace UnityEngine
 		public bool CompareTag(string tag) { return m_tag == tag; }
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		public bool activeSelf { get { return m_activeSelf; } }
 
@@ -121,7 +108,7 @@ namespace UnityEngine
 				if (c is MonoBehaviour mb)
 				{
 					mb.Disable();
-					Engine.StopCoroutines(mb, null);
+					Engine.StopCoroutines(mb);
 				}
 			foreach (Transform child in transform.m_children.ToArray())
 				if (child.gameObject.m_activeSelf)
@@ -192,24 +179,7 @@ namespace UnityEngine
 			return m_placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract ? AddComponent(type) : null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_components)
-				if (!c.m_destroyed && c.GetType().Name == type)
-					return c;
-			return null;
-		}
-
 		public T[] GetComponents<T>() { return Collect<T>(false, false).ToArray(); }
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in m_components)
-				if (!c.m_destroyed && type.IsInstanceOfType(c))
-					list.Add(c);
-			return list.ToArray();
-		}
 
 		public T GetComponentInChildren<T>()
 		{
@@ -217,25 +187,8 @@ namespace UnityEngine
 			return list.Count > 0 ? list[0] : default(T);
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			List<Component> list = new List<Component>();
-			CollectInto(type, list, true, false);
-			return list.Count > 0 ? list[0] : null;
-		}
-
 		public T[] GetComponentsInChildren<T>() { return Collect<T>(true, false).ToArray(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(true, includeInactive).ToArray(); }
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			List<Component> list = new List<Component>();
-			CollectInto(type, list, true, includeInactive);
-			Array array = Array.CreateInstance(type, list.Count);
-			for (int i = 0; i < list.Count; i++)
-				array.SetValue(list[i], i);
-			return array as Component[] ?? list.ToArray();
-		}
 
 		List<T> Collect<T>(bool children, bool includeInactive)
 		{
@@ -261,32 +214,12 @@ namespace UnityEngine
 		}
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		// Calls the method of that name (any visibility) on every MonoBehaviour of this object.
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			foreach (Transform t in Transform.Walk(transform))
-				received |= Messages.Send(t.gameObject, methodName, parameter);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			for (Transform t = transform; t != null; t = t.m_parent)
-				received |= Messages.Send(t.gameObject, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
 
 		// By name, or by a path from a root object ("Root/Child").
@@ -314,13 +247,5 @@ namespace UnityEngine
 					list.Add(go);
 			return list.ToArray();
 		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 	}
 }

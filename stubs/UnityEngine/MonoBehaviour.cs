@@ -41,47 +41,26 @@ namespace UnityEngine
 
 		internal void CallDestroy()
 		{
-			Engine.StopCoroutines(this, null);
+			Engine.StopCoroutines(this);
 			Engine.CancelInvokes(this, null);
 			if (m_awoken)
 				Messages.Call(this, "OnDestroy");
 		}
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			object routine = Messages.Invoke(this, methodName, value, out bool found);
-			if (!found || !(routine is IEnumerator))
-			{
-				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-				return null;
-			}
-			return Engine.StartCoroutine(this, (IEnumerator)routine, methodName);
-		}
-
-		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.m_methodName == methodName); }
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.m_routine == routine); }
-		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
+		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
 		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { Engine.CancelInvokes(this, null); }
 		public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }
-		public bool IsInvoking() { return Engine.IsInvoking(this, null); }
 		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_owner;
 		internal IEnumerator m_routine;
-		internal string m_methodName;
 		internal object m_wait;
 		internal float m_resumeAt;
 		internal int m_lastFrame;
@@ -153,7 +132,7 @@ namespace UnityEngine
 		{
 			object result = Invoke(mb, name, value, out bool found);
 			if (result is IEnumerator routine && mb && mb.gameObject.activeInHierarchy)
-				Engine.StartCoroutine(mb, routine, name);
+				Engine.StartCoroutine(mb, routine);
 		}
 
 		// SendMessage: every MonoBehaviour of an active object; true when one had the method.

@@ -17,8 +17,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return m_name; } set { m_name = value; } }
 
-		public int GetInstanceID() { return m_instanceId; }
-
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed; }
 
 		public static implicit operator bool(Object o) { return !IsNull(o); }
@@ -260,11 +258,6 @@ namespace UnityEngine
 	{
 	}
 
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute
-	{
-	}
-
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
@@ -288,14 +281,9 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; } = true;
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public class TrackedReference
@@ -306,11 +294,5 @@ namespace UnityEngine
 	{
 		RequireReceiver,
 		DontRequireReceiver
-	}
-
-	public enum Space
-	{
-		World,
-		Self
 	}
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
 		public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(s_names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? s_names[layer] : ""; }
 	}
 
 	public struct RaycastHit
@@ -27,15 +26,10 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; internal set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public class PhysicMaterial : Object
 	{
-		public float dynamicFriction { get; set; } = 0.6f;
-		public float staticFriction { get; set; } = 0.6f;
-		public float bounciness { get; set; }
 	}
 
 	public class Collider : Component
@@ -43,8 +37,6 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 		public PhysicMaterial material { get; set; }
-		public PhysicMaterial sharedMaterial { get { return material; } set { material = value; } }
-		public Rigidbody attachedRigidbody { get { return gameObject.GetComponent<Rigidbody>(); } }
 
 		// Local box (centre and size) before the transform's scale; each collider kind gives its own.
 		internal virtual Bounds LocalBox { get { return new Bounds(Vector3.zero, Vector3.one); } }
@@ -63,17 +55,6 @@ namespace UnityEngine
 				return world;
 			}
 		}
-
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-		{
-			hitInfo = new RaycastHit();
-			if (!bounds.IntersectRay(ray, out float d) || d > distance)
-				return false;
-			hitInfo = Physics.MakeHit(this, ray, d);
-			return true;
-		}
-
-		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
 	}
 
 	public class BoxCollider : Collider
@@ -110,17 +91,9 @@ namespace UnityEngine
 		}
 	}
 
-	public class MeshCollider : Collider
-	{
-	}
-
 	public sealed class Physics
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2);
-		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int AllLayers = -1;
-
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
 		static Dictionary<(int, int), (Collider, Collider)> s_touching = new Dictionary<(int, int), (Collider, Collider)>();
 
@@ -205,9 +178,6 @@ namespace UnityEngine
 			return hits.ToArray();
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, DefaultRaycastLayers); }
-		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers); }
-
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			hitInfo = new RaycastHit();
@@ -221,81 +191,31 @@ namespace UnityEngine
 			return found;
 		}
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, float distance, int layerMask) { return Raycast(ray, out RaycastHit hit, distance, layerMask); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return Raycast(new Ray(origin, direction), out RaycastHit hit, distance, layerMask); }
-
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask)
 		{
 			return Raycast(new Ray(start, end - start), out hitInfo, Vector3.Distance(start, end), layerMask);
 		}
 
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { return Linecast(start, end, out RaycastHit hit, layerMask); }
-		public static bool Linecast(Vector3 start, Vector3 end) { return Linecast(start, end, out RaycastHit hit, DefaultRaycastLayers); }
-
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-		{
-			List<Collider> list = new List<Collider>();
-			foreach (Collider c in Colliders(layerMask))
-				if (c.bounds.SqrDistance(position) <= radius * radius)
-					list.Add(c);
-			return list.ToArray();
-		}
-
-		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance, int layerMask = DefaultRaycastLayers)
-		{
-			hitInfo = new RaycastHit();
-			bool found = false;
-			foreach (Collider c in Colliders(layerMask))
-			{
-				Bounds b = c.bounds;
-				b.extents += Vector3.one * radius;
-				if (b.IntersectRay(ray, out float d) && d <= distance && (!found || d < hitInfo.distance))
-				{
-					hitInfo = MakeHit(c, ray, d);
-					found = true;
-				}
-			}
-			return found;
-		}
 	}
 
 	public enum ForceMode
 	{
-		Force = 0,
 		Impulse = 1,
-		VelocityChange = 2,
-		Acceleration = 5
+		VelocityChange = 2
 	}
 
 	public enum CollisionDetectionMode
 	{
-		Discrete,
-		Continuous,
-		ContinuousDynamic
 	}
 
 	[Flags]
 	public enum RigidbodyConstraints
 	{
-		None = 0,
-		FreezePositionX = 2,
-		FreezePositionY = 4,
-		FreezePositionZ = 8,
-		FreezeRotationX = 16,
-		FreezeRotationY = 32,
-		FreezeRotationZ = 64,
-		FreezePosition = 14,
-		FreezeRotation = 112,
-		FreezeAll = 126
 	}
 
 	public enum RigidbodyInterpolation
 	{
-		None,
-		Interpolate,
-		Extrapolate
 	}
 
 	// Values are kept; nothing is simulated.
@@ -307,7 +227,6 @@ namespace UnityEngine
 		public float drag { get; set; }
 		public float angularDrag { get; set; } = 0.05f;
 		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
 		public CollisionDetectionMode collisionDetectionMode { get; set; }
 		public RigidbodyConstraints constraints { get; set; }
 		public RigidbodyInterpolation interpolation { get; set; }
@@ -317,23 +236,14 @@ namespace UnityEngine
 			if (!isKinematic && (mode == ForceMode.Impulse || mode == ForceMode.VelocityChange))
 				velocity += mode == ForceMode.Impulse ? force / Mathf.Max(mass, 1E-4f) : force;
 		}
-
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 	}
 
 	public struct SoftJointLimit
 	{
-		public float limit { get; set; }
-		public float bounciness { get; set; }
-		public float spring { get; set; }
-		public float damper { get; set; }
 	}
 
 	public struct JointDrive
 	{
-		public float positionSpring { get; set; }
-		public float positionDamper { get; set; }
-		public float maximumForce { get; set; }
 	}
 
 	public class Joint : Component
@@ -360,17 +270,12 @@ namespace UnityEngine
 	public struct NavMeshHit
 	{
 		public Vector3 position { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
-		public bool hit { get; set; }
 	}
 
 	public enum ObstacleAvoidanceType
 	{
 		NoObstacleAvoidance = 0,
 		LowQualityObstacleAvoidance = 1,
-		MedQualityObstacleAvoidance = 2,
-		GoodQualityObstacleAvoidance = 3,
 		HighQualityObstacleAvoidance = 4
 	}
 
@@ -381,13 +286,13 @@ namespace UnityEngine
 
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
 		{
-			hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, hit = true };
+			hit = new NavMeshHit { position = sourcePosition };
 			return true;
 		}
 
 		public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, int areaMask)
 		{
-			hit = new NavMeshHit { position = targetPosition, normal = Vector3.zero, distance = Vector3.Distance(sourcePosition, targetPosition), hit = false };
+			hit = new NavMeshHit { position = targetPosition };
 			return false;
 		}
 	}
@@ -407,22 +312,14 @@ namespace UnityEngine
 		public float stoppingDistance { get; set; }
 		public float radius { get; set; } = 0.5f;
 		public float height { get; set; } = 2f;
-		public float baseOffset { get; set; }
 		public bool updatePosition { get; set; } = true;
 		public bool updateRotation { get; set; } = true;
-		public bool autoBraking { get; set; } = true;
 		public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
-		public int avoidancePriority { get; set; } = 50;
 		public int walkableMask { get; set; } = -1;
 
 		public Vector3 destination { get { return m_destination; } set { SetDestination(value); } }
-		public bool hasPath { get { return m_hasPath; } }
-		public bool pathPending { get { return false; } }
-		public bool isOnNavMesh { get { return true; } }
 		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; } }
-		public Vector3 desiredVelocity { get { return m_velocity; } }
 		public Vector3 nextPosition { get { return m_nextPosition ?? transform.position; } set { m_nextPosition = value; } }
-		public float remainingDistance { get { return m_hasPath ? Vector3.Distance(nextPosition, m_destination) : 0f; } }
 
 		public bool SetDestination(Vector3 target)
 		{
@@ -445,21 +342,6 @@ namespace UnityEngine
 		{
 			m_hasPath = false;
 			m_velocity = Vector3.zero;
-		}
-
-		public bool Warp(Vector3 newPosition)
-		{
-			transform.position = newPosition;
-			m_nextPosition = null;
-			return true;
-		}
-
-		public void Move(Vector3 offset)
-		{
-			Vector3 p = nextPosition + offset;
-			m_nextPosition = p;
-			if (updatePosition)
-				transform.position = p;
 		}
 
 		public bool Raycast(Vector3 targetPosition, out NavMeshHit hit) { return NavMesh.Raycast(nextPosition, targetPosition, out hit, walkableMask); }

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (written from the game's callers): rendering with no picture. Renderers, materials and
 // textures keep their values; a Camera projects screen points to rays and gives its frustum; Gizmos draw nothing.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -9,29 +8,6 @@ namespace UnityEngine
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; }
-		public TextureWrapMode wrapMode { get; set; }
-	}
-
-	public enum FilterMode
-	{
-		Point,
-		Bilinear,
-		Trilinear
-	}
-
-	public enum TextureWrapMode
-	{
-		Repeat,
-		Clamp
-	}
-
-	public enum TextureFormat
-	{
-		Alpha8 = 1,
-		RGB24 = 3,
-		RGBA32 = 4,
-		ARGB32 = 5
 	}
 
 	// A blank texture: size only, no pixels.
@@ -44,18 +20,10 @@ namespace UnityEngine
 			this.width = width;
 			this.height = height;
 		}
-
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
-
-		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
-		public void Apply() { }
-		public void SetPixel(int x, int y, Color color) { }
-		public Color GetPixel(int x, int y) { return Color.clear; }
 	}
 
 	public sealed class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
 	public class Material : Object
@@ -68,20 +36,11 @@ namespace UnityEngine
 			name = source.name;
 		}
 
-		public Material(Shader shader) { this.shader = shader; }
-
 		internal Material() { }
 
 		public Shader shader { get; set; }
 		public Color color { get; set; } = Color.white;
 		public Texture mainTexture { get; set; }
-		public Vector2 mainTextureOffset { get; set; }
-		public Vector2 mainTextureScale { get; set; } = Vector2.one;
-		public int renderQueue { get; set; }
-		public void SetColor(string propertyName, Color color) { if (propertyName == "_Color") this.color = color; }
-		public void SetTexture(string propertyName, Texture texture) { if (propertyName == "_MainTex") mainTexture = texture; }
-		public void SetFloat(string propertyName, float value) { }
-		public bool HasProperty(string propertyName) { return propertyName == "_Color" || propertyName == "_MainTex"; }
 	}
 
 	public class Renderer : Component
@@ -95,22 +54,14 @@ namespace UnityEngine
 		}
 
 		public bool enabled { get; set; } = true;
-		public bool castShadows { get; set; } = true;
-		public bool receiveShadows { get; set; } = true;
 		public bool useLightProbes { get; set; }
 		public Transform lightProbeAnchor { get; set; }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-
-		// A bounds around the object's position: there is no mesh.
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 
 		public Material sharedMaterial
 		{
 			get { return m_sharedMaterials.Length > 0 ? m_sharedMaterials[0] : null; }
 			set { m_sharedMaterials = new[] { value }; m_materials = null; }
 		}
-
-		public Material[] sharedMaterials { get { return (Material[])m_sharedMaterials.Clone(); } set { m_sharedMaterials = value ?? new Material[0]; m_materials = null; } }
 
 		// As in Unity, reading material makes this renderer's own copy of the shared one.
 		public Material material
@@ -155,54 +106,19 @@ namespace UnityEngine
 
 	public class TrailRenderer : Renderer
 	{
-		public float time { get; set; } = 5f;
-		public float startWidth { get; set; } = 1f;
-		public float endWidth { get; set; } = 1f;
-	}
-
-	public class LineRenderer : Renderer
-	{
-	}
-
-	public class ParticleRenderer : Renderer
-	{
 	}
 
 	public class ParticleEmitter : Component
 	{
 		public bool emit { get; set; } = true;
-		public bool enabled { get; set; } = true;
-		public int particleCount { get { return 0; } }
 		public void ClearParticles() { }
-		public void Emit() { }
-		public void Emit(int count) { }
 	}
 
 	public class ParticleSystem : Component
 	{
-		[NonSerialized] bool m_playing;
-
-		public bool isPlaying { get { return m_playing; } }
-		public bool loop { get; set; } = true;
-		public bool playOnAwake { get; set; } = true;
-		public float duration { get; set; } = 5f;
-		public int particleCount { get { return 0; } }
-		public void Play() { m_playing = true; }
-		public void Play(bool withChildren) { m_playing = true; }
-		public void Stop() { m_playing = false; }
-		public void Stop(bool withChildren) { m_playing = false; }
-		public void Pause() { m_playing = false; }
+		public void Play() { }
+		public void Stop() { }
 		public void Clear() { }
-		public void Clear(bool withChildren) { }
-		public void Emit(int count) { }
-	}
-
-	public enum CameraClearFlags
-	{
-		Skybox = 1,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
 	}
 
 	public sealed class Camera : Behaviour
@@ -212,10 +128,6 @@ namespace UnityEngine
 		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; }
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public float aspect { get { return pixelHeight > 0 ? pixelWidth / (float)pixelHeight : 1f; } }
 		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
@@ -237,18 +149,6 @@ namespace UnityEngine
 		}
 
 		public static Camera mainCamera { get { return main; } }
-
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> list = new List<Camera>();
-				foreach (Object o in Engine.FindAll(typeof(Camera)))
-					if (((Camera)o).enabled)
-						list.Add((Camera)o);
-				return list.ToArray();
-			}
-		}
 
 		// Screen pixels (origin bottom-left) to a ray from the camera.
 		public Ray ScreenPointToRay(Vector3 position)
@@ -284,19 +184,6 @@ namespace UnityEngine
 				ny = local.y / (z * tan);
 			}
 			return new Vector3((nx + 1f) * 0.5f * pixelWidth, (ny + 1f) * 0.5f * pixelHeight, local.z);
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			Ray r = ScreenPointToRay(position);
-			float cos = Vector3.Dot(r.direction, transform.forward);
-			return r.origin + r.direction * ((position.z - nearClipPlane) / Mathf.Max(cos, 1E-6f));
-		}
-
-		public Vector3 WorldToViewportPoint(Vector3 position)
-		{
-			Vector3 s = WorldToScreenPoint(position);
-			return new Vector3(s.x / Mathf.Max(1, pixelWidth), s.y / Mathf.Max(1, pixelHeight), s.z);
 		}
 	}
 
@@ -338,23 +225,12 @@ namespace UnityEngine
 		public static Color color { get; set; } = Color.white;
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawRay(Vector3 from, Vector3 direction) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
 		public static void DrawCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawIcon(Vector3 center, string name) { }
 	}
 
 	public enum TouchScreenKeyboardType
 	{
-		Default,
-		ASCIICapable,
-		NumbersAndPunctuation,
-		URL,
-		NumberPad,
-		PhonePad,
-		NamePhonePad,
-		EmailAddress
 	}
 }

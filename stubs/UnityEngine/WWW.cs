@@ -17,7 +17,6 @@ namespace UnityEngine
 		readonly string m_boundary = "----" + Guid.NewGuid().ToString("N");
 
 		public void AddField(string fieldName, string value) { m_fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 		public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream"); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) { m_files.Add(Tuple.Create(fieldName, contents, fileName, mimeType ?? "application/octet-stream")); }
 
@@ -69,7 +68,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }) { }
 
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
@@ -121,12 +119,9 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public bool isDone { get { return m_task.IsCompleted; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public float uploadProgress { get { return isDone ? 1f : 0f; } }
 		public Dictionary<string, string> responseHeaders { get; private set; }
 		public string error { get { return isDone ? m_error : null; } }
 		public byte[] bytes { get { return isDone && m_bytes != null ? m_bytes : new byte[0]; } }
-		public int size { get { return bytes.Length; } }
 		public string text { get { return isDone && m_bytes != null ? Encoding.UTF8.GetString(m_bytes) : ""; } }
 
 		// A blank texture, sized from a PNG header when there is one.
