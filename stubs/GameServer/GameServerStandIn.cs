@@ -25,7 +25,6 @@ namespace GameServer
 
 		private readonly object sync = new object();
 		private readonly Dictionary<Guid, ServerProfile> profiles = new Dictionary<Guid, ServerProfile>();
-		private readonly List<string> requests = new List<string>();
 		private HttpListener listener;
 		private Thread loop;
 		private byte[] dataSetZip;
@@ -92,14 +91,6 @@ namespace GameServer
 		/// The prefix it listens on, e.g. "http://127.0.0.1:5080/".
 		/// </summary>
 		public string Url { get; private set; }
-
-		/// <summary>
-		/// "METHOD path -> outcome" for every request so far.
-		/// </summary>
-		public IList<string> Requests
-		{
-			get { lock (sync) return requests.ToList(); }
-		}
 
 		public IList<ServerProfile> Profiles
 		{
@@ -235,10 +226,6 @@ namespace GameServer
 				Send(context.Response, 400, "text/plain", Encoding.UTF8.GetBytes(e.Message));
 			}
 			string line = context.Request.HttpMethod + " " + path + " -> " + outcome;
-			lock (sync)
-			{
-				requests.Add(line);
-			}
 			if (Log != null)
 			{
 				lock (Log)
@@ -301,8 +288,6 @@ namespace GameServer
 				{
 					return Send(response, 404, "text/plain", new byte[0]);
 				}
-				owner.PublicDownloads++;
-				SaveStore();
 				return Send(response, 200, "application/octet-stream", owner.PublicProfile);
 			}
 			return Send(response, 404, "text/plain", new byte[0]);
@@ -349,8 +334,6 @@ namespace GameServer
 			{
 				return Json(response, Error("InvalidAccountToken"));
 			}
-			profile.GroupKey = form["groupKey"];
-			profile.DeviceType = form["deviceType"];
 			var result = new JsonObject
 			{
 				["dataSetVersion"] = DataSetVersion,
@@ -381,17 +364,7 @@ namespace GameServer
 			}
 			profile.PublicProfile = form.Bytes("publicProfile");
 			profile.PrivateProfile = form.Bytes("privateProfile");
-			byte[] auditLog = form.Bytes("auditLog");
-			if (auditLog != null && auditLog.Length > 0)
-			{
-				profile.AuditLogs.Add(auditLog);
-			}
 			profile.DataSetVersion = form.Int("dataSetVersion");
-			profile.ClientVersion = form["clientVersion"];
-			profile.DeviceToken = form["deviceToken"];
-			profile.DeviceType = form["deviceType"];
-			profile.Language = form["language"];
-			profile.GroupKey = form["groupKey"];
 			profile.LastSaveUtc = DateTime.UtcNow;
 			profile.SaveCount++;
 			SaveStore();

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: what it keeps for one profile (tokens, the uploaded profiles and audit logs,
+// Stand-in for the game's server: what it keeps for one profile (tokens, the uploaded profiles,
 // friends, and the mail and messages waiting for the next status check or fetch).
 using System;
 using System.Collections.Generic;
@@ -22,14 +22,8 @@ namespace GameServer
 		/// </summary>
 		public byte[] PublicProfile { get; set; }
 		public byte[] PrivateProfile { get; set; }
-		public List<byte[]> AuditLogs { get; set; } = new List<byte[]>();
 
 		public int DataSetVersion { get; set; }
-		public string ClientVersion { get; set; }
-		public string DeviceToken { get; set; }
-		public string DeviceType { get; set; }
-		public string Language { get; set; }
-		public string GroupKey { get; set; }
 
 		public List<Guid> Friends { get; set; } = new List<Guid>();
 
@@ -40,10 +34,9 @@ namespace GameServer
 		public List<ServerMail> Mail { get; set; } = new List<ServerMail>();
 
 		/// <summary>
-		/// How often the private and public profile were downloaded.
+		/// How often the private profile was downloaded.
 		/// </summary>
 		public int PrivateDownloads { get; set; }
-		public int PublicDownloads { get; set; }
 	}
 
 	public class ServerMail
