@@ -165,7 +165,6 @@ public class LoadManager : MonoBehaviour {
             }
         }
 
-        Core.Env.Logger.Log(string.Format("Completed quest {0}: gold {1}, {2} stash items, xp {3}, level {4}", quest.quest.entityId, profile.gold, profile.stash.GetAll().Count(), profile.xp, profile.level));
         // Destroyed last because the steps above still read Quest.Instance.
         Destroy(Quest.Instance.gameObject);
     }
@@ -185,7 +184,6 @@ public class LoadManager : MonoBehaviour {
         Core.Env.Reporting.Event(ReportingEvents.QuestFailed, ReportingArgs.QuestId, QuestGenerator.Instance.questData.quest.entityId, ReportingArgs.PlayerLevel, profile.level.ToString(), ReportingArgs.PlayerDiffiulty, profile.difficulty.ToString());
         Core.Env.Reporting.Event(ReportingEvents.QuestFailed + profile.level.ToString(), ReportingArgs.PlayerDiffiulty, profile.difficulty.ToString());
         m_state = State.Fail;
-        Core.Env.Logger.Log(string.Format("Failed quest {0}: gold {1}, xp {2}", QuestGenerator.Instance.questData.quest.entityId, profile.gold, profile.xp));
         Destroy(Quest.Instance.gameObject);
         Application.LoadLevel("loader");
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using UnityEngine;
 using MelviNex.GameState.Entities;
 
@@ -45,8 +44,7 @@ public class QuestGenerator
         UnityEngine.Random.seed = generateSeed;
         
         m_questInstance = questData.quest.entity.InstantiateQuest();
-        var stew = m_questInstance.CookQuest(profile, character, manifest, questData);
-        Core.Env.Logger.Log(string.Format("Generated quest {0} with seed {1}: {2} encounters, {3} items, {4} gold", questData.quest.entityId, generateSeed, stew.encounterDeck.Count, stew.items.Count, stew.goldBudget));
+        m_questInstance.CookQuest(profile, character, manifest, questData);
     }
     
     public void Load()
@@ -63,7 +61,6 @@ public class QuestGenerator
         if (m_questInstance != null)
         {
             m_questInstance.PopulateMap();
-            Core.Env.Logger.Log(string.Format("Populated map {0} with seed {1}: {2} rooms, {3} encounters", Application.loadedLevelName, m_questInstance.populateSeed, SpawnGraph.Instance.SortedNodes.Count, EncounterManager.Instance.Encounters.Count()));
         }
     }
     

@@ -11,12 +11,12 @@ using Xunit;
 namespace Game.Tests
 {
 	// Issue 15: each kind of quest of the data set, started from the maps menu into map_dungeon (host/MapScene.cs),
-	// its goal met in the map, and the quest round of issue 12 after it: the results, the loader, the title, the log
-	// and the saved profile.
+	// its goal met in the map, and the quest round of issue 12 after it: the results, the loader, the title and the
+	// saved profile.
 	public class QuestKindsTests : System.IDisposable
 	{
 		List<string> m_progress = new List<string>();
-		List<string> m_log = new List<string>();
+		QuestData m_quest;
 
 		// A new warrior (level 1) and the quest started from the maps menu, until the map plays; the type may be changed first.
 		void Play(string questId, System.Action<QuestType> change = null)
@@ -32,17 +32,16 @@ namespace Game.Tests
 			var type = Env.DataSet.Get<QuestType>(questId);
 			if (change != null)
 				change(type);
-			Application.RegisterLogCallback((text, stack, kind) => m_log.Add(text));
 			Engine.RethrowExceptions = true;
 			Program.Add<MapsMenuQuestLoader>("MapsMenuQuestLoader").LoadQuest(new QuestData(type));
 			Assert.True(Engine.RunUntil(() => GameManager.Instance != null && GameManager.Instance.ActiveGameState is GameState_Play, 900), "the map did not start");
 			Quest.Instance.OnQuestProgress += () => m_progress.Add(Quest.Instance.ProgressString);
+			m_quest = QuestGenerator.Instance.questData;
 		}
 
 		public void Dispose()
 		{
 			Engine.RethrowExceptions = false;
-			Application.RegisterLogCallback(null);
 		}
 
 		static bool Playing
@@ -87,14 +86,16 @@ namespace Game.Tests
 			return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 		}
 
-		// The quest ended complete: the results, their continue button, the title; the log and the saved profile.
+		// The quest ended complete: the results, their continue button, the title; the loader's state, the quest's
+		// completion and the saved profile.
 		void Completed(string questId)
 		{
 			var post = Assert.IsType<GameState_Post>(GameManager.Instance.ActiveGameState);
 			var button = Get<UIButton>(post, "m_continueButton");
 			button.OnInput(new POINTER_INFO { evt = button.whenToInvoke });
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "title" && Program.TitleStarted(), 900), "the title did not come back");
-			Assert.Contains(m_log, l => l.Contains("Completed quest " + questId));
+			Assert.Equal(LoadManager.State.Complete, LoadManager.CurrentState);
+			Assert.True(m_quest.isComplete);
 			Boot.Start(Engine.Root);
 			var hero = Service.Data.GameState.Profile.activeCharacter;
 			Assert.Equal(1, hero.xp);
@@ -189,7 +190,7 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => relic.IsDead, 900), "the attackers did not break the relic");
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "title" && Program.TitleStarted(), 900), "the title did not come back");
 			Assert.Equal(LoadManager.State.Fail, LoadManager.CurrentState);
-			Assert.Contains(m_log, l => l.Contains("Failed quest quest_protect_relic"));
+			Assert.False(m_quest.isComplete);
 			Assert.Equal(0, hero.xp);
 			Assert.Equal(0, hero.gold);
 		}
