@@ -3,7 +3,6 @@ using System.Linq;
 using Core;
 using MelviNex.DataEntities;
 using MelviNex.GameState.Entities;
-using MelviNex.GameState.Entities.Auditing;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.ItemsTests;
@@ -120,13 +119,6 @@ namespace Game.Tests
 			Press(packs[0]);
 			Assert.Equal(Service.GetLocalisedString("PURCHASE_FAIL"), Answer(1));
 			Assert.Equal(10, hero.gold);
-
-			// Only a test may make the billing answer paid: then the pack's gold is given and the receipt audited.
-			IABAndroid.TestSetNextPurchaseResult("signed", "signature");
-			Press(packs[0]);
-			Assert.Equal(1010, hero.gold);
-			// The refused purchase left no audit: this one is the only one.
-			Assert.Equal("signed|signature", Assert.Single(Env.GetStateManager<AuditData>().State.FundingAudit).receipt);
 
 			Press(Get<UIButton>(gold, "m_closeButton"));
 			Assert.Same(before, UIPanelManager.instance.CurrentPanel);

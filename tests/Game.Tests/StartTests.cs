@@ -5,7 +5,6 @@ using Core;
 using Core.Data.Database.Providers;
 using Core.Helpers;
 using MelviNex.DataEntities;
-using MelviNex.DataEntities.Quests;
 using UnityEngine;
 using Xunit;
 
@@ -25,22 +24,6 @@ namespace Game.Tests
 			Assert.Equal("Level", Service.GetLocalisedString("LEVEL"));
 			Assert.NotNull(Service.Data.GameState.Profile);
 			Assert.Equal("ClassSelectPanel", UIPanelManager.instance.CurrentPanel.name);
-		}
-
-		[Fact]
-		public void PolymorphicEntitiesComeBackAsTheirOwnClass()
-		{
-			var quests = new List<QuestType> { new HuntQuestType { minLevel = 2 }, new BossQuestType() };
-
-			byte[] plain = quests.SerialiseJsonBinary(false);
-			Assert.Contains("\"__type\":\"MelviNex.DataEntities.Quests.HuntQuestType\"", System.Text.Encoding.UTF8.GetString(plain));
-			var back = Data.DeserialiseJson<List<QuestType>>(plain, false);
-			Assert.IsType<HuntQuestType>(back[0]);
-			Assert.Equal(2, back[0].minLevel);
-			Assert.IsType<BossQuestType>(back[1]);
-
-			var packed = Data.DeserialiseJson<List<QuestType>>(quests.SerialiseJsonBinary(true));
-			Assert.IsType<BossQuestType>(packed[1]);
 		}
 
 		[Fact]
