@@ -21,8 +21,8 @@ public class PaperDollStockLayout : StockLayout
     }
 
     /// <summary>
-    /// The table is sized by PaperDollSlot.Hand, so it assumes Hand is the highest slot value. Hold
-    /// maps to the right hand and Hand maps to the left.
+    /// The table is sized by PaperDollSlot.LeftHand, so it assumes LeftHand is the highest slot
+    /// value.
     /// </summary>
     void Awake()
     {
