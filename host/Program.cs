@@ -15,13 +15,14 @@ public static class Program
 		RegisterScenes();
 		Application.LoadLevel("title_preload");
 		bool started = RunUntil(TitleStarted, 60);
-		Debug.Log(started ? "Title scene started with " + UIPanelManager.instance.CurrentPanel.name : "Title scene did not start");
+		Debug.Log(started ? "Title scene started with " + (UIPanelManager.instance.CurrentPanel ? UIPanelManager.instance.CurrentPanel.name : "the dialogue") : "Title scene did not start");
 		return started ? 0 : 1;
 	}
 
 	public static bool TitleStarted()
 	{
-		return Application.loadedLevelName == "title" && UIPanelManager.instance && UIPanelManager.instance.CurrentPanel;
+		// A panel, or the dialogue that holds the panels back (an update required).
+		return Application.loadedLevelName == "title" && UIPanelManager.instance && (UIPanelManager.instance.CurrentPanel || TitleDialogueBox.Instance && TitleDialogueBox.Instance.Panel.IsShowing);
 	}
 
 	/// <summary>
