@@ -58,7 +58,15 @@ public static class MapScene
 
 		var camera = Program.Add<Camera>("Main Camera");
 		camera.tag = "MainCamera";
-		Program.Wire(camera.gameObject.AddComponent<PlayerCamera>());
+		// Looks down at 60 degrees from 8 to 12 units away, after a pull back from 2 units above.
+		var follow = camera.gameObject.AddComponent<PlayerCamera>();
+		Program.Set(follow, "m_pitch", 60f);
+		Program.Set(follow, "m_minDistance", 8f);
+		Program.Set(follow, "m_maxDistance", 12f);
+		Program.Set(follow, "m_listenerDistance", 4f);
+		Program.Set(follow, "m_pullbackPitch", 85f);
+		Program.Set(follow, "m_pullbackDistance", 2f);
+		Program.Set(follow, "m_pullbackSpeed", 5f);
 		var manager = Program.Add<GameManager>("GameManager");
 		manager.playerCamera = camera;
 		var play = Program.Add<GameState_Play>("GameState_Play");
@@ -126,10 +134,15 @@ public static class MapScene
 	static void Chest(string name, SpawnRoom room)
 	{
 		var chest = Place<Lootable>(name, room, new Vector3(6, 0, 6));
-		chest.gameObject.AddComponent<Targetable>();
+		chest.itemWeight = chest.goldWeight = 1f;
+		var targetable = chest.gameObject.AddComponent<Targetable>();
+		targetable.team = TeamType.Neutral;
+		targetable.radius = targetable.height = 1f;
+		targetable.aimOffset = new Vector3(0, 0.5f, 0);
 		var destroyable = chest.gameObject.AddComponent<Destroyable>();
 		destroyable.maxHealth = 10f;
 		destroyable.health = 10f;
+		destroyable.destroyDelay = 0f;
 		room.Lootables.Add(chest);
 	}
 

@@ -73,8 +73,7 @@ public static class Program
 	{
 		var panels = Wire(Add<UIPanelManager>("UIPanelManager"));
 		Wire(panels.gameObject.AddComponent<ButtonNotificationManager>());
-		var goldPacks = Add<UIPanel>("GoldPackPanel");
-		goldPacks.transform.parent = panels.transform;
+		var goldPacks = Panel(panels, "GoldPackPanel");
 		goldPacks.deactivateAllOnDismiss = true;
 		var goldMenu = goldPacks.gameObject.AddComponent<GoldCurrencyPackMenu>();
 		Set(goldMenu, "m_panel", goldPacks);
@@ -86,16 +85,50 @@ public static class Program
 		}
 		Set(goldMenu, "m_packButtons", packButtons);
 		Wire(goldMenu);
-		Wire(Add<TitleManager>("TitleManager"));
+		Wire(Add<TitleManager>("TitleManager")).globalSingletonPrefabs = new[] { SoundManagerPrefab() };
 		var dialogue = Wire(Add<TitleDialogueBox>("TitleDialogueBox"));
 		var start = Add<TitleStart>("TitleStart");
-		Set(start, "m_initialPanel", Add<UIPanel>("TitlePanel"));
-		Set(start, "m_initialPanelOnStart", Add<UIPanel>("ClassSelectPanel"));
-		Set(start, "m_initialPanelOnReturn", Add<UIPanel>("TownPanel"));
-		Set(start, "m_initialPanelOnLevelUp", Add<UIPanel>("LevelUpPanel"));
+		Set(start, "m_initialPanel", Panel(panels, "TitlePanel"));
+		Set(start, "m_initialPanelOnStart", Panel(panels, "ClassSelect"));
+		Set(start, "m_initialPanelOnReturn", Panel(panels, "Town"));
+		Set(start, "m_initialPanelOnLevelUp", Panel(panels, "LevelUpPanel"));
+		Panel(panels, "Training");
 		Set(start, "m_levelUpPanel", Wire(Add<LevelUpScreen>("LevelUpScreen")));
 		start.dialogueBox = dialogue;
 		Wire(start);
+	}
+
+	// A panel under the panel manager, named as the code brings it in.
+	static UIPanel Panel(UIPanelManager manager, string name)
+	{
+		var panel = Add<UIPanel>(name);
+		panel.transform.parent = manager.transform;
+		return panel;
+	}
+
+	/// <summary>
+	/// The SoundManager prefab with a channel of each type, and the music prefab it loads: a title and a game
+	/// track on the music channel (no clips: there is no art).
+	/// </summary>
+	static GameObject SoundManagerPrefab()
+	{
+		var manager = Resources.Load<SoundManager>("Sound/SoundManager");
+		Set(manager, "m_channels", Array.ConvertAll((SoundChannel.Type[])Enum.GetValues(typeof(SoundChannel.Type)), type =>
+		{
+			var channel = new SoundChannel();
+			Set(channel, "m_type", type);
+			return channel;
+		}));
+		var music = Resources.Load<GameObject>("Music/music").GetComponent<Music>();
+		foreach (string track in new[] { "title", "game" })
+		{
+			var sound = Resources.Load<SoundInstance>("Music/" + track);
+			sound.transform.parent = music.transform;
+			Set(sound, "m_channelType", SoundChannel.Type.Music);
+			Set(music, "m_" + track + "Music", sound);
+		}
+		Set(music, "m_crossFadeTime", 0.5f);
+		return manager.gameObject;
 	}
 
 	public static T Add<T>(string name) where T : Component

@@ -15,8 +15,6 @@ namespace Game.Tests
 	{
 		public const int Ground = 12;
 
-		public static Camera Camera;
-
 		// Boot, then the arena with a new hero of the class (its abilities replaced by the given ones, when
 		// any) spawned at the origin.
 		public static Player Build(string classId = "warrior", params string[] abilities)
@@ -53,19 +51,15 @@ namespace Game.Tests
 			ground.center = new Vector3(0, -0.5f, 0);
 			ground.gameObject.layer = Ground;
 
-			Camera = Program.Add<Camera>("Main Camera");
-			Camera.tag = "MainCamera";
-			Camera.transform.position = new Vector3(0, 30, 0);
-			Camera.transform.rotation = Quaternion.Euler(90, 0, 0);
+			var camera = Program.Add<Camera>("Main Camera");
+			camera.tag = "MainCamera";
+			camera.transform.position = new Vector3(0, 30, 0);
+			camera.transform.rotation = Quaternion.Euler(90, 0, 0);
 			var manager = new GameObject("GameManager");
 			manager.SetActive(false);
-			Program.Wire(manager.AddComponent<GameManager>()).playerCamera = Camera;
+			Program.Wire(manager.AddComponent<GameManager>()).playerCamera = camera;
 			manager.SetActive(true);
 			Program.Add<UIManager>("UIManager");
-			var sound = new GameObject("SoundManager");
-			sound.SetActive(false);
-			Program.Wire(sound.AddComponent<SoundManager>());
-			sound.SetActive(true);
 			Program.Add<PoolManager>("PoolManager");
 			Program.Wire(Program.Add<EncounterManager>("EncounterManager"));
 			var textsObject = new GameObject("FloatingTextManager");
@@ -108,10 +102,10 @@ namespace Game.Tests
 			return actor;
 		}
 
-		// The screen point of a world point, as a finger would touch it.
+		// The screen point of a world point through the game's camera, as a finger would touch it.
 		public static POINTER_INFO Touch(Vector3 world, POINTER_INFO.INPUT_EVENT evt)
 		{
-			return new POINTER_INFO { evt = evt, devicePos = Camera.WorldToScreenPoint(world) };
+			return new POINTER_INFO { evt = evt, devicePos = GameManager.Instance.playerCamera.WorldToScreenPoint(world) };
 		}
 
 		public static void Tap(Vector3 world)

@@ -25,6 +25,8 @@ namespace Game.Tests
 			Program.RegisterScenes();
 			Application.LoadLevel("title_preload");
 			Assert.True(Program.RunUntil(Program.TitleStarted, 60), "the title scene did not start");
+			// A frame more, for what the scene made as it started (its TitleManager's singletons) to start too.
+			Engine.Step(1f / 30f);
 			return Engine.Root;
 		}
 	}

@@ -7,8 +7,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The fight on a plain ground (Arena): the player moved by taps, its abilities on the data set's enemies,
-	// hits, stuns, buffs, death and resurrection.
+	// The fight on a plain ground (Arena): its abilities on the data set's enemies, hits, stuns, buffs, death and
+	// resurrection; and in the map as the host's scene holds it (QuestTests.Hunt), a tap, a drag and the camera.
 	public class CombatTests
 	{
 		static void Run(Action test)
@@ -27,10 +27,10 @@ namespace Game.Tests
 		[Fact]
 		public void ThePlayerWalksToTheTappedPoint()
 		{
-			var player = Arena.Build();
+			var player = QuestTests.Hunt();
 			Run(() =>
 			{
-				var point = new Vector3(6, 0, 4);
+				var point = player.transform.position + new Vector3(6, 0, 4);
 				Arena.Tap(point);
 				Assert.IsType<ActorState_Move>(player.CurrentState);
 				Assert.True(Engine.RunUntil(() => player.IsIdle(), 600), "the player did not arrive");
@@ -93,10 +93,10 @@ namespace Game.Tests
 		[Fact]
 		public void DraggingFromThePlayerAimsAndTheReleaseDashesAtTheEnemy()
 		{
-			var enemy = Fight("warrior", "warrior_charge_1", "goblin_brute", 8);
+			var player = QuestTests.Hunt("warrior_charge_1");
+			var enemy = Arena.Enemy("goblin_brute", player.transform.position + new Vector3(0, 0, 8));
 			Run(() =>
 			{
-				var player = Player.Instance;
 				UIManager.instance.DispatchInput(Arena.Touch(player.transform.position, POINTER_INFO.INPUT_EVENT.PRESS));
 				for (int i = 0; i < 5; i++)
 				{
@@ -390,16 +390,11 @@ namespace Game.Tests
 		[Fact]
 		public void TheCameraFollowsThePlayerAndAShakeMovesItForItsTime()
 		{
-			var player = Arena.Build();
+			var player = QuestTests.Hunt();
 			Run(() =>
 			{
-				var camera = Program.Wire(Arena.Camera.gameObject.AddComponent<PlayerCamera>());
+				var camera = GameManager.Instance.playerCamera;
 				GameManager.Instance.ActivateCamera(true);
-				Program.Set(camera, "m_pitch", 60f);
-				Program.Set(camera, "m_minDistance", 10f);
-				Program.Set(camera, "m_maxDistance", 10f);
-				camera.StartPullback();
-				Engine.RunFrames(2);
 				Func<Vector3> offset = () => camera.transform.position - player.transform.position;
 				var still = offset();
 				player.MoveTo(new Vector3(3, 0, 3));

@@ -42,6 +42,19 @@ namespace Game.Tests
 			Assert.Equal("map_dungeon", Application.loadedLevelName);
 		}
 
+		// A new warrior given the abilities, in the map of the hunt started from the maps menu, once the camera has
+		// pulled back. For the map's jobs in other tests.
+		internal static Player Hunt(params string[] abilities)
+		{
+			var hero = NewHero();
+			foreach (string ability in abilities)
+				hero.abilities.Add(ability);
+			Program.Add<MapsMenuQuestLoader>("MapsMenuQuestLoader").LoadQuest(new QuestData(Env.DataSet.Get<QuestType>("quest_hunt_goblins")));
+			InMap();
+			Engine.RunFrames(60);
+			return Player.Instance;
+		}
+
 		// The town's start-quest button with the hero's summons ready.
 		static QuestData PressStartQuest()
 		{

@@ -13,43 +13,17 @@ namespace Game.Tests
 	// Sound and music, object pools, adverts and marketing reminders, analytics events (issue 16).
 	public class SoundTests
 	{
-		// The sound manager prefab with its three channels and the music prefab it loads ("Music/music"): a title
-		// track and a game track that plays a playlist of two 1 s clips. The title scene instantiates it as a global singleton.
+		// The title scene's sound manager made again by its TitleManager (a global singleton), its music given clips: a
+		// title track of 60 s, and a game track that plays a playlist of two 1 s clips.
 		static SoundManager StartSound()
 		{
-			var channels = new[] { SoundChannel.Type.Gameplay, SoundChannel.Type.Music, SoundChannel.Type.UI }.Select(type =>
-			{
-				var channel = new SoundChannel();
-				Program.Set(channel, "m_type", type);
-				return channel;
-			}).ToArray();
-			var manager = Resources.Load<SoundManager>("Sound/SoundManager");
-			Program.Set(manager, "m_channels", channels);
-
-			var music = Resources.Load<GameObject>("Music/music");
-			var player = music.GetComponent<Music>() ?? music.AddComponent<Music>();
-			Program.Set(player, "m_titleMusic", Track("Music/title", 0.8f));
-			Program.Set(player, "m_gameMusic", Track("Music/game", 0.8f));
-			Program.Set(player, "m_crossFadeTime", 0.5f);
-			var game = Resources.Load<GameObject>("Music/game");
-			var playlist = game.GetComponent<Playlist>() ?? game.AddComponent<Playlist>();
+			Resources.Load<SoundInstance>("Music/title").AudioSource.clip = new AudioClip { name = "title", length = 60f };
+			var playlist = Resources.Load<SoundInstance>("Music/game").GetComponent<Playlist>();
 			Program.Set(playlist, "m_playlist", new[] { new AudioClip { name = "one", length = 1f }, new AudioClip { name = "two", length = 1f } });
 			Program.Set(playlist, "m_randStart", false);
-
-			TitleManager.Instance.globalSingletonPrefabs = new[] { manager.gameObject };
 			TitleManager.Instance.InstantiateSingletons();
 			Engine.Step(1f / 30f);
 			return SoundManager.Instance;
-		}
-
-		static SoundInstance Track(string path, float volume)
-		{
-			var go = Resources.Load<GameObject>(path);
-			var sound = go.GetComponent<SoundInstance>() ?? go.AddComponent<SoundInstance>();
-			go.GetComponent<AudioSource>().volume = volume;
-			go.GetComponent<AudioSource>().clip = new AudioClip { name = path, length = 60f };
-			go.transform.parent = Resources.Load<GameObject>("Music/music").transform;
-			return sound;
 		}
 
 		[Fact]
@@ -58,6 +32,8 @@ namespace Game.Tests
 			Boot.Start();
 			PlayerPrefs.SetFloat("audioGame", 0.5f);
 			PlayerPrefs.SetFloat("audioMusic", 0.25f);
+			// A sound enabled while there is no sound manager yet.
+			UnityEngine.Object.DestroyImmediate(SoundManager.Instance.gameObject);
 			var footstep = new GameObject("Footstep");
 			footstep.SetActive(false);
 			footstep.AddComponent<AudioSource>().volume = 0.8f;
@@ -86,11 +62,12 @@ namespace Game.Tests
 			Boot.Start();
 			PlayerPrefs.SetFloat("audioMusic", 0.5f);
 			Engine.RegisterScene("sound_test_level", () => { });
+			UnityEngine.Object.DestroyImmediate(SoundManager.Instance.gameObject);
 			var music = StartSound().GetComponentInChildren<Music>();
 			var title = music.transform.Find("title").GetComponent<AudioSource>();
 			Engine.RunFrames(20);
 			Assert.True(title.isPlaying);
-			Assert.Equal(0.4f, title.volume, 3);
+			Assert.Equal(0.5f, title.volume, 3);
 
 			Application.LoadLevel("sound_test_level");
 			Engine.RunFrames(20);
@@ -100,7 +77,7 @@ namespace Game.Tests
 			var game = music.transform.Find("game").GetComponent<AudioSource>();
 			Assert.True(game.isPlaying);
 			Assert.Equal("one", game.clip.name);
-			Assert.Equal(0.4f, game.volume, 3);
+			Assert.Equal(0.5f, game.volume, 3);
 
 			Engine.RunFrames(30);
 			Assert.True(game.isPlaying);

@@ -24,7 +24,7 @@ namespace Game.Tests
 			Assert.NotNull(GameProperties.Instance.server);
 			Assert.Equal("Level", Service.GetLocalisedString("LEVEL"));
 			Assert.NotNull(Service.Data.GameState.Profile);
-			Assert.Equal("ClassSelectPanel", UIPanelManager.instance.CurrentPanel.name);
+			Assert.Equal("ClassSelect", UIPanelManager.instance.CurrentPanel.name);
 		}
 
 		[Fact]

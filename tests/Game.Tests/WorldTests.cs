@@ -199,25 +199,28 @@ namespace Game.Tests
 			Assert.Equal(Service.GetLocalisedString("QUEST_DIALOG_CAREFUL"), text.Text);
 		}
 
+		// In map_dungeon (host/MapScene.cs): the tapped chest is attacked until it breaks, its gold goes to the player and its items drop.
 		[Fact]
-		public void AChestTakesItsShareOfTheLootAndDropsGoldAndItemWhenBroken()
+		public void ATappedChestBreaksAndDropsItsShareOfTheQuestsLoot()
 		{
-			BuildMap();
-			var profile = Service.Data.GameState.Profile;
-			var stew = new QuestStew(profile, profile.activeCharacter, GameProperties.Instance.quest.lootBudget.budgetByLevel[0]);
-			var item = Env.DataSet.Get<ItemTemplateType>("tpl_reward_sword_1").BuildItem();
-			stew.items.Add(item);
-			LootManager.Instance.PopulateMap(stew);
-			Assert.Equal(stew.goldBudget, m_chest.Gold);
-			Assert.Contains(item, m_chest.Items);
+			var player = QuestTests.Hunt();
+			Engine.RethrowExceptions = true;
+			var chest = GameObject.Find("treasure_chest_1").GetComponent<Lootable>();
+			int gold = chest.Gold;
+			var items = chest.Items.ToList();
+			Assert.True(gold > 0);
+			Assert.NotEmpty(items);
+			player.transform.position = chest.transform.position + new Vector3(-4, 0, 0);
+			Engine.RunFrames(1);
 
-			Kill(m_chest);
-			Assert.Equal(stew.goldBudget, Player.Instance.Inventory.Gold);
+			Arena.Tap(chest.transform.position);
+			Assert.True(Engine.RunUntil(() => !chest, 300), "the chest did not break");
+			Assert.Equal(gold, player.Inventory.Gold);
 			var loot = (LootItem)Object.FindObjectOfType(typeof(LootItem));
-			Assert.Same(item, loot.Item);
+			Assert.Contains(loot.Item, items);
 			Assert.True(WalkTo(loot.transform.position));
 			Engine.RunFrames(1);
-			Assert.Contains(item, Player.Instance.Inventory.Stash.GetAll());
+			Assert.Contains(loot.Item, player.Inventory.Stash.GetAll());
 			Assert.False(loot.gameObject.activeInHierarchy);
 		}
 
