@@ -94,7 +94,7 @@ public static class Program
 		Set(start, "m_initialPanelOnStart", Panel(panels, "ClassSelect"));
 		Set(start, "m_initialPanelOnReturn", Panel(panels, "Town"));
 		Set(start, "m_initialPanelOnLevelUp", Panel(panels, "LevelUpPanel"));
-		Panel(panels, "Training");
+		Panel(panels, "Training").deactivateAllOnDismiss = true;
 		Set(start, "m_levelUpPanel", Wire(Add<LevelUpScreen>("LevelUpScreen")));
 		start.dialogueBox = dialogue;
 		Wire(start);

@@ -53,14 +53,12 @@ namespace Game.Tests
 			var buttonPrefab = Program.Wire(Resources.Load<AbilityButton>("town/AbilityButton"));
 			var tierPrefab = Resources.Load<AbilityTier>("town/AbilityTier");
 			Program.Set(tierPrefab, "m_buttonPrefab", buttonPrefab);
-			// The Training panel: the menu, which commits what is learnt when the panel is left.
-			var training = Program.Add<UIPanel>("Training");
-			training.deactivateAllOnDismiss = true;
+			// The scene's Training panel holds the menu, which commits what is learnt when the panel is left.
 			var menu = Make<AbilityMenu>("AbilityMenu");
-			menu.transform.parent = training.transform;
+			menu.transform.parent = UIPanelManager.instance.transform.Find("Training");
 			Program.Set(menu, "m_tierPrefab", tierPrefab);
 			Program.Set(menu.gameObject.AddComponent<TitleGameStateTransaction>(), "m_commitPolicy", CommitPolicyType.UnlockAbility);
-			UIPanelManager.instance.BringIn(training);
+			UIPanelManager.instance.BringIn("Training");
 			Engine.Step(0.03f);
 
 			var buttons = menu.TiersAnchor.GetComponentsInChildren<AbilityButton>();
