@@ -366,6 +366,7 @@ namespace Game.Tests
 				var melee = enemy.Abilities.Abilities.First();
 				enemy.AttackHit(Player.Instance.Targetable, ((MelviNex.DataEntities.Abilities.StandardAttackAbilityType)melee.AbilityType).modifiers, melee, false);
 				Assert.Equal(500 * health, (float)enemy.Destroyable.maxHealth, 3);
+				Assert.Equal(500 * health, enemy.Destroyable.health, 3);
 				Assert.Equal(enemy.ActorType.attackBaseDamage * damage, before - target.health, 3);
 			});
 		}

@@ -124,6 +124,11 @@ namespace MelviNex.DataEntities {
 				actor.DifficultyModifiers = difficulty.enemyModifiers;
 			}
 			
+			// An enemy spawns at full health, its maximum raised by the modifiers above.
+			if (destroyable != null) {
+				destroyable.health = destroyable.maxHealth;
+			}
+			
 			// A null or unset ai skips AI creation. When it runs, it runs last, on the fully built
 			// actor.
 			if (ai != null && ai.hasValue) {
