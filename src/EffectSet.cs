@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// A table of named effect events ("start", "crit", "ressurect", "damage_inc" and the data's effect
 /// names), which models share. Each event spawns its pooled prefabs (particles, or sounds) on the
-/// emitter's attach node; a sound gets a pitch from the emitter's range and the event's volume.
+/// emitter's attach node; a sound gets a pitch from the emitter's range and the event's volume,
+/// which its channel then scales as it does any sound's own.
 /// What an emitter has running is kept on its EffectSource, so StopAll stops only its own.
 /// </summary>
 public class EffectSet : MonoBehaviour, IEffect
@@ -64,8 +65,18 @@ public class EffectSet : MonoBehaviour, IEffect
 			AudioSource audioSource = instance.GetComponent<AudioSource>();
 			if (audioSource)
 			{
+				// Out of its channel while they are set, so that it joins again on top of them.
+				SoundInstance sound = instance.GetComponent<SoundInstance>();
+				if (sound)
+				{
+					sound.enabled = false;
+				}
 				audioSource.pitch = UnityEngine.Random.Range(source.EffectPitchMin, source.EffectPitchMax);
 				audioSource.volume = a_volume;
+				if (sound)
+				{
+					sound.enabled = true;
+				}
 			}
 			a_effectSource.Playing.Add(instance);
 		}

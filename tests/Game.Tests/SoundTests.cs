@@ -81,6 +81,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnEffectSoundPlaysAtItsEventsVolumeScaledByTheGameplayChannel()
+		{
+			Arena.Build("warrior", "auto_sword");
+			PlayerPrefs.SetFloat("audioGame", 0.25f);
+			// The arena's plain sound manager gives way to the title scene's, with its channels.
+			UnityEngine.Object.DestroyImmediate(SoundManager.Instance.gameObject);
+			var channel = StartSound().GetChannelByType(SoundChannel.Type.Gameplay);
+			var hurt = Resources.Load<GameObject>("Sound/hurt").AddComponent<SoundInstance>();
+			Resources.Load<GameObject>("model_goblin_grunt/effects").GetComponent<EffectSet>().effects = new[] { new EffectSet.Effect { eventName = "damage_inc", prefab = hurt.transform } };
+			var enemy = Arena.Enemy("goblin_grunt", new Vector3(0, 0, 20));
+
+			// 7 of its 30 health: the event's volume is 1 - 23 / 30 * 0.75.
+			enemy.Destroyable.TakeDamage(Player.Instance.Targetable, 7, null, false, false);
+			var sound = enemy.GetComponentInChildren<SoundInstance>();
+			Assert.Equal(0.25f * 0.425f, sound.AudioSource.volume, 3);
+			channel.Volume = 0.5f;
+			Assert.Equal(0.5f * 0.425f, sound.AudioSource.volume, 3);
+		}
+
+		[Fact]
 		public void MusicCrossFadesWithTheSceneAndThePlaylistAdvances()
 		{
 			Boot.Start();
