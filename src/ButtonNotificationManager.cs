@@ -11,6 +11,15 @@ public class ButtonNotificationManager : MonoBehaviour
 	[SerializeField] private SpriteRoot m_trainingBadge;
 	[SerializeField] private SpriteRoot m_tavernBadge;
 
+	/// <summary>
+	/// The badges are set when the title scene starts, at the first start as after a quest; a resume
+	/// refreshes them (TitleManager).
+	/// </summary>
+	private void Start()
+	{
+		UpdateNotifications();
+	}
+
 	public void UpdateNotifications()
 	{
 		PlayerProfile profile = Core.Service.Data.GameState.Profile;

@@ -103,6 +103,10 @@ namespace Game.Tests
 				var levelUp = Object.FindObjectOfType(typeof(LevelUpScreen)) as LevelUpScreen;
 				Assert.Equal(UIBistateInteractivePanel.STATE.SHOWING, Get<UIBistateInteractivePanel>(levelUp, "m_panel").State);
 				Assert.True(quest.isComplete);
+				// The badges on the title: the new level's ability point to spend, no mail.
+				var badges = UIPanelManager.instance.GetComponent<ButtonNotificationManager>();
+				Assert.False(Get<SpriteRoot>(badges, "m_trainingBadge").IsHidden());
+				Assert.True(Get<SpriteRoot>(badges, "m_tavernBadge").IsHidden());
 			}
 			finally
 			{
