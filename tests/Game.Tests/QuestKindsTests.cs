@@ -101,15 +101,18 @@ namespace Game.Tests
 			Assert.True(hero.gold >= Env.DataSet.Get<QuestType>(questId).goldReward);
 		}
 
-		[Fact]
-		public void AHuntIsCompletedByKillingTheQuestCategoriesOfTheMapsEncountersCountingEachKill()
+		// A new hero's hunt: the map's encounters are all of the hunted category, each of their actors a kill to make.
+		[Theory]
+		[InlineData("quest_hunt_goblins", "Goblins")]
+		[InlineData("quest_hunt_undead", "Undead")]
+		public void AHuntIsCompletedByKillingTheQuestCategoriesOfTheMapsEncountersCountingEachKill(string questId, string category)
 		{
-			Play("quest_hunt_goblins");
+			Play(questId);
 			var encounters = EncounterManager.Instance.Encounters.ToList();
-			Assert.Equal(7, encounters.Sum(e => e.EncounterType.actors.Count));
+			int kills = encounters.Sum(e => e.EncounterType.actors.Count);
 			Clear(encounters);
-			Assert.Equal(Enumerable.Range(1, 6).Select(n => "Goblins slain: " + n + "/7"), m_progress);
-			Completed("quest_hunt_goblins");
+			Assert.Equal(Enumerable.Range(1, kills - 1).Select(n => category + " slain: " + n + "/" + kills), m_progress);
+			Completed(questId);
 		}
 
 		[Fact]
