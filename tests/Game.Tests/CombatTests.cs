@@ -178,7 +178,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ATimedBuffRaisesAStatAndRevertsAtItsEnd()
+		public void ATimedBuffChangesAStatAndRevertsAtItsEnd()
 		{
 			var enemy = Fight("warrior", "auto_sword", "goblin_king", 20);
 			Run(() =>
@@ -186,7 +186,7 @@ namespace Game.Tests
 				var buff = Env.DataSet.Get<MelviNex.DataEntities.Abilities.StandardAttackAbilityType>("mage_frost_nova_1").modifiers.OfType<MelviNex.DataEntities.Modifiers.TimedBuffModifierType>().Single();
 				float speed = enemy.moveSpeed;
 				Hit(enemy, buff);
-				Assert.Equal(speed * 1.5f, (float)enemy.moveSpeed, 3);
+				Assert.Equal(speed * 0.5f, (float)enemy.moveSpeed, 3);
 				Engine.RunFrames(3 * 30 + 5);
 				Assert.Equal(speed, (float)enemy.moveSpeed, 3);
 			});

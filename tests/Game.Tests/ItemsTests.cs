@@ -195,6 +195,8 @@ namespace Game.Tests
 			var hero = Hero(0);
 			ItemData sword = Item("tpl_shop_sword_1"), vest = Item("tpl_shop_chest_1");
 			ItemData baseSword = hero.paperDoll.items.Find(i => i is WeaponData);
+			// "of Haste": +10% attack speed.
+			sword.attributes.Add(Env.DataSet.Get<AttributeType>("suf_weapon_1"));
 			hero.stash.Add(sword, 0, 0);
 			hero.stash.Add(vest, 0, 1);
 			var manager = Panel("stash", "doll");
@@ -211,7 +213,8 @@ namespace Game.Tests
 			Assert.Contains(sword, hero.paperDoll.items);
 			Assert.Contains(vest, hero.paperDoll.items);
 			Assert.Same(baseSword, hero.stash.GetSlot(0, 0).item);
-			Assert.NotEqual(damage, stat("m_damageStat"));
+			// Damage 4 to 5 raised by 10% (its prefix), at speed 1 raised by 10%: 4.95 x 1.1.
+			Assert.InRange(float.Parse(stat("m_damageStat")), 5.4f, 5.5f);
 			string equippedArmour = stat("m_armourStat");
 			Assert.NotEqual(armour, equippedArmour);
 
