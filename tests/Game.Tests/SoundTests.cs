@@ -60,10 +60,8 @@ namespace Game.Tests
 		public void AnEffectSoundPlaysAtItsEventsVolumeScaledByTheGameplayChannel()
 		{
 			Arena.Build("warrior", "auto_sword");
-			PlayerPrefs.SetFloat("audioGame", 0.25f);
-			// The arena's plain sound manager gives way to the title scene's, with its channels.
-			UnityEngine.Object.DestroyImmediate(SoundManager.Instance.gameObject);
-			var channel = StartSound().GetChannelByType(SoundChannel.Type.Gameplay);
+			var channel = SoundManager.Instance.GetChannelByType(SoundChannel.Type.Gameplay);
+			channel.Volume = 0.25f;
 			var hurt = Resources.Load<GameObject>("Sound/hurt").AddComponent<SoundInstance>();
 			Resources.Load<GameObject>("model_goblin_grunt/effects").GetComponent<EffectSet>().effects = new[] { new EffectSet.Effect { eventName = "damage_inc", prefab = hurt.transform } };
 			var enemy = Arena.Enemy("goblin_grunt", new Vector3(0, 0, 20));
