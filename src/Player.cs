@@ -66,7 +66,8 @@ public class Player : Actor
 	public override Targetable SetTarget(Targetable target)
 	{
 		base.SetTarget(target);
-		if (IsIdle() || CurrentState is ActorState_Move)
+		// A lunge past its hit has let go of its target and resumes the attack through this call.
+		if (IsIdle() || CurrentState is ActorState_Move || (CurrentState is LungeAbility lunge && lunge.AbilityTarget == null))
 		{
 			if (Targetable.CanAttack(CurrentTarget))
 			{

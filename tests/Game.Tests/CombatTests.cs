@@ -91,7 +91,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DraggingFromThePlayerAimsAndTheReleaseDashesAtTheEnemy()
+		public void DraggingFromThePlayerAimsAndTheReleaseDashesAtTheEnemyThenAttacksIt()
 		{
 			var player = QuestTests.Hunt("warrior_charge_1");
 			var enemy = Arena.Enemy("goblin_brute", player.transform.position + new Vector3(0, 0, 8));
@@ -107,6 +107,10 @@ namespace Game.Tests
 				UIManager.instance.DispatchInput(Arena.Touch(enemy.transform.position, POINTER_INFO.INPUT_EVENT.RELEASE));
 				Assert.IsType<LungeAbility>(player.CurrentState);
 				Assert.True(Engine.RunUntil(() => enemy.Destroyable.health < enemy.Destroyable.maxHealth, 120), "the dash did not hit");
+				// Once its hit animation ends, the charge goes back to attacking the living enemy.
+				Assert.True(Engine.RunUntil(() => (player.CurrentState as Ability)?.AbilityType.category == AbilityCategory.Auto, 300), "the player did not attack after the charge");
+				float health = enemy.Destroyable.health;
+				Assert.True(Engine.RunUntil(() => enemy.Destroyable.health < health, 120), "the attack did not hit");
 			});
 		}
 
