@@ -147,6 +147,7 @@ public abstract class AI : MonoBehaviour
 		}
 		
 		// Always re-schedules, even while fleeing, so the loop continues until OnDisable.
+		CancelInvoke("UpdateAI");
 		Invoke("UpdateAI", AITickTime);
 	}
 	#endregion
