@@ -27,7 +27,7 @@ public class AbilityCooldownActorBuff : ActorBuff
     protected override void OnDeactivate() {
         if(m_applied) {
             m_applied = false;
-            TargetActor.RevertModifiers(Type.modifiers);
+            TargetActor.GetComponent<ActorAbilities>().powerRegenMultiplier.RemoveOffset(m_regenPowerBuffType.powerAddRatio);
         }
     }
 
