@@ -63,13 +63,14 @@ public class ActorInventory : MonoBehaviour
             if( item != null )
             {
                 item.OnUnequip( Actor );
-                // Entries stay in m_items after this loop.
+                // m_items is cleared after this loop.
                 if( item.gameObject != null )
                 {
                     Destroy( item.gameObject );
                 }
             }
         }
+        m_items.Clear();
     }
     #endregion
 	
