@@ -352,7 +352,9 @@ public class ActorModel : MonoBehaviour, IEffectSource, IAttachable
 	void Awake ()
 	{
 		// An existing Animation component is reused; one is added only when absent.
-		m_animation = gameObject.GetComponent<Animation>() ?? gameObject.AddComponent<Animation>();
+		m_animation = gameObject.GetComponent<Animation>();
+		if (m_animation == null)
+			m_animation = gameObject.AddComponent<Animation>();
 		// Animation stops being evaluated while none of the model's renderers are visible.
 		m_animation.cullingType = AnimationCullingType.BasedOnRenderers;
 		
