@@ -70,8 +70,9 @@ public class ActorSkin : MonoBehaviour {
             return;
         }
         foreach (SkinAccessory accessory in m_accessories) {
-            Transform parent =
-                a_actorModel.attachNodes.FirstOrDefault(n => n.name == accessory.NodeName).transform;
+            ActorModel.AttachNode attachNode =
+                a_actorModel.attachNodes.FirstOrDefault(n => n.name == accessory.NodeName);
+            Transform parent = attachNode != null ? attachNode.transform : null;
             if (parent == null) {
                 Debug.LogError("Could not find accessory node " + accessory.NodeName + " for " +
                                a_actorModel.transform.name);
