@@ -14,6 +14,7 @@ public class ActorState_Idle : ActorState
 
     private string m_overrideAnimation;
     private bool m_wasInCombat;
+    private Coroutine m_idleRoutine;
 
     public string Animation
     {
@@ -22,14 +23,14 @@ public class ActorState_Idle : ActorState
             m_overrideAnimation = value;
             // An empty or null value falls back to the normal or combat idle chosen from the
             // combat flag.
-            StartCoroutine(PlayIdleAnimations());
+            RestartIdleAnimations();
         }
     }
 
     protected override void OnActivate()
     {
         m_wasInCombat = Actor.IsInCombat;
-        StartCoroutine(PlayIdleAnimations());
+        RestartIdleAnimations();
         // Stops the agent moving the transform while idle; OnDeactivate restores both settings.
         Actor.NavMeshAgent.Stop();
         Actor.NavMeshAgent.updatePosition = false;
@@ -43,8 +44,17 @@ public class ActorState_Idle : ActorState
         if (isInCombat != m_wasInCombat)
         {
             m_wasInCombat = isInCombat;
-            StartCoroutine(PlayIdleAnimations());
+            RestartIdleAnimations();
         }
+    }
+
+    private void RestartIdleAnimations()
+    {
+        if (m_idleRoutine != null)
+        {
+            StopCoroutine(m_idleRoutine);
+        }
+        m_idleRoutine = StartCoroutine(PlayIdleAnimations());
     }
 
     protected override void OnDeactivate()

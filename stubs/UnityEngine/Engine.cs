@@ -365,10 +365,11 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner)
+		// Stops the owner's coroutines, or only the one given.
+		internal static void StopCoroutines(MonoBehaviour owner, Coroutine only = null)
 		{
 			foreach (Coroutine c in s_coroutines.ToArray())
-				if (c.m_owner == (object)owner)
+				if (c.m_owner == (object)owner && (only == null || c == only))
 				{
 					c.m_done = true;
 					s_coroutines.Remove(c);
