@@ -67,6 +67,7 @@ public class ActorState_Stunned : ActorState
     protected override void OnDeactivate()
     {
         m_stunBreakEffectNames.ForEach(e => Actor.PlayEffect(e));
+        m_stunBreakEffectNames.Clear();
     }
 
     protected override void OnProcess()
