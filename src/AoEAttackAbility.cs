@@ -68,15 +68,17 @@ public class AoEAttackAbility : StandardAttackAbility
 		}
 
 		// Measured from the attacker to the current target, using the blast radius as the limit.
+		bool mainTargetHit = false;
 		if (IsActorWithinHitRange() && Actor.Targetable.CanAttack(AbilityTarget))
 		{
 			HitTarget(AbilityTarget);
+			mainTargetHit = true;
 		}
 
 		// Hits attackable targets of other teams within the radius of the blast centre.
 		foreach (Targetable tgt in origin.EnumerateWithinRadius(AoEAttackAbilityType.radius, Actor.Targetable.GetOtherTeams()))
 		{
-			if (Actor.Targetable.CanAttack(tgt))
+			if ((!mainTargetHit || tgt != AbilityTarget) && Actor.Targetable.CanAttack(tgt))
 			{
 				HitTarget(tgt);
 			}

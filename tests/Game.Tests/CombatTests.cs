@@ -241,6 +241,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASlamAroundItselfHitsItsTargetOnceAsItHitsTheAllyBeside()
+		{
+			var player = Arena.Build();
+			Run(() =>
+			{
+				var king = Arena.Enemy("goblin_king", new Vector3(0, 0, 2));
+				var imp = Arena.Enemy("summoned_imp", new Vector3(-1, 0, 0));
+				int hits = 0, impHits = 0;
+				player.Destroyable.OnTakeDamage += (d, a, amount, critical, ticking) => hits++;
+				imp.Destroyable.OnTakeDamage += (d, a, amount, critical, ticking) => impHits++;
+				king.CurrentTarget = player.Targetable;
+				king.ActivateAbility(king.Abilities.Abilities.Single(a => a.AbilityType.entityId == "enemy_ground_slam"));
+				Assert.True(Engine.RunUntil(() => impHits > 0, 120), "no slam");
+				Engine.RunFrames(30);
+				Assert.Equal(impHits, hits);
+			});
+		}
+
+		[Fact]
 		public void ArmourOnACoveredPartSoaksItsValueOfTheHit()
 		{
 			var enemy = Fight("warrior", "auto_sword", "goblin_king", 20);
