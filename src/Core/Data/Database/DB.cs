@@ -461,7 +461,7 @@ namespace Core.Data.Database
 
         public void Remove(IRootEntity entity)
         {
-            this.Remove(entity, entity.GetType());
+            this.Remove(entity, this.GetCache(entity.GetType()).DataType);
         }
 
         /// <summary>
