@@ -127,12 +127,12 @@ namespace Core.Data.Database.Providers
         {
             get
             {
-                // ASCII turns any non-ASCII character into '?' in both directions.
-                return ASCIIEncoding.ASCII.GetString(this.FetchData);
+                // UTF-8 keeps non-ASCII characters intact in both directions.
+                return Encoding.UTF8.GetString(this.FetchData);
             }
             set
             {
-                this.FetchData = ASCIIEncoding.ASCII.GetBytes(value);
+                this.FetchData = Encoding.UTF8.GetBytes(value);
             }
         }
 
