@@ -162,9 +162,9 @@ namespace Core.Data.ObjectDeref {
 				bool isNull = subvalue == null;
 
 				if(isNull) {
-					if(isCollection) {
-						// A null generic collection becomes an empty one, so later enumeration of
-						// the member does not meet null.
+					if(isCollection && GetType(mi).IsAssignableFrom(typeof(List<>).MakeGenericType(type))) {
+						// A null generic collection that can hold a List of its element type becomes
+						// an empty one, so later enumeration of the member does not meet null.
 						SetValue(mi, o, Array.CreateInstance(type, 0));
 					}
 					continue;
