@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
@@ -12,8 +13,18 @@ using Core.Helpers;
 public class CoreEncryptedFileIO : IFileIO {	
 	#region IFileIO implementation
 	public string[] ReadAllLines (string fileLocation) {
-		if (File.Exists(fileLocation))
-			return File.ReadAllLines(fileLocation);
+		if (File.Exists(fileLocation)) {
+			if (fileLocation.ToLower().Contains("streamingassets"))
+				return File.ReadAllLines(fileLocation);
+			
+			List<string> lines = new List<string>();
+			using (StringReader reader = new StringReader(ReadAllText(fileLocation))) {
+				string line;
+				while ((line = reader.ReadLine()) != null)
+					lines.Add(line);
+			}
+			return lines.ToArray();
+		}
 		
 		throw new FileNotFoundException(fileLocation);
 	}
