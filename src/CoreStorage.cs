@@ -43,7 +43,8 @@ public class CoreStorage : IStorage {
 		if (!HasKey(key))
 			return null;
 		
-		return GetValue(key).ToString();
+		object value = GetValue(key);
+		return value != null ? value.ToString() : null;
 	}
 	public int? GetInt (string key) {
 		if (!HasKey(key))
