@@ -38,7 +38,7 @@ public class CoreSystems : ISystems {
 				return false;
 			#endif
 			
-			return false;
+			return true;
 		}
 	}
 	
