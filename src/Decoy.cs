@@ -182,6 +182,8 @@ public class Decoy : MonoBehaviour
 			return;
 		}
 		
+		CancelInvoke("Expire");
+		
 		if(m_actor != null && m_actor.OnActorDecoyExpired != null)
 		{
 			m_actor.OnActorDecoyExpired(m_actor, GetComponent<Targetable>());
