@@ -25,6 +25,7 @@ public class HeroSymbol : MonoBehaviour
 
     public void Hide(bool fadeSymbol)
     {
+        StopAllCoroutines();
         DisableParticles(transform);
 
         if (fadeSymbol)
