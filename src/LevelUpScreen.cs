@@ -63,6 +63,11 @@ public class LevelUpScreen : MonoBehaviour
 		// 100, 250 with xp 150 gives prevKey 1, nextKey 2 and val 50/150.
 		int prevKey = curve.FindLastIndex(c => c.key < currXp);
 		int nextKey = curve.FindIndex(0, c => c.key >= currXp);
+		if (prevKey < 0)
+		{
+			prevKey = 0;
+			nextKey = 1;
+		}
 		
 		// prevKey on the last key means xp is past the final key, so the bar shows max level.
 		if (prevKey != curve.Count-1)
@@ -84,10 +89,14 @@ public class LevelUpScreen : MonoBehaviour
 			{
 				// xp exactly on nextKey fills the band, so the next band is shown from zero. This
 				// reads one key beyond nextKey.
-				if (val == 1)
+				if (val == 1 && nextKey + 1 < curve.Count)
 				{
 					m_progressBar.Value = 0;
 					m_progressText.Text = string.Format(Core.Service.GetLocalisedString("SUMMARY_LEVEL_PROGRESS"), (currXp - curve[prevKey + 1].key), curve[nextKey + 1].key - curve[prevKey + 1].key, nextKey + 2);
+				}
+				else if (val == 1)
+				{
+					m_progressText.Text = Core.Service.GetLocalisedString("MAX_LEVEL");
 				}
 			}
 		}

@@ -133,6 +133,24 @@ namespace Game.Tests
 			Assert.Equal("Level up!\n+2 ability point(s)", points.Text);
 		}
 
+		[Fact]
+		public void TheLevelUpScreenShowsAHeroWithNoXpAndOneOnTheLastKey()
+		{
+			Boot.Start();
+			var hero = Hero();
+			Engine.RethrowExceptions = true;
+			Application.LoadLevel("title");
+			Engine.Step(0.03f);
+			var screen = (LevelUpScreen)UnityEngine.Object.FindObjectOfType(typeof(LevelUpScreen));
+			Assert.Equal("0/1 to level 2", Get<SpriteText>(screen, "m_progressText").Text);
+
+			hero.xp = GameProperties.Instance.xp.curve.Last().key;
+			Application.LoadLevel("title");
+			Engine.Step(0.03f);
+			screen = (LevelUpScreen)UnityEngine.Object.FindObjectOfType(typeof(LevelUpScreen));
+			Assert.Equal("Maximum level", Get<SpriteText>(screen, "m_progressText").Text);
+		}
+
 		// A hero whose first quest is done and whose summons is over, and the town screen (not yet shown).
 		static TownScreen Town(out CharacterData hero)
 		{
