@@ -76,8 +76,8 @@ namespace MelviNex.DataEntities.Encounters
             for (int i = 0; i < waveCount; i++)
                 for (int j = 0; j < encounterActors.Count; ++j)
                 {
-                    allSpawns[j].QueueActor(encounterActors[j]);
-                    allSpawns[j].Encounter = encounter;
+                    allSpawns[i * encounterActors.Count + j].QueueActor(encounterActors[j]);
+                    allSpawns[i * encounterActors.Count + j].Encounter = encounter;
                 }
 
             return encounter;
