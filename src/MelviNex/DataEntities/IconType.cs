@@ -56,7 +56,7 @@ namespace MelviNex.DataEntities
 				// Rows count from the top while UV y counts from the bottom, hence 1 - (row + 1) *
 				// ratio. Example with 64 px icons on a 256 px sheet: ratios are 0.25, and column
 				// 1, row 0 gives (0.25, 0.75, 0.25, 0.25).
-				return new Rect (column * heightRatio, 1 - (row + 1) * widthRatio, heightRatio, widthRatio);
+				return new Rect (column * widthRatio, 1 - (row + 1) * heightRatio, widthRatio, heightRatio);
 			}
 
 			return new Rect(0, 0, 1, 1);
