@@ -34,7 +34,7 @@ namespace MelviNex.DataEntities.Modifiers
                 return;
 
             if (target.Actor.CanAddBuff(buffCategory, stackable) ||
-                ((buffCategory != null) && (a_source != null) && a_source.Actor.IsBuffStackable(buffCategory)))
+                ((buffCategory != null) && (a_source != null) && a_source.Actor && a_source.Actor.IsBuffStackable(buffCategory)))
             {
                 target.Actor.AddBuff(CreateBuff(a_source));
             }
