@@ -43,7 +43,7 @@ namespace MelviNex.DataEntities.Modifiers
                     foreach (Targetable t in areaTargets)
                     {
                         // The source is never damaged by its own splash.
-                        if (t == a_source)
+                        if (t == a_source || t == a_target)
                             continue;
 
                         if (!string.IsNullOrEmpty(triggerEffect))
