@@ -49,7 +49,7 @@ namespace MelviNex.Filters
     /// <summary>
     /// Builds up to quantity attributes. It takes one from a randomly chosen side, then one from
     /// the other side with an unused category, then fills from both sides in shuffled order. An
-    /// empty chosen side throws at list[0].
+    /// empty chosen side is replaced by the other side.
     /// </summary>
     public static IEnumerable<AttributeType> TakeAttributes(this IEnumerable<PrefixAttributeType> prefixes, IEnumerable<SuffixAttributeType> suffixes, int quantity)
     {
@@ -59,6 +59,10 @@ namespace MelviNex.Filters
 		  // Any value other than 0 puts the suffix list first.
 		  int side = Core.Helpers.Math.RandomInRange(0,1);
       var list = (side == 0 ? prefixesA : suffixesA).ToList();
+      if (list.Count == 0) {
+        side = 1 - side;
+        list = (side == 0 ? prefixesA : suffixesA).ToList();
+      }
 		  var otherList = (side == 0 ? suffixesA : prefixesA).ToList();
 		
 		  List<AttributeType> finalList = new List<AttributeType>(quantity);
