@@ -480,7 +480,7 @@ namespace MelviNex.GameState.Entities
 
     public bool HasReward( RewardType a_rewardType )
     {
-      return rewards.FirstOrDefault( r => r.GetType() == a_rewardType.GetType() ) != null;
+      return rewards.Contains( a_rewardType );
     }
   }
 }
