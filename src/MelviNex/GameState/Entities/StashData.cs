@@ -362,7 +362,7 @@ namespace MelviNex.GameState.Entities
         {
             a_to.SetInitValues();
             
-            for (var i = 0; i < pages.Count; i ++)
+            for (var i = 0; i < pages.Count && i < a_to.pages.Count; i ++)
             {
                 if (pages[i].isUnlocked)
                 {
