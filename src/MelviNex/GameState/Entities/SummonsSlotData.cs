@@ -236,9 +236,9 @@ namespace MelviNex.GameState.Entities
                 return 1f;
             }
 
-            // Fraction of the wait still remaining. For example, 30 of 120 seconds gives 0.25. It
+            // Fraction of the wait elapsed. For example, 30 of 120 seconds remaining gives 0.75. It
             // relies on waitStartUTC being set whenever a chain is present.
-            return (float)timeRemaining.Value / (float)waitTime;
+            return 1f - (float)timeRemaining.Value / (float)waitTime;
         }
 
         /// <summary>
