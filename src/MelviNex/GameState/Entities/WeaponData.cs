@@ -110,7 +110,7 @@ namespace MelviNex.GameState.Entities {
             if( this.isIdentified) {
                 attributes.ForEach( a => ApplyModifierToSpeed( a.modifier, ref spd ) );
             }
-            return (ModifiableFloat)speed;
+            return spd;
         }
 
         //------------
