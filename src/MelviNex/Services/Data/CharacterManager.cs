@@ -97,7 +97,10 @@ namespace MelviNex.Services.Data
 
         public void RemoveCharacter(CharacterData character)
         {
+            int removedIndex = Core.Service.Data.GameState.Profile.characters.IndexOf(character);
             Core.Service.Data.GameState.Profile.characters.Remove(character);            
+            if (removedIndex >= 0 && removedIndex <= Core.Service.Data.GameState.Profile.activeCharacterIndex)
+                Core.Service.Data.GameState.Profile.activeCharacterIndex--;
         }
 
         public bool HasCharacterOfClass(ClassType classType)
