@@ -56,12 +56,13 @@ namespace MelviNex.Services.Data
                 return PurchaseResult.NotEnoughFunds;
 
             int value = item.goldValue.Value;
-            // With a wallet the whole price is taken from it and the character's gold is left
-            // unchanged.
+            // With a wallet the price is taken from it first, and any remainder from the
+            // character's gold.
             if (wallet != null)
             {
-                wallet.gold -= value;
-                value = 0;
+                int fromWallet = wallet.gold < value ? wallet.gold : value;
+                wallet.gold -= fromWallet;
+                value -= fromWallet;
             }
 
             profile.activeCharacter.gold -= value;
