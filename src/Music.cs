@@ -133,6 +133,9 @@ public class Music : MonoBehaviour
             m_targetMusic.Volume = musicChannel.Volume*(1.0f - t);
         }
         
+        // Make sure the new song ends at full channel volume.
+        m_targetMusic.Volume = musicChannel.Volume;
+        
         // Stop playing the current song.
         if (m_currentMusic != null)
         {
