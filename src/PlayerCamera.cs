@@ -161,7 +161,7 @@ public class PlayerCamera : MonoBehaviour
     {
         if (!Player.Instance)
         {
-            return transform.position;
+            return transform.position - CalcOffset();
         }
 
         return Player.Instance.transform.position;
