@@ -16,7 +16,7 @@ public class RewardStockDataSource : StockDataSource
 
         public TransactionItem()
         {
-            m_item = null;
+            m_item = Quest.Instance.ItemRewardContainer;
             CopyTo(Quest.Instance.ItemRewardContainer, m_item);
         }
 
