@@ -62,6 +62,10 @@ public class StashStockDataSource : StockDataSource
 			}
 			
 			bool success = m_stash.Add( a_item, pageIndex, itemIndex );
+			if( !success )
+			{
+				throw new InvalidOperationException( "No free stash slot for the item." );
+			}
 			
 			// Reports the slot actually used, which can differ from a_to.
 			return new StockItem()
