@@ -447,6 +447,7 @@ public class StockMenuItem : MonoBehaviour
 					// Items built from a template always get the fixed champion rarity icon
 					// instead of their own rarity.
 					m_rarityIcon.IconType = Env.DataSet.Get<IconType>("rarity_champion");
+					m_rarityIcon.Sprite.Hide(false);
 				}
 				else
 				{
