@@ -118,13 +118,14 @@ public static class StockUtils {
 					};
 				}
 
-				// With a wallet present, the whole cost is taken from the wallet. The character's
-				// gold is charged only when there is no wallet.
+				// With a wallet present, the cost is taken from the wallet first. The character's
+				// gold is charged whatever the wallet does not cover.
 				int unChargedGold = identificationCost;
 
 				if(wallet != null) {
-					wallet.gold -= unChargedGold;
-					unChargedGold = 0;
+					int walletCharge = Mathf.Min(wallet.gold, unChargedGold);
+					wallet.gold -= walletCharge;
+					unChargedGold -= walletCharge;
 				}
 
 				profile.activeCharacter.gold -= unChargedGold;

@@ -97,6 +97,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void InAQuestTheWalletPaysFirstAndTheHeroTheRest()
+		{
+			Player player = Arena.Build();
+			CharacterData hero = Service.Data.GameState.Profile.activeCharacter;
+			hero.gold = 1000;
+			player.Inventory.Gold = 10;
+			ItemData sword = Unidentified("tpl_shop_sword_4");
+			hero.stash.Add(sword, 0, 0);
+			StockMenu stash = Menu(Panel("stash"), "stash");
+
+			Press(Get<UIButton>(stash.GetMenuItem(0), "m_identifyButton"));
+			Answer(1);
+			Assert.True(sword.isIdentified);
+			Assert.Equal(0, player.Inventory.Gold);
+			Assert.Equal(1010 - sword.hurryGold, hero.gold);
+		}
+
+		[Fact]
 		public void ShortOfGoldTheGoldPackMenuOpensAndTheUnpaidBillingRefusesThePack()
 		{
 			var hero = Hero(10);
