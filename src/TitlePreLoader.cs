@@ -81,13 +81,14 @@ public class TitlePreLoader : MonoBehaviour
 		
 		if (GooglePlayDownloader.RunningOnAndroid())
 		{
+			waitingForResourcesToLoad = true;
 			// Check that there is no obb file in external storage and it is corrupt
 			string expPath = GooglePlayDownloader.GetExpansionFilePath();
 			if (String.IsNullOrEmpty(expPath))
 			{
 				m_statusText.Text = "Error: No external storage found for data";
 				waitingForResourcesToLoad = true;
-				yield return null;
+				yield break;
 			}
 			else
 			{
@@ -190,6 +191,7 @@ public class TitlePreLoader : MonoBehaviour
 		else
 		{
 			// The core already exists, so loading is skipped and the post-load steps run directly.
+			waitingForResourcesToLoad = true;
 			OnDataLoad(true);
 		}
 
