@@ -39,9 +39,9 @@ public class TitleStart : MonoBehaviour
 				UIPanelManager.instance.BringIn(m_initialPanelOnLevelUp, UIPanelManager.MENU_DIRECTION.Forwards);
 			}
 
-			if(LoadManager.CurrentState != LoadManager.State.Fail)
+			if(character != null && LoadManager.CurrentState != LoadManager.State.Fail)
 			{
-				// Shown on every return unless loading failed. A zero token shows progress without
+				// Shown on every return with a character unless loading failed. A zero token shows progress without
 				// a level-up.
 				m_levelUpPanel.ShowPanel(character.levelUpToken);
 			}
