@@ -32,9 +32,11 @@ public class VisitLocationQuest : Quest
 			}); 
 		}).ToList();
 		
-		// The total comes from the matched scene objects, not from the data list. Two scene
-		// objects sharing one matching name both count.
-		totalGoals = goals.Count;
+		// Unordered, the total comes from the matched scene objects and two scene objects sharing
+		// one matching name both count. Ordered, it is the data goals that have a scene object.
+		totalGoals = VisitLocationQuestType.ordered
+			? VisitLocationQuestType.goals.Count(dg => goals.Any(g => String.Equals(dg.goalName, g.goalName, StringComparison.OrdinalIgnoreCase)))
+			: goals.Count;
         
         Debug.LogWarning(String.Format("This number goals {0}: ", totalGoals));
 
@@ -74,18 +76,21 @@ public class VisitLocationQuest : Quest
             
 		}
 		
-		// In ordered mode the data goals are queued in list order, and the first becomes the
-		// current target. An empty goals list makes Dequeue throw here.
+		// In ordered mode the data goals that have a scene object are queued in list order, and
+		// the first becomes the current target. An empty queue leaves no current target.
 		if (VisitLocationQuestType.ordered)
 		{
 			questGoalData = new Queue<VisitLocationQuestType.Goal>();
 			
 			for (int i = 0; i < VisitLocationQuestType.goals.Count; i++)
 			{
-				questGoalData.Enqueue(VisitLocationQuestType.goals[i]);
+				if (goals.Any(g => String.Equals(VisitLocationQuestType.goals[i].goalName, g.goalName, StringComparison.OrdinalIgnoreCase)))
+				{
+					questGoalData.Enqueue(VisitLocationQuestType.goals[i]);
+				}
 			}
 			
-			currGoal = questGoalData.Dequeue();
+			currGoal = questGoalData.Count > 0 ? questGoalData.Dequeue() : null;
 		}
 		
 		Core.Env.Logger.LogInfo(String.Format("Info: I have found {0} interactables for Visit Quest", totalGoals));
