@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 10, friends and mail, against the server stand-in. The tavern is built as the title scene holds it: the
+	// Friends and mail, against the server stand-in. The tavern is built as the title scene holds it: the
 	// stash panel of the item screens, the friends list with its button prefab (a list item with a mailbox slot) and
 	// the friend's info panel; opening it lists the friends and fetches the mail.
 	public class FriendsTests : ServerTestBase

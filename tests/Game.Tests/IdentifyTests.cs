@@ -9,7 +9,7 @@ using static Game.Tests.ItemsTests;
 
 namespace Game.Tests
 {
-	// Issue 8: an item identified at once for gold from its stash slot, the gold pack menu when gold is short, and the
+	// An item identified at once for gold from its stash slot, the gold pack menu when gold is short, and the
 	// blacksmith's three identify slots beside the stash (an item dropped from the stash, hurried, collected; a slot unlocked).
 	public class IdentifyTests : IDisposable
 	{

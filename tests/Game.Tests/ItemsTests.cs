@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 7, the item screens. A panel is built as the title scene holds it: a StockManager over its menus (each with
+	// The item screens. A panel is built as the title scene holds it: a StockManager over its menus (each with
 	// its data source and layout as children, and slot and tab prefabs) and the item description; then its handlers are
 	// pressed: a slot's Move button, a tab, a drag and drop.
 	public class ItemsTests : IDisposable

@@ -10,8 +10,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 15: each kind of quest of the data set, started from the maps menu into map_dungeon (host/MapScene.cs),
-	// its goal met in the map, and the quest round of issue 12 after it: the results, the loader, the title and the
+	// Each kind of quest of the data set, started from the maps menu into map_dungeon (host/MapScene.cs),
+	// its goal met in the map, and the quest round of QuestTests after it: the results, the loader, the title and the
 	// saved profile.
 	public class QuestKindsTests : System.IDisposable
 	{

@@ -7,8 +7,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 12: a quest from the town's start button through the loader and the map (host/MapScene.cs) back to the title.
-	// The tests meet the quest's goal directly (Quest.CompleteQuest), as the issue allows.
+	// A quest from the town's start button through the loader and the map (host/MapScene.cs) back to the title.
+	// The tests meet the quest's goal directly (Quest.CompleteQuest).
 	public class QuestTests
 	{
 		static CharacterData NewHero()

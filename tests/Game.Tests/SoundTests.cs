@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Sound and music, object pools, adverts and marketing reminders, analytics events (issue 16).
+	// Sound and music, object pools, adverts and marketing reminders, analytics events.
 	public class SoundTests
 	{
 		// The title scene's sound manager made again by its TitleManager (a global singleton), its music given clips: a
