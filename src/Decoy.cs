@@ -58,14 +58,18 @@ public class Decoy : MonoBehaviour
 		decoy.Invoke("Expire", a_duration);
 
 		//	Setup targetable
-		Targetable targetable = decoy.gameObject.GetComponent<Targetable>() ?? decoy.gameObject.AddComponent<Targetable>();
+		Targetable targetable = decoy.gameObject.GetComponent<Targetable>();
+		if (targetable == null)
+			targetable = decoy.gameObject.AddComponent<Targetable>();
 		targetable.radius = a_actor.Targetable.radius;
 		targetable.height = a_actor.Targetable.height;
 		targetable.aimOffset = a_actor.Targetable.aimOffset;
 		targetable.team = a_actor.Targetable.team;
 
 		//	Setup destroyable
-		Destroyable destroyable = decoy.gameObject.GetComponent<Destroyable>() ?? decoy.gameObject.AddComponent<Destroyable>();
+		Destroyable destroyable = decoy.gameObject.GetComponent<Destroyable>();
+		if (destroyable == null)
+			destroyable = decoy.gameObject.AddComponent<Destroyable>();
 		// Health ratio scales max health; for example a max health of 200 with a ratio of 0.25
 		// gives the decoy 50.
 		destroyable.maxHealth.BaseValue = (float)a_actor.Destroyable.maxHealth * a_healthRatio;
