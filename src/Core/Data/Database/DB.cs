@@ -223,13 +223,13 @@ namespace Core.Data.Database
 
         public void Deref(Object entity, bool removeBrokenRefs)
         {
-            var cache = new ObjDeref(this.Version);
-            foreach (EntityCache set in this.Caches)
+            var objDeref = new ObjDeref(this.Version);
+            foreach (EntityCache cache in this.Caches)
             {
-                cache.ReadList(set.Data);
+                objDeref.ReadList(cache.Data);
             }
 
-            cache.Deref(entity, removeBrokenRefs);
+            objDeref.Deref(entity, removeBrokenRefs);
         }
 
         /// <summary>

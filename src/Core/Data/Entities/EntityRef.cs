@@ -157,10 +157,10 @@ namespace Core.Data.Entities {
 
 		public override bool Equals(object a_obj)
 		{
-			EntityRef<T> aId = a_obj as EntityRef<T>;
+			EntityRef<T> otherRef = a_obj as EntityRef<T>;
 
-			if (aId != null)
-				return Equals(((T)aId));
+			if (otherRef != null)
+				return Equals(((T)otherRef));
 
 			return base.Equals(a_obj);
 		}
@@ -191,8 +191,7 @@ namespace Core.Data.Entities {
 			if(e == null)
 				return null;
 			// Version -1 makes the first access re-fetch the entity by id from the DataSet.
-			var eref = new EntityRef<T>(e, -1);
-			return eref;
+			return new EntityRef<T>(e, -1);
 		}
 
 		public static bool operator ==(EntityRef<T> a_a, EntityRef<T> a_b)

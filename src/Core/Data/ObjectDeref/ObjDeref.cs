@@ -28,12 +28,12 @@ namespace Core.Data.ObjectDeref {
 				Data[type] = new Dictionary<string, IRootEntity>();
 			Data[type][obj.entityId] = obj;
 
-			Type mainType = type.BaseType;
-			while(mainType != null && typeof(IRootEntity).IsAssignableFrom(mainType)) {
-				if(!Data.ContainsKey(mainType))
-					Data[mainType] = new Dictionary<string, IRootEntity>();
-				Data[mainType][obj.entityId] = obj;
-				mainType = mainType.BaseType;
+			Type baseType = type.BaseType;
+			while(baseType != null && typeof(IRootEntity).IsAssignableFrom(baseType)) {
+				if(!Data.ContainsKey(baseType))
+					Data[baseType] = new Dictionary<string, IRootEntity>();
+				Data[baseType][obj.entityId] = obj;
+				baseType = baseType.BaseType;
 			}
 		}
 
@@ -83,8 +83,8 @@ namespace Core.Data.ObjectDeref {
 			// Arrays are wrapped in a List of the element type, because DoDeref writes arrays into
 			// members declared as generic collections.
 			if(value.GetType().IsArray) {
-				var genericFooType = typeof(List<>).MakeGenericType(value.GetType().GetElementType());
-				var ctor = genericFooType.GetConstructor(new Type[] { value.GetType() });
+				var listType = typeof(List<>).MakeGenericType(value.GetType().GetElementType());
+				var ctor = listType.GetConstructor(new Type[] { value.GetType() });
 				value = ctor.Invoke(new object[] { value });
 			}
 			if(memberInfo is PropertyInfo) {
@@ -196,12 +196,12 @@ namespace Core.Data.ObjectDeref {
 						DoDeref(subvalue, removeBrokenRefs);
 					}
 				} else {
-					var i_value = subvalue as System.Collections.IEnumerable;
+					var items = subvalue as System.Collections.IEnumerable;
 					if(typeof(IEntityRef).IsAssignableFrom(type)) {
 						// Rebuilds the collection in order. Broken references are dropped only
 						// when removeBrokenRefs is set.
 						var newSubValue = new System.Collections.ArrayList();
-						foreach(var item in i_value) {
+						foreach(var item in items) {
 							var subvalue_entity = item as IEntityRef;
 							subvalue_entity.ReadEntityId();
 							var data = GetData(subvalue_entity.entityType, subvalue_entity.entityId);
@@ -218,7 +218,7 @@ namespace Core.Data.ObjectDeref {
 						}
 						SetValue(mi, o, newSubValue.ToArray(type));
 					} else {
-						foreach(var item in i_value) {
+						foreach(var item in items) {
 							DoDeref(item, removeBrokenRefs);
 						}
 					}

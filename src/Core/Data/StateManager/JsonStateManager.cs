@@ -22,13 +22,11 @@ namespace Core.Data.StateManager {
         }
 
         protected override byte[] Serialize(T state) {
-            var data = Core.Helpers.Data.SerialiseJsonBinary(state, true, this.PostProcess);
-            return data;
+            return Core.Helpers.Data.SerialiseJsonBinary(state, true, this.PostProcess);
         }
 
         protected override T Deserialize(byte[] data) {
-            var state = Core.Helpers.Data.DeserialiseJson<T>(data, true, this.PreProcess);
-            return state;
+            return Core.Helpers.Data.DeserialiseJson<T>(data, true, this.PreProcess);
         }
 
         protected override string StorageSuffix {
