@@ -50,7 +50,7 @@ public class ComboAttackAbility : Ability
 
 	private Targetable.Anchor m_targetAnchor;
 
-	public MelviNex.DataEntities.Abilities.ComboAttackAbilityType ComboAttackAbilityType => (MelviNex.DataEntities.Abilities.ComboAttackAbilityType)(object)base.AbilityType;
+	public MelviNex.DataEntities.Abilities.ComboAttackAbilityType ComboAttackAbilityType => (MelviNex.DataEntities.Abilities.ComboAttackAbilityType)base.AbilityType;
 
 	public int ComboCount => m_comboCount;
 
@@ -146,7 +146,7 @@ public class ComboAttackAbility : Ability
 		{
 			// Release the anchor before choosing the next step, so movement is free to pick it
 			// again.
-			if (m_targetAnchor != null && (UnityEngine.Object)m_targetAnchor.Actor == (UnityEngine.Object)base.Actor)
+			if (m_targetAnchor != null && m_targetAnchor.Actor == base.Actor)
 			{
 				m_targetAnchor.Locked = false;
 			}
@@ -179,7 +179,7 @@ public class ComboAttackAbility : Ability
 				}
 			}
 		}
-		if (m_targetAnchor != null && (UnityEngine.Object)m_targetAnchor.Actor == (UnityEngine.Object)base.Actor)
+		if (m_targetAnchor != null && m_targetAnchor.Actor == base.Actor)
 		{
 			// Keep the anchor locked while the current attack's timing runs.
 			m_targetAnchor.Locked = (Time.time < m_nextAttackTime);
@@ -195,15 +195,14 @@ public class ComboAttackAbility : Ability
 
 	public override bool IsTargetableInRange(Targetable target, float offset)
 	{
-		float num = Vector3.Distance(base.Actor.transform.position, target.transform.position);
-		float num2 = num;
+		float distance = Vector3.Distance(base.Actor.transform.position, target.transform.position);
 		if (m_currentComboAttack.projectilePrefab == null)
 		{
 			// Melee range is measured edge to edge. For example, with centres 5 apart, radii 1 and
 			// 0.5, and maxDistance 3, the gap is 3.5, which is out of range.
-			num2 -= (target.radius + base.Actor.Targetable.radius);
+			distance -= (target.radius + base.Actor.Targetable.radius);
 		}
-		if (num2 <= ComboAttackAbilityType.maxDistance + offset)
+		if (distance <= ComboAttackAbilityType.maxDistance + offset)
 		{
 			return true;
 		}
@@ -212,13 +211,12 @@ public class ComboAttackAbility : Ability
 
 	protected bool IsAbilityTargetInRange()
 	{
-		float num = Vector3.Distance(base.Actor.transform.position, base.AbilityTarget.transform.position);
-		float num2 = num;
+		float distance = Vector3.Distance(base.Actor.transform.position, base.AbilityTarget.transform.position);
 		if (m_currentComboAttack.projectilePrefab == null)
 		{
-			num2 -= (base.AbilityTarget.radius + base.Actor.Targetable.radius);
+			distance -= (base.AbilityTarget.radius + base.Actor.Targetable.radius);
 		}
-		if ((bool)base.AbilityTarget && num2 <= ComboAttackAbilityType.maxDistance)
+		if ((bool)base.AbilityTarget && distance <= ComboAttackAbilityType.maxDistance)
 		{
 			return true;
 		}
@@ -355,8 +353,8 @@ public class ComboAttackAbility : Ability
 		UpdateTargetAnchor(base.AbilityTarget);
 		if (m_targetAnchor != null)
 		{
-			float stopDistance2 = (base.AbilityTarget.radius + base.Actor.Targetable.radius) * 0.2f;
-			return base.Actor.UpdateMoving(base.AbilityTarget, (float)base.Actor.moveSpeed, stopDistance2, Actor.MoveFlag.None);
+			float stopDistance = (base.AbilityTarget.radius + base.Actor.Targetable.radius) * 0.2f;
+			return base.Actor.UpdateMoving(base.AbilityTarget, (float)base.Actor.moveSpeed, stopDistance, Actor.MoveFlag.None);
 		}
 		return Actor.MoveResult.Fail;
 	}
@@ -394,16 +392,16 @@ public class ComboAttackAbility : Ability
 		}
 		AnimationState animationState = base.Actor.Model.PlayAnim(m_currentComboAttack.type.enterAnim, 0f, ActorModel.AnimMode.Restart, animSpeed);
 		// Real duration in seconds. For example, a length of 1.2 at speed 1.5 lasts 0.8 s.
-		float f = animationState.length / animationState.speed;
-		float num = 0f;
+		float enterDuration = animationState.length / animationState.speed;
+		float exitDuration = 0f;
 		if (!string.IsNullOrEmpty(m_currentComboAttack.type.exitAnim))
 		{
-			AnimationState animationState2 = base.Actor.Model.QueueAnim(m_currentComboAttack.type.exitAnim, 0f, ActorModel.AnimMode.Restart, animSpeed);
-			num = animationState2.length / animationState2.speed;
+			AnimationState exitState = base.Actor.Model.QueueAnim(m_currentComboAttack.type.exitAnim, 0f, ActorModel.AnimMode.Restart, animSpeed);
+			exitDuration = exitState.length / exitState.speed;
 		}
-		m_attackAnimFinishTime = Time.time + f;
+		m_attackAnimFinishTime = Time.time + enterDuration;
 		// Without further input, the next attack waits for the exit animation too.
-		m_nextAttackTime = m_attackAnimFinishTime + num;
+		m_nextAttackTime = m_attackAnimFinishTime + exitDuration;
 		m_nextAttackType = ((base.Actor is Player) ? NextAttackType.Standard : NextAttackType.Waiting);
 		m_hasHit = false;
 		base.AbilityTarget = base.Actor.CurrentTarget;
@@ -427,10 +425,10 @@ public class ComboAttackAbility : Ability
 	private void UpdateTargetAnchor(Targetable a_target)
 	{
 		// The anchor sits at 80% of the summed radii from the target.
-		float num = (a_target.radius + base.Actor.Targetable.radius) * 0.8f;
-		Targetable.Anchor anchor = a_target.AcquireAnchor(base.Actor, num);
+		float anchorRange = (a_target.radius + base.Actor.Targetable.radius) * 0.8f;
+		Targetable.Anchor anchor = a_target.AcquireAnchor(base.Actor, anchorRange);
 		// Give up the previous anchor only if this actor still holds it.
-		if (m_targetAnchor != null && m_targetAnchor != anchor && (UnityEngine.Object)m_targetAnchor.Actor == (UnityEngine.Object)base.Actor)
+		if (m_targetAnchor != null && m_targetAnchor != anchor && m_targetAnchor.Actor == base.Actor)
 		{
 			m_targetAnchor.Actor = null;
 			m_targetAnchor.Locked = false;
@@ -443,13 +441,13 @@ public class ComboAttackAbility : Ability
 		ComboAttackAbilityType.ComboAttack.Rotation rotation = m_currentComboAttack.type.rotation;
 		// The direction to the target is flattened to the ground plane, then rotated by the
 		// attack's Euler rotation.
-		Quaternion lhs = Quaternion.Euler(rotation.x, rotation.y, rotation.z);
-		Vector3 rhs = target.transform.position - base.Actor.transform.position;
-		rhs.y = 0f;
-		rhs.Normalize();
+		Quaternion attackRotation = Quaternion.Euler(rotation.x, rotation.y, rotation.z);
+		Vector3 direction = target.transform.position - base.Actor.transform.position;
+		direction.y = 0f;
+		direction.Normalize();
 		return new Impulse
 		{
-			Direction = lhs * rhs,
+			Direction = attackRotation * direction,
 			Strength = m_currentComboAttack.type.strength
 		};
 	}

@@ -11,7 +11,7 @@ public class ConeAttackAbility : StandardAttackAbility
 {
 	private float m_applyDamageTimer;
 
-	public MelviNex.DataEntities.Abilities.ConeAttackAbilityType ConeAttackAbilityType => (MelviNex.DataEntities.Abilities.ConeAttackAbilityType)(object)base.AbilityType;
+	public MelviNex.DataEntities.Abilities.ConeAttackAbilityType ConeAttackAbilityType => (MelviNex.DataEntities.Abilities.ConeAttackAbilityType)base.AbilityType;
 
 	protected override float MaximumRange => ConeAttackAbilityType.coneDistance;
 
@@ -28,9 +28,9 @@ public class ConeAttackAbility : StandardAttackAbility
 			float magnitude = vector.magnitude;
 			if (magnitude <= ConeAttackAbilityType.coneDistance)
 			{
-				float num = Vector3.Angle(vector.normalized, base.Actor.Model.transform.forward);
+				float angle = Vector3.Angle(vector.normalized, base.Actor.Model.transform.forward);
 				// When rotation updates during the attack, current facing does not matter.
-				if (ConeAttackAbilityType.updateRotation || num <= ConeAttackAbilityType.coneAngle)
+				if (ConeAttackAbilityType.updateRotation || angle <= ConeAttackAbilityType.coneAngle)
 				{
 					return true;
 				}
@@ -73,7 +73,7 @@ public class ConeAttackAbility : StandardAttackAbility
 		{
 			base.Actor.PlayEffect(ConeAttackAbilityType.startEffect);
 		}
-		List<Targetable> list = new List<Targetable>();
+		List<Targetable> targetsInCone = new List<Targetable>();
 		float coneAngle = ConeAttackAbilityType.coneAngle;
 		float coneDistance = ConeAttackAbilityType.coneDistance;
 		Vector3 position = base.Actor.transform.position;
@@ -88,11 +88,11 @@ public class ConeAttackAbility : StandardAttackAbility
 				// accepts them.
 				if (magnitude <= coneDistance && Vector3.Angle(vector * (1f / magnitude), base.Actor.Model.transform.forward) < coneAngle)
 				{
-					list.Add(item);
+					targetsInCone.Add(item);
 				}
 			}
 		}
-		using (List<Targetable>.Enumerator enumerator2 = list.GetEnumerator())
+		using (List<Targetable>.Enumerator enumerator2 = targetsInCone.GetEnumerator())
 		{
 			while (enumerator2.MoveNext())
 			{

@@ -22,7 +22,7 @@ public class LungeAbility : Ability
 
 	private List<Targetable> m_collidedTargets = new List<Targetable>();
 
-	public MelviNex.DataEntities.Abilities.LungeAbilityType LungeAbilityType => (MelviNex.DataEntities.Abilities.LungeAbilityType)(object)base.AbilityType;
+	public MelviNex.DataEntities.Abilities.LungeAbilityType LungeAbilityType => (MelviNex.DataEntities.Abilities.LungeAbilityType)base.AbilityType;
 
 	public override bool CanActivate()
 	{
@@ -31,13 +31,13 @@ public class LungeAbility : Ability
 			// A player's gesture activates the lunge only from the "target" state.
 			if (base.Actor != Player.Instance || !InputManager.Instance.IsActivatingAbilityForGesture || Player.Instance.CurrentState.stateName == "target")
 			{
-				float num = Vector3.Distance(base.Actor.CurrentTarget.transform.position, base.transform.position);
-				if (num > LungeAbilityType.distanceMin)
+				float distanceToTarget = Vector3.Distance(base.Actor.CurrentTarget.transform.position, base.transform.position);
+				if (distanceToTarget > LungeAbilityType.distanceMin)
 				{
 					// The NavMesh raycast reports a blocked path. The lunge is still allowed if
 					// the blocked point lies within distanceToEnemy of an attackable target.
-					bool flag = base.Actor.NavMeshAgent.Raycast(base.Actor.CurrentTarget.transform.position, out NavMeshHit hit);
-					if (!flag || (base.Actor.Targetable.CanAttack(base.Actor.CurrentTarget) && Vector3.Distance(base.Actor.CurrentTarget.transform.position, hit.position) < LungeAbilityType.distanceToEnemy))
+					bool pathBlocked = base.Actor.NavMeshAgent.Raycast(base.Actor.CurrentTarget.transform.position, out NavMeshHit hit);
+					if (!pathBlocked || (base.Actor.Targetable.CanAttack(base.Actor.CurrentTarget) && Vector3.Distance(base.Actor.CurrentTarget.transform.position, hit.position) < LungeAbilityType.distanceToEnemy))
 					{
 						return true;
 					}
@@ -75,15 +75,15 @@ public class LungeAbility : Ability
 		{
 			base.Actor.Model.PlayAnim(LungeAbilityType.startAnim, 0.25f);
 		}
-		Vector3 normalized = (base.Actor.CurrentTarget.transform.position - base.Actor.transform.position).normalized;
-		float num = Vector3.Distance(base.Actor.CurrentTarget.transform.position, base.Actor.transform.position);
+		Vector3 direction = (base.Actor.CurrentTarget.transform.position - base.Actor.transform.position).normalized;
+		float distanceToTarget = Vector3.Distance(base.Actor.CurrentTarget.transform.position, base.Actor.transform.position);
 		// For example, with a target 10 away, distanceMax 6 and radii 0.5 + 0.5, the lunge travels
 		// 5 units.
-		float num2 = Mathf.Min(num, LungeAbilityType.distanceMax);
-		num2 -= (base.AbilityTarget.radius + base.Actor.Targetable.radius);
-		Vector3 vector = base.Actor.transform.position + normalized * num2;
+		float lungeDistance = Mathf.Min(distanceToTarget, LungeAbilityType.distanceMax);
+		lungeDistance -= (base.AbilityTarget.radius + base.Actor.Targetable.radius);
+		Vector3 lungeEnd = base.Actor.transform.position + direction * lungeDistance;
 		// If the NavMesh blocks the way, stop at the point where it is blocked.
-		Vector3 position = (!base.Actor.NavMeshAgent.Raycast(vector, out NavMeshHit hit)) ? vector : hit.position;
+		Vector3 position = (!base.Actor.NavMeshAgent.Raycast(lungeEnd, out NavMeshHit hit)) ? lungeEnd : hit.position;
 		m_oldObstacleAvoidanceType = base.Actor.NavMeshAgent.obstacleAvoidanceType;
 		// Avoidance is turned off so the dash is not deflected. OnDeactivate restores it together
 		// with the acceleration.
@@ -106,13 +106,13 @@ public class LungeAbility : Ability
 		}
 		m_collidedTargets.Clear();
 		// Projectiles aimed at this actor lose their target.
-		GameObject[] array = GameObject.FindGameObjectsWithTag("Projectile");
-		foreach (GameObject gameObject in array)
+		GameObject[] projectiles = GameObject.FindGameObjectsWithTag("Projectile");
+		foreach (GameObject projectileObject in projectiles)
 		{
-			Projectile component = gameObject.GetComponent<Projectile>();
-			if (component.Target == base.Actor.Targetable)
+			Projectile projectile = projectileObject.GetComponent<Projectile>();
+			if (projectile.Target == base.Actor.Targetable)
 			{
-				component.Target = null;
+				projectile.Target = null;
 			}
 		}
 	}
@@ -122,35 +122,35 @@ public class LungeAbility : Ability
 		base.OnProcess();
 		if (!m_hasReachedTarget)
 		{
-			float num = Vector3.Distance(base.Actor.NavMeshAgent.destination, base.transform.position);
+			float distanceToDestination = Vector3.Distance(base.Actor.NavMeshAgent.destination, base.transform.position);
 			// Within 0.05 units counts as arrived.
-			if (num <= 0.05f)
+			if (distanceToDestination <= 0.05f)
 			{
 				base.Actor.NavMeshAgent.Stop();
 				// stopDeceleration is applied as acceleration to brake the agent.
 				base.Actor.NavMeshAgent.acceleration = LungeAbilityType.stopDeceleration;
 				m_hasReachedTarget = true;
-				bool flag = false;
-				if ((Object)base.AbilityTarget != (Object)null)
+				bool canHit = false;
+				if (base.AbilityTarget != null)
 				{
-					float num2 = Vector3.Distance(base.Actor.transform.position, base.AbilityTarget.transform.position);
+					float distanceToTarget = Vector3.Distance(base.Actor.transform.position, base.AbilityTarget.transform.position);
 					// The hit animation plays only if the actor is close enough and the target is
 					// attackable. Its "hit" events deal the damage.
-					flag = (num2 <= LungeAbilityType.distanceToEnemy && base.Actor.Targetable.CanAttack(base.AbilityTarget));
+					canHit = (distanceToTarget <= LungeAbilityType.distanceToEnemy && base.Actor.Targetable.CanAttack(base.AbilityTarget));
 				}
-				if (flag)
+				if (canHit)
 				{
 					if (!string.IsNullOrEmpty(LungeAbilityType.hitAnim))
 					{
-						AnimationState animationState = base.Actor.Model.PlayAnim(LungeAbilityType.hitAnim);
-						m_animFinishTime = Time.time + animationState.length / animationState.speed;
+						AnimationState hitAnimState = base.Actor.Model.PlayAnim(LungeAbilityType.hitAnim);
+						m_animFinishTime = Time.time + hitAnimState.length / hitAnimState.speed;
 					}
 				}
 				else
 				{
 					Debug.Log("Finished lunging to neutral target");
-					AnimationState animationState2 = base.Actor.Model.PlayAnim(LungeAbilityType.stopAnim);
-					m_animFinishTime = Time.time + animationState2.length / animationState2.speed;
+					AnimationState stopAnimState = base.Actor.Model.PlayAnim(LungeAbilityType.stopAnim);
+					m_animFinishTime = Time.time + stopAnimState.length / stopAnimState.speed;
 					if (!string.IsNullOrEmpty(LungeAbilityType.deactivatePrtPrefabName))
 					{
 						base.Actor.PlayEffect(LungeAbilityType.deactivatePrtPrefabName);
@@ -226,7 +226,7 @@ public class LungeAbility : Ability
 		{
 		case "hit":
 			// "hit" does nothing against the ground target. "heavy_hit" always applies.
-			if (base.AbilityTarget != (Object)base.Actor.GroundTarget)
+			if (base.AbilityTarget != base.Actor.GroundTarget)
 			{
 				AttackHit();
 			}

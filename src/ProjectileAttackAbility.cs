@@ -6,7 +6,7 @@ public class ProjectileAttackAbility : StandardAttackAbility
 {
 	public Projectile projectilePrefab;
 
-	public MelviNex.DataEntities.Abilities.ProjectileAttackAbilityType ProjectileAttackAbilityType => (MelviNex.DataEntities.Abilities.ProjectileAttackAbilityType)(object)base.AbilityType;
+	public MelviNex.DataEntities.Abilities.ProjectileAttackAbilityType ProjectileAttackAbilityType => (MelviNex.DataEntities.Abilities.ProjectileAttackAbilityType)base.AbilityType;
 
 	protected override float MaximumRange => ProjectileAttackAbilityType.distanceMax;
 
@@ -19,9 +19,9 @@ public class ProjectileAttackAbility : StandardAttackAbility
 			{
 				return true;
 			}
-			float num = Vector3.Distance(base.Actor.CurrentTarget.transform.position, base.transform.position);
+			float distance = Vector3.Distance(base.Actor.CurrentTarget.transform.position, base.transform.position);
 			// Both range limits are inclusive.
-			if (num < ProjectileAttackAbilityType.distanceMin || num > ProjectileAttackAbilityType.distanceMax)
+			if (distance < ProjectileAttackAbilityType.distanceMin || distance > ProjectileAttackAbilityType.distanceMax)
 			{
 				return false;
 			}

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class SingleAttackAbility : StandardAttackAbility
 {
-	public MelviNex.DataEntities.Abilities.SingleAttackAbilityType SingleAttackAbilityType => (MelviNex.DataEntities.Abilities.SingleAttackAbilityType)(object)base.AbilityType;
+	public MelviNex.DataEntities.Abilities.SingleAttackAbilityType SingleAttackAbilityType => (MelviNex.DataEntities.Abilities.SingleAttackAbilityType)base.AbilityType;
 
 	protected override float MaximumRange => SingleAttackAbilityType.distanceMax;
 
@@ -24,9 +24,9 @@ public class SingleAttackAbility : StandardAttackAbility
 				{
 					return true;
 				}
-				float num = Vector3.Distance(base.Actor.CurrentTarget.transform.position, base.transform.position);
+				float distance = Vector3.Distance(base.Actor.CurrentTarget.transform.position, base.transform.position);
 				// Both range limits are inclusive.
-				if (num >= SingleAttackAbilityType.distanceMin && num <= SingleAttackAbilityType.distanceMax)
+				if (distance >= SingleAttackAbilityType.distanceMin && distance <= SingleAttackAbilityType.distanceMax)
 				{
 					return true;
 				}

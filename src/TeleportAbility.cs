@@ -29,12 +29,12 @@ public class TeleportAbility : Ability
             {
 
                 // Check range to target
-                var toTarget = Vector3.Distance(Actor.CurrentTarget.transform.position, transform.position);
+                var distanceToTarget = Vector3.Distance(Actor.CurrentTarget.transform.position, transform.position);
 
                 NavMeshHit out_navHit;
                 // Both distance bounds are exclusive. The target must also lie within 1 unit of
                 // the NavMesh.
-                if (toTarget > TeleportAbilityType.distanceMin && toTarget < TeleportAbilityType.distanceMax &&
+                if (distanceToTarget > TeleportAbilityType.distanceMin && distanceToTarget < TeleportAbilityType.distanceMax &&
                      NavMesh.SamplePosition(Actor.CurrentTarget.transform.position, out out_navHit, 1f, NavMesh.AllAreas))
                 {
                     return true;

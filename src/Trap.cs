@@ -96,10 +96,10 @@ public class Trap : MonoBehaviour
 
     void OnTriggerEnter(Collider a_other)
     {
-        TargetableTrigger targetable = a_other.GetComponent<TargetableTrigger>();
+        TargetableTrigger trigger = a_other.GetComponent<TargetableTrigger>();
         // m_ability must be set before the trap arms, since the collider only turns on when armed
         // and this reads its Actor.
-        if (targetable != null && targetable.targetable != null && m_ability.Actor.Targetable.CanAttack(targetable.targetable))
+        if (trigger != null && trigger.targetable != null && m_ability.Actor.Targetable.CanAttack(trigger.targetable))
         {
             TriggerTrap();
         }

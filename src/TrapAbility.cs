@@ -61,38 +61,38 @@ public class TrapAbility : Ability
 
 	private void OnCreateTrap()
 	{
-		int num = TrapAbilityType.maximumInstances + base.Actor.trapInstanceOffset;
+		int maxTraps = TrapAbilityType.maximumInstances + base.Actor.trapInstanceOffset;
 		// Culls the oldest traps until one slot is free; the Count > 0 guard ends the loop when
 		// the limit is zero or negative, which would otherwise never be met.
-		while (m_traps.Count > 0 && m_traps.Count >= num)
+		while (m_traps.Count > 0 && m_traps.Count >= maxTraps)
 		{
 			Trap trap = m_traps[0];
 			m_traps.RemoveAt(0);
 			ObjectUtils.Destroy(trap.gameObject);
 		}
 		// A limit of zero or less clears every trap above and places none.
-		if (num <= 0)
+		if (maxTraps <= 0)
 		{
 			return;
 		}
-		Trap asset = AssetManager.GetAsset<Trap>(TrapAbilityType.prefab);
-		if (!(asset == null))
+		Trap trapPrefab = AssetManager.GetAsset<Trap>(TrapAbilityType.prefab);
+		if (!(trapPrefab == null))
 		{
 			// Falls back to the actor's own position when the model has no attach node of that
 			// name.
-			Transform transform = base.Actor.Model.FindAttachNode(TrapAbilityType.node) ?? base.Actor.transform;
-			Trap trap2 = PoolManager.Instance[asset].Get(transform.position, base.Actor.transform.rotation) as Trap;
-			trap2.Ability = this;
-			m_traps.Add(trap2);
+			Transform spawnNode = base.Actor.Model.FindAttachNode(TrapAbilityType.node) ?? base.Actor.transform;
+			Trap newTrap = PoolManager.Instance[trapPrefab].Get(spawnNode.position, base.Actor.transform.rotation) as Trap;
+			newTrap.Ability = this;
+			m_traps.Add(newTrap);
 		}
 	}
 
 	public void OnTrapTriggered(Trap a_trap)
 	{
-		Targetable component = a_trap.GetComponent<Targetable>();
-		if (component != null)
+		Targetable trapTargetable = a_trap.GetComponent<Targetable>();
+		if (trapTargetable != null)
 		{
-			foreach (Targetable item in component.EnumerateWithinRadius(TrapAbilityType.radius, base.Actor.Targetable.GetOtherTeams()))
+			foreach (Targetable item in trapTargetable.EnumerateWithinRadius(TrapAbilityType.radius, base.Actor.Targetable.GetOtherTeams()))
 			{
 				if (base.Actor.Targetable.CanAttack(item))
 				{
