@@ -115,17 +115,17 @@ public class ArtifactMenu : MonoBehaviour, IStockContainer, IStockMenu
 	{
 		if (m_artifact1)
 		{
-			m_artifact1.Init(this, 0, (ArtifactType)Core.Env.DataSet.GetSet<SummonsArtifactType>().FirstOrDefault());
+			m_artifact1.Init(this, 0, Core.Env.DataSet.GetSet<SummonsArtifactType>().FirstOrDefault());
 		}
 			
 		if (m_artifact2)
 		{
-			m_artifact2.Init(this, 1, (ArtifactType)Core.Env.DataSet.GetSet<ResurrectArtifactType>().FirstOrDefault());
+			m_artifact2.Init(this, 1, Core.Env.DataSet.GetSet<ResurrectArtifactType>().FirstOrDefault());
 		}
 
 		if (m_artifact3)
 		{
-			m_artifact3.Init(this, 2, (ArtifactType)Core.Env.DataSet.GetSet<SocialArtifactType>().FirstOrDefault(), InviteFriends, Core.Service.GetLocalisedString("INVITE"), Core.Service.GetLocalisedString("CANCEL"));
+			m_artifact3.Init(this, 2, Core.Env.DataSet.GetSet<SocialArtifactType>().FirstOrDefault(), InviteFriends, Core.Service.GetLocalisedString("INVITE"), Core.Service.GetLocalisedString("CANCEL"));
 		}
 	}
 	

@@ -216,10 +216,10 @@ public class PaperDollStockDataSource : StockDataSource
         ItemData fromItem = a_from.Container.GetItemData(a_from) as ItemData;
         ItemSlotType[] slots = Core.Env.DataSet.GetSet<ItemSlotType>().ToArray();
         ItemSlotType toSlot = slots[a_to.ItemIndex];
-        List<EntityRef<ItemSlotType>> unequipSlots = CharacterData.GetEquipSlots(fromItem, toSlot);
+        List<EntityRef<ItemSlotType>> equipSlots = CharacterData.GetEquipSlots(fromItem, toSlot);
 
         TransactionItem op = GetCreateTransactionItem(a_transaction);
-        op.Add(fromItem, unequipSlots);
+        op.Add(fromItem, equipSlots);
 
         return a_to;
     }

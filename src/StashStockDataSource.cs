@@ -33,16 +33,16 @@ public class StashStockDataSource : StockDataSource
 	/// </summary>
 	public class TransactionItem : IStockTransactionItem
 	{
-		private StashData m_newStash;
-		private StashData m_stash = new StashData();
+		private StashData m_targetStash;
+		private StashData m_stagedStash = new StashData();
 		
 		public TransactionItem( StashData a_stashData )
 		{
-			m_newStash = a_stashData;
-			m_stash.SetInitValues();
+			m_targetStash = a_stashData;
+			m_stagedStash.SetInitValues();
 			// The copy is a snapshot taken here. Apply writes the whole snapshot back, so other
 			// changes to the stash made before Apply are overwritten.
-			CopyTo( m_newStash, m_stash );
+			CopyTo( m_targetStash, m_stagedStash );
 		}
 
 		public StockItem Add( StockItem a_to, ItemData a_item )
@@ -52,17 +52,16 @@ public class StashStockDataSource : StockDataSource
 			
 			// An occupied target slot falls back to the first free slot on the same page, then to
 			// the first free slot in the whole stash.
-			if( !m_stash.isSlotEmpty( pageIndex, itemIndex ) )
+			if( !m_stagedStash.isSlotEmpty( pageIndex, itemIndex ) )
 			{
-				itemIndex = m_stash.FindFreeSlotIndex( pageIndex );
+				itemIndex = m_stagedStash.FindFreeSlotIndex( pageIndex );
 				if( itemIndex == -1 )
 				{
-					m_stash.FindFreeSlotIndex( out pageIndex, out itemIndex );
+					m_stagedStash.FindFreeSlotIndex( out pageIndex, out itemIndex );
 				}
 			}
 			
-			bool success = m_stash.Add( a_item, pageIndex, itemIndex );
-			if( !success )
+			if( !m_stagedStash.Add( a_item, pageIndex, itemIndex ) )
 			{
 				throw new InvalidOperationException( "No free stash slot for the item." );
 			}
@@ -78,7 +77,7 @@ public class StashStockDataSource : StockDataSource
 
 		public void Remove( int a_pageIndex, int a_itemIndex )
 		{
-			m_stash.Remove( a_pageIndex, a_itemIndex );
+			m_stagedStash.Remove( a_pageIndex, a_itemIndex );
 		}
 
 		public object Owner
@@ -88,7 +87,7 @@ public class StashStockDataSource : StockDataSource
 
 		public void Apply()
 		{
-			CopyTo( m_stash, m_newStash );
+			CopyTo( m_stagedStash, m_targetStash );
 			Profile.transactionToken++;
 		}
 
@@ -182,7 +181,7 @@ public class StashStockDataSource : StockDataSource
 	/// <summary>
 	/// Returns the first page that is still locked, or -1 when every page is unlocked.
 	/// </summary>
-	public int GetNextUnlockedPageData()
+	public int GetNextLockedPageIndex()
 	{
 		var stashData = StashData;
 		for( int pageIndex = 0; pageIndex < stashData.pages.Count; pageIndex++ )
@@ -278,10 +277,10 @@ public class StashStockDataSource : StockDataSource
 			if( menu.DataSource is ShopStockDataSource )
 			{
 				//Clone 'cause we are removing it from the shop container and adding it to this container ;
-				ItemData tmpItem = Core.Env.DataSet.Clone( item ) as ItemData;
-				tmpItem.goldValue = item.goldValue; //retain any gold value changes from the source
-				tmpItem.identUTCTicks = item.identUTCTicks;
-				item = tmpItem;
+				ItemData clonedItem = Core.Env.DataSet.Clone( item ) as ItemData;
+				clonedItem.goldValue = item.goldValue; //retain any gold value changes from the source
+				clonedItem.identUTCTicks = item.identUTCTicks;
+				item = clonedItem;
 			}
 		}
 		return transactionItem.Add( a_to, item );

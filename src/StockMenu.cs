@@ -79,7 +79,7 @@ public class StockMenu :
 		}
 		else
 		{
-			int nextPageData = stashStockDataSource.GetNextUnlockedPageData();
+			int nextLockedPageIndex = stashStockDataSource.GetNextLockedPageIndex();
 			// When the bank is in use and the player has one unlocked class, the last bank page
 			// gives an explanation and no purchase offer.
 			if( stashStockDataSource.UseBank && a_pageIndex == m_stockMenuPages.Count-1 &&
@@ -89,7 +89,7 @@ public class StockMenu :
 							null, Core.Service.GetLocalisedString("OK"), false );
 			}
 			// Check if we have hit the next critical part of the game (like unlockable pages)
-			else if ( nextPageData > 0 && m_dialogueBox != null )
+			else if ( nextLockedPageIndex > 0 && m_dialogueBox != null )
 			{
 				Core.Env.Reporting.Event( ReportingEvents.UnlockStashPagePrompt );
 				//We provide confirmation that you want to purchase the next page
@@ -202,11 +202,11 @@ public class StockMenu :
 	private void PurchasePage()
 	{
 		StashStockDataSource stashStockDataSource = m_dataSource as StashStockDataSource;
-		int nextPageData = stashStockDataSource.GetNextUnlockedPageData();
-		MelviNex.GameState.Entities.StashPageData pageData = stashStockDataSource.StashData.GetPage(nextPageData);
+		int nextLockedPageIndex = stashStockDataSource.GetNextLockedPageIndex();
+		MelviNex.GameState.Entities.StashPageData pageData = stashStockDataSource.StashData.GetPage(nextLockedPageIndex);
 		if( !pageData.isUnlocked )
 		{
-			string purchaseType = (stashStockDataSource.UseBank ? "unlockBankPage" : "unlockStashPage") + stashStockDataSource.StashData.GetPremiumPurchaseIndex( nextPageData, stashStockDataSource.UseBank );
+			string purchaseType = (stashStockDataSource.UseBank ? "unlockBankPage" : "unlockStashPage") + stashStockDataSource.StashData.GetPremiumPurchaseIndex( nextLockedPageIndex, stashStockDataSource.UseBank );
 			MelviNex.DataEntities.PurchaseResult result = Core.Service.Data.StoreService.Purchase(
 					Core.Env.DataSet.Get<MelviNex.DataEntities.PremiumPurchaseType>( purchaseType ),
 					Player.Wallet
@@ -214,10 +214,10 @@ public class StockMenu :
 			// Unlock the page if we successfully make the purchase
 			if ( result == MelviNex.DataEntities.PurchaseResult.Success )
 			{
-				pageData.Unlock( nextPageData + 1 );
+				pageData.Unlock( nextLockedPageIndex + 1 );
 				// Provide a confirmation that the stash page was unlocked
 				if( m_dialogueBox != null )
-					m_dialogueBox.ShowDialogueBox( string.Format( Core.Service.GetLocalisedString( stashStockDataSource.UseBank ? "BANK_PAGE_UNLOCKED" : "STASH_PAGE_UNLOCKED" ), nextPageData + 1 ),
+					m_dialogueBox.ShowDialogueBox( string.Format( Core.Service.GetLocalisedString( stashStockDataSource.UseBank ? "BANK_PAGE_UNLOCKED" : "STASH_PAGE_UNLOCKED" ), nextLockedPageIndex + 1 ),
 						null, Core.Service.GetLocalisedString( "OK" ), false );
  
 				//refresh the display to show the slots for the page

@@ -37,39 +37,39 @@ public class StockMenuItemDragDrop : StockItemDragDrop
 			case EZDragDropEvent.Cancelled:
 			case EZDragDropEvent.Dropped:
 	            
-				StockItemDragDrop rhsDragDrop = a_params.dragObj.gameObject.GetComponent<StockItemDragDrop>();
-				if (rhsDragDrop != null)
+				StockItemDragDrop draggedDragDrop = a_params.dragObj.gameObject.GetComponent<StockItemDragDrop>();
+				if (draggedDragDrop != null)
 				{
-					StockItem lhsStock = rhsDragDrop.StockItem;
-					StockItem rhsStock = this.StockItem;
+					StockItem fromStock = draggedDragDrop.StockItem;
+					StockItem toStock = this.StockItem;
 					
 					// Both the giving and the receiving container must agree before the slot
 					// highlights or a drop is applied.
-					if (lhsStock.Container.CanGiveStockTo(lhsStock, rhsStock) && rhsStock.Container.CanTakeStockFrom(lhsStock, rhsStock))
+					if (fromStock.Container.CanGiveStockTo(fromStock, toStock) && toStock.Container.CanTakeStockFrom(fromStock, toStock))
 					{
 						if (a_params.evt == EZDragDropEvent.Dropped)
 						{
                             // Dropping on a mailbox first sends the item to the friend, and the
                             // move is applied only after the send reports back. Drops are ignored
                             // while a send is in progress.
-                            if (rhsStock.Container is Mailbox)
+                            if (toStock.Container is Mailbox)
                             {
                                 if (!Core.Service.Data.MailService.isSending)
                                 {
-                                    m_mailTo = rhsStock;
-                                    m_mailFrom = lhsStock;
+                                    m_mailTo = toStock;
+                                    m_mailFrom = fromStock;
 
-                                    Mailbox mailbox = rhsStock.Container as Mailbox;
+                                    Mailbox mailbox = toStock.Container as Mailbox;
 
                                     // send mail
                                     Core.Service.Data.MailService.OnSendMailComplete -= OnSendMailComplete;
                                     Core.Service.Data.MailService.OnSendMailComplete += OnSendMailComplete;
-                                    Core.Service.Data.MailService.SendMail(mailbox.FriendData, lhsStock.Container.GetItemData(lhsStock) as ItemData);
+                                    Core.Service.Data.MailService.SendMail(mailbox.FriendData, fromStock.Container.GetItemData(fromStock) as ItemData);
                                 }
                             }
                             else
                             {
-                                rhsStock.Container.Manager.ApplyTransaction(lhsStock, rhsStock);
+                                toStock.Container.Manager.ApplyTransaction(fromStock, toStock);
                             }
 						}
 

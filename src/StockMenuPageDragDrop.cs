@@ -17,19 +17,19 @@ public class StockMenuPageDragDrop : MonoBehaviour
 		case EZDragDropEvent.Cancelled:
 		case EZDragDropEvent.Dropped:
             
-			StockItemDragDrop rhsDragDrop = a_params.dragObj.gameObject.GetComponent<StockItemDragDrop>();
-			if (rhsDragDrop != null)
+			StockItemDragDrop draggedDragDrop = a_params.dragObj.gameObject.GetComponent<StockItemDragDrop>();
+			if (draggedDragDrop != null)
 			{
-				StockItem lhsStock = rhsDragDrop.StockItem;
+				StockItem fromStock = draggedDragDrop.StockItem;
 				// The target names only the container and page index, so the container decides
 				// where on that page the stock lands.
-				StockItem rhsStock = new StockItem { Container = m_page.StockPage.Container, PageIndex = m_page.StockPage.PageIndex };
+				StockItem toStock = new StockItem { Container = m_page.StockPage.Container, PageIndex = m_page.StockPage.PageIndex };
 				
-				if (lhsStock.Container.CanGiveStockTo(lhsStock, rhsStock) && rhsStock.Container.CanTakeStockFrom(lhsStock, rhsStock))
+				if (fromStock.Container.CanGiveStockTo(fromStock, toStock) && toStock.Container.CanTakeStockFrom(fromStock, toStock))
 				{
 					if (a_params.evt == EZDragDropEvent.Dropped)
 					{
-						rhsStock.Container.Manager.ApplyTransaction(lhsStock, rhsStock);
+						toStock.Container.Manager.ApplyTransaction(fromStock, toStock);
 					}
 
 					// If dragging in enter, if dragging out or dragging and dropping then no.

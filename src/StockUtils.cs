@@ -37,8 +37,8 @@ public static class StockUtils {
 		} break;
 		case StockOperationType.Move: {
 			StockItem? destination = null;
-			string mLabel = a_container.GetStockOperationLabel(a_opType, a_item);
-			string newLabel = null;
+			string sourceLabel = a_container.GetStockOperationLabel(a_opType, a_item);
+			string targetLabel = null;
 			IEnumerable<IStockContainer> targets = a_container.Manager.EnumerateOtherStockContainers(a_container);
 			// The first container in enumeration order that returns a destination wins. Later
 			// containers are not asked.
@@ -47,7 +47,7 @@ public static class StockUtils {
 					StockItem? target = targetStockContainer.FindStockDestination(a_item);
 					if(target != null) {
 						destination = target;
-						newLabel = targetStockContainer.GetStockOperationLabel(a_opType, a_item);
+						targetLabel = targetStockContainer.GetStockOperationLabel(a_opType, a_item);
 						break;
 					}
 				}
@@ -55,7 +55,7 @@ public static class StockUtils {
 
 			// The target container's label takes precedence. The source container's label is used
 			// only when the target gives none.
-			string label = string.IsNullOrEmpty(newLabel) ? mLabel : newLabel;
+			string label = string.IsNullOrEmpty(targetLabel) ? sourceLabel : targetLabel;
 
 			if(destination != null
 			&& destination.Value.IsValid
@@ -173,8 +173,8 @@ public static class StockUtils {
 		// Dropping needs a live player and item data, and is never done during GameState_Post.
 		if(Player.Instance != null && item != null && !(GameManager.Instance.ActiveGameState is GameState_Post)) {
 
-			var lootItem = LootManager.Instance.LootItemPrefab(item);
-			LootItem loot = PoolManager.Instance[lootItem].Get(
+			var lootItemPrefab = LootManager.Instance.LootItemPrefab(item);
+			LootItem loot = PoolManager.Instance[lootItemPrefab].Get(
 				Player.Instance.transform.position,
 				Quaternion.identity
 			) as LootItem;
