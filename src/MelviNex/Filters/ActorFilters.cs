@@ -18,8 +18,7 @@ namespace MelviNex.Filters
 
     public static IEnumerable<ActorType> GetAllByCategory(this IEnumerable<ActorType> list, ActorCategoryType category)
     {
-      var filter = list.Where(a => a.category.entityId == category.entityId);
-      return filter;
+      return list.Where(a => a.category.entityId == category.entityId);
     }
 
     /// <summary>

@@ -12,17 +12,17 @@ namespace MelviNex.Filters
     /// <summary>
     /// Keeps attributes whose allowed-item list holds this category, compared with ==.
     /// </summary>
-    public static IEnumerable<AttributeType> ForItemCategory (this IEnumerable<AttributeType> list, ItemCategoryType itemType)
+    public static IEnumerable<AttributeType> ForItemCategory (this IEnumerable<AttributeType> list, ItemCategoryType itemCategory)
     {
-      return list.Where(m => m.allowedItems.Any(i => i.entity == itemType));
+      return list.Where(m => m.allowedItems.Any(i => i.entity == itemCategory));
     }
 
     /// <summary>
     /// Same test over references; refs with hasValue false are dropped before entity is read.
     /// </summary>
-    public static IEnumerable<Core.Data.Entities.EntityRef<AttributeType>> ForItemCategory (this IEnumerable<Core.Data.Entities.EntityRef<AttributeType>> list, ItemCategoryType itemType)
+    public static IEnumerable<Core.Data.Entities.EntityRef<AttributeType>> ForItemCategory (this IEnumerable<Core.Data.Entities.EntityRef<AttributeType>> list, ItemCategoryType itemCategory)
     {
-      return list.Where(m => m.hasValue && m.entity.allowedItems.Any(i => i.entity == itemType ));
+      return list.Where(m => m.hasValue && m.entity.allowedItems.Any(i => i.entity == itemCategory ));
     }
 
     public static IEnumerable<AttributeType> InLevelRange (this IEnumerable<AttributeType> list, int minLevel, int maxLevel)

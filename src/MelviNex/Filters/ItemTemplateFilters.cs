@@ -10,14 +10,14 @@ namespace MelviNex.Filters
     /// Keeps templates whose purchasable flag equals the argument, so false selects the
     /// non-purchasable ones.
     /// </summary>
-    public static IEnumerable<ItemTemplateType> GetAllPurchasable(this IEnumerable<ItemTemplateType> a_templates, bool throwException)
+    public static IEnumerable<ItemTemplateType> GetAllPurchasable(this IEnumerable<ItemTemplateType> a_templates, bool purchasable)
     {
-      return a_templates.Where(a => a.purchasable == throwException);
+      return a_templates.Where(a => a.purchasable == purchasable);
     }
 
-    public static IEnumerable<ItemTemplateType> ForItemCategory(this IEnumerable<ItemTemplateType> list, ItemCategoryType itemType)
+    public static IEnumerable<ItemTemplateType> ForItemCategory(this IEnumerable<ItemTemplateType> list, ItemCategoryType itemCategory)
     {
-      return list.Where(i => i.itemType.itemCategory == itemType);
+      return list.Where(i => i.itemType.itemCategory == itemCategory);
     }
     
     /// <summary>

@@ -13,8 +13,7 @@ namespace MelviNex.Filters
 		/// </summary>
 		public static MapType SelectForQuests(this IEnumerable<MapType> list, ICollection<QuestType> quests)
 		{
-			var map = Core.Helpers.Math.Random(list);
-			return map;
+			return Core.Helpers.Math.Random(list);
 		}
 	}
 }

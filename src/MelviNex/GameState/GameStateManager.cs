@@ -148,8 +148,8 @@ namespace MelviNex.GameState {
             // Read from disk storage on every access and never cached. A missing key reads as
             // Guid.Empty.
             get {
-                var entity = Core.Env.DiskStorage.GetGuid(PublicTokenKey);
-                return entity.HasValue ? entity.Value : Guid.Empty;
+                var stored = Core.Env.DiskStorage.GetGuid(PublicTokenKey);
+                return stored.HasValue ? stored.Value : Guid.Empty;
             }
             private set {
                 Core.Env.DiskStorage.Set(PublicTokenKey, value);
@@ -161,8 +161,8 @@ namespace MelviNex.GameState {
         /// </summary>
         public Guid PrivateToken {
             get {
-                var entity = Core.Env.DiskStorage.GetGuid(PrivateTokenKey);
-                return entity.HasValue ? entity.Value : Guid.Empty;
+                var stored = Core.Env.DiskStorage.GetGuid(PrivateTokenKey);
+                return stored.HasValue ? stored.Value : Guid.Empty;
             }
             private set {
                 Core.Env.DiskStorage.Set(PrivateTokenKey, value);
@@ -174,8 +174,8 @@ namespace MelviNex.GameState {
         /// </summary>
         public Guid ProfileId {
             get {
-                var entity = Core.Env.DiskStorage.GetGuid(ProfileIdKey);
-                return entity.HasValue ? entity.Value : Guid.Empty;
+                var stored = Core.Env.DiskStorage.GetGuid(ProfileIdKey);
+                return stored.HasValue ? stored.Value : Guid.Empty;
             }
             private set {
                 Core.Env.DiskStorage.Set(ProfileIdKey, value);
@@ -189,8 +189,8 @@ namespace MelviNex.GameState {
         public bool IsTrusted {
             // A missing key reads as false.
             get {
-                var entity = Core.Env.DiskStorage.GetBool(IsTrustedKey);
-                return entity.HasValue ? entity.Value : false;
+                var stored = Core.Env.DiskStorage.GetBool(IsTrustedKey);
+                return stored.HasValue ? stored.Value : false;
             }
             set {
                 Core.Env.DiskStorage.Set(IsTrustedKey, value);
@@ -292,8 +292,8 @@ namespace MelviNex.GameState {
         /// </summary>
         private static bool SaveFailed {
             get {
-                var entity = Core.Env.DiskStorage.GetBool(SaveFailedKey);
-                return entity != null ? entity.Value : false;
+                var stored = Core.Env.DiskStorage.GetBool(SaveFailedKey);
+                return stored != null ? stored.Value : false;
             }
             set {
                 Env.DiskStorage.Set(SaveFailedKey, value);
@@ -367,7 +367,7 @@ namespace MelviNex.GameState {
         private static void IncrementCommitCount() {
             // Reading CommitCount first stores 0 if the key is missing, so the first increment on
             // a new device stores 1.
-            Core.Env.DiskStorage.Set(CommitCountKey, (int)(CommitCount+1));
+            Core.Env.DiskStorage.Set(CommitCountKey, CommitCount+1);
         }
 
         /// <summary>
@@ -406,8 +406,8 @@ namespace MelviNex.GameState {
                     ResetCommitCount();
                     return 0;
                 }
-                var entity = Core.Env.DiskStorage.GetInt(CommitCountKey);
-                return (entity != null) ? entity.Value : 0;   
+                var stored = Core.Env.DiskStorage.GetInt(CommitCountKey);
+                return (stored != null) ? stored.Value : 0;   
             }
         }
 
@@ -687,8 +687,7 @@ namespace MelviNex.GameState {
         /// </summary>
         public bool RevertToLocal() {
             // Passes performMaintenance as true to the load.
-            var loadResult = DoLocalLoad(true);
-            return loadResult;
+            return DoLocalLoad(true);
         }
 
         public void RevertToServer() {
@@ -1158,7 +1157,7 @@ namespace MelviNex.GameState {
             Env.Logger.LogInfo ("Starting Registration Process Async");
             if(!isRegistered) {
                 // Cloud recovery is attempted at most once per instance. failedCloudRecovery is
-                // never cleared, and the retry at 995 ends because the flag is set first.
+                // never cleared, and the retry below ends because the flag is set first.
                 if(!failedCloudRecovery && Env.CloudStorage.isAvailable) {
                     // Attempt to perform a cloud recover first
                     DoCloudRecovery(error => {

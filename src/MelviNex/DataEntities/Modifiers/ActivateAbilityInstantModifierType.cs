@@ -19,10 +19,10 @@ namespace MelviNex.DataEntities.Modifiers
                 Ability foundAbility = a_target.Actor.Abilities.Abilities.Find(a => a.AbilityType == ability.entity);
                 if (foundAbility)
                 {
-                    Ability a_current = a_target.Actor.CurrentState as Ability;
+                    Ability currentAbility = a_target.Actor.CurrentState as Ability;
                     // Fires only when the actor is idle or in a combo attack. In any other state
                     // nothing happens.
-                    if (a_current is ComboAttackAbility || a_current == null)
+                    if (currentAbility is ComboAttackAbility || currentAbility == null)
                     {
                         // Cost and cooldown are zeroed just for this activation, so the triggered
                         // use is free.

@@ -67,12 +67,12 @@ namespace MelviNex.GameState.Entities
             {
                 if (identifySlots[i].isUnlocked)
                 {
-                    var a_fromSlot = identifySlots[i];
-                    var a_toSlot = a_to.identifySlots[i];
-                    a_toSlot.startTimeUTCTicks = a_fromSlot.startTimeUTCTicks;
-                    a_toSlot.unlockedDateUTCTicks = a_fromSlot.unlockedDateUTCTicks;
-                    a_toSlot.identPeriod = a_fromSlot.identPeriod;
-                    a_toSlot.item = a_fromSlot.item;
+                    var fromSlot = identifySlots[i];
+                    var toSlot = a_to.identifySlots[i];
+                    toSlot.startTimeUTCTicks = fromSlot.startTimeUTCTicks;
+                    toSlot.unlockedDateUTCTicks = fromSlot.unlockedDateUTCTicks;
+                    toSlot.identPeriod = fromSlot.identPeriod;
+                    toSlot.item = fromSlot.item;
                 }
             }
             

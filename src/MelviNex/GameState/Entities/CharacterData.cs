@@ -227,7 +227,7 @@ namespace MelviNex.GameState.Entities
         // add a few purchasable templates
         List<ItemData> items = new List<ItemData>();
 
-        List<ItemTemplateType> availableTemplates = Filters.ItemTemplateFilters.GetAllPurchasable( Filters.ItemTemplateFilters.InLevelRange( Filters.ItemTemplateFilters.ForItemCategory( Env.DataSet.GetSet<ItemTemplateType>(), pageType ), level - 1, level ), throwException: true ).ToList();
+        List<ItemTemplateType> availableTemplates = Filters.ItemTemplateFilters.GetAllPurchasable( Filters.ItemTemplateFilters.InLevelRange( Filters.ItemTemplateFilters.ForItemCategory( Env.DataSet.GetSet<ItemTemplateType>(), pageType ), level - 1, level ), purchasable: true ).ToList();
 
         var shuffledTemplates = Core.Helpers.Math.Shuffle( availableTemplates );
 
@@ -253,11 +253,11 @@ namespace MelviNex.GameState.Entities
 
         for( int i = 0; i < numItems; ++i )
         {
-          RarityType raritySet = shuffled.ElementAt( i % shuffled.Count() );      // just reuse the rarity a few times if we run out
+          RarityType rarity = shuffled.ElementAt( i % shuffled.Count() );      // just reuse the rarity a few times if we run out
 
           ItemData anItem = Core.Service.Data.ItemFactory.BuildItem( 
             pageType, 
-            raritySet, 
+            rarity, 
             this.level - GameProperties.Instance.store.levelRange.minus, 
             this.level + GameProperties.Instance.store.levelRange.plus, 
             this.level - GameProperties.Instance.store.attributeRange.minus, 

@@ -26,9 +26,9 @@ namespace MelviNex.GameState.Entities {
             if ( mail == null )
                 mail = new List<MailData>();
             // Mails failing their own check are dropped. The inbox itself always stays valid.
-            var i = mail.RemoveAll( e => !e.PerformMaintenance() );
-            if( i > 0 ) {
-                Core.Env.Logger.LogWarning( "Removed " + i + " invalid mails from " + friendProfileId );
+            var removed = mail.RemoveAll( e => !e.PerformMaintenance() );
+            if( removed > 0 ) {
+                Core.Env.Logger.LogWarning( "Removed " + removed + " invalid mails from " + friendProfileId );
             }
             return true;
         }

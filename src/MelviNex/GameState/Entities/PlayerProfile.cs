@@ -496,8 +496,8 @@ namespace MelviNex.GameState.Entities {
                 }
             }
 
-            var defaultSkins = Env.DataSet.GetSet<ClassType> ();
-            foreach (var c in defaultSkins) {
+            var classTypes = Env.DataSet.GetSet<ClassType> ();
+            foreach (var c in classTypes) {
                 if (c.defaultSkin != null && !isUnlocked ((SkinType)c.defaultSkin)) {
                     Env.Logger.Log ("Unlocking default skin " + c.defaultSkin.entityId);
                     Unlock ((SkinType)c.defaultSkin);
@@ -531,11 +531,11 @@ namespace MelviNex.GameState.Entities {
                 // gemsPerClassToken must be non-zero.
                 classCredits = gems / gemsPerClassToken;
 
-                // Despite its name, this is the gold each character receives. Example: 10 gems at
+                // This is the gold each character receives. Example: 10 gems at
                 // 5 gold per gem adds 50 gold to every character.
-                int conversionRatio = gems * GameProperties.Instance.currency.goldPerGem;
+                int goldPerCharacter = gems * GameProperties.Instance.currency.goldPerGem;
                 foreach (CharacterData c in characters) {
-                    c.gold += conversionRatio;
+                    c.gold += goldPerCharacter;
                 }
 
                 gems = 0;
@@ -545,9 +545,9 @@ namespace MelviNex.GameState.Entities {
                 Env.Logger.Log ("Found " + identifyScrolls + " scrolls, converting to gold");
                 Env.DeviceStorage.Set ("scrollsToConvert", identifyScrolls);
 
-                int conversionRatio = identifyScrolls * GameProperties.Instance.currency.goldPerScroll;
+                int goldPerCharacter = identifyScrolls * GameProperties.Instance.currency.goldPerScroll;
                 foreach (var c in characters) {
-                    c.gold += conversionRatio;
+                    c.gold += goldPerCharacter;
                 }
 
                 identifyScrolls = 0;

@@ -308,8 +308,7 @@ namespace MelviNex.GameState.Entities
                 return false;
             }
 
-            var removedSlot = slot.Remove();
-            return removedSlot != null;
+            return slot.Remove() != null;
         }
 
         /// <summary>

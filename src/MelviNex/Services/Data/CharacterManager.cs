@@ -47,9 +47,9 @@ namespace MelviNex.Services.Data
 			
 			// Construction of inventory
 			newCharacter.abilities.AddRange(classType.baseAbilities);
-			foreach(var slot in classType.items) {
-				if(slot.baseItem!=null)
-					newCharacter.paperDoll.AddItem(slot.baseItem.entity.BuildItem(),slot.slots);
+			foreach(var allowedItem in classType.items) {
+				if(allowedItem.baseItem!=null)
+					newCharacter.paperDoll.AddItem(allowedItem.baseItem.entity.BuildItem(),allowedItem.slots);
             }
 
             newCharacter.summonsSlot = new SummonsSlotData();

@@ -92,8 +92,7 @@ namespace MelviNex.Services.Data
 		{
 			// Logging reads item.name, so item must not be null.
 			Core.Env.Logger.Log("Putting " + item.name + " in slot " + slot);
-			IdentifySlotData slot2 = GetSlot(slot);
-			if (!slot2.Submit(item))
+			if (!GetSlot(slot).Submit(item))
 			{
 				return false;
 			}

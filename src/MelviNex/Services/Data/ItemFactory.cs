@@ -25,7 +25,7 @@ namespace MelviNex.Services.Data
         /// or suffix attributes. newName is set to itemName first, so every early return leaves the
         /// base name.
         /// </summary>
-        private void ApplyAttributes(ItemCategoryType itemType, string itemName, RarityType rarity, int minLevel, int maxLevel, ref List<EntityRef<AttributeType>> itemAttributes, ref string newName)
+        private void ApplyAttributes(ItemCategoryType itemCategory, string itemName, RarityType rarity, int minLevel, int maxLevel, ref List<EntityRef<AttributeType>> itemAttributes, ref string newName)
         {
             newName = itemName;
             if (rarity.isTrash)
@@ -33,7 +33,7 @@ namespace MelviNex.Services.Data
                 Env.Logger.LogInfo("Generating a trash weapon");
                 // A null pick means no trash attribute fits this category and level window. The
                 // item is then built with no attributes under its base name.
-                var trash = Math.Random(Env.DataSet.GetSet<AttributeType>().ForItemCategory(itemType).InLevelRange(minLevel, maxLevel).IsTrash());
+                var trash = Math.Random(Env.DataSet.GetSet<AttributeType>().ForItemCategory(itemCategory).InLevelRange(minLevel, maxLevel).IsTrash());
                 if (trash == null)
                 {
                     Env.Logger.LogWarning("Could not find trash attribute for " + itemName + " - Level " + minLevel + " to " + maxLevel);
@@ -50,14 +50,14 @@ namespace MelviNex.Services.Data
             }
             else
             {
-                Env.Logger.LogInfo("Build a " + Service.GetLocalisedString(rarity.name) + " " + itemType + " with " + rarity.modifiers + " mod(s)");
+                Env.Logger.LogInfo("Build a " + Service.GetLocalisedString(rarity.name) + " " + itemCategory + " with " + rarity.modifiers + " mod(s)");
                 var attributeCount = rarity.modifiers;
                 // With zero modifiers the item keeps its base name and an empty attribute list.
                 if (attributeCount == 0) return;
 
                 // Reserved and trash attributes are excluded. The shuffle makes the chosen
                 // prefixes and suffixes vary from call to call.
-                var allAttributes = Env.DataSet.GetSet<AttributeType>().ForItemCategory(itemType).InLevelRange(minLevel, maxLevel).IsNotReserved().IsNotTrash().Shuffle();
+                var allAttributes = Env.DataSet.GetSet<AttributeType>().ForItemCategory(itemCategory).InLevelRange(minLevel, maxLevel).IsNotReserved().IsNotTrash().Shuffle();
                 var prefixes = allAttributes.OfType<PrefixAttributeType>();
                 var suffixes = allAttributes.OfType<SuffixAttributeType>();
                 var selectedAttributes = AttributeFilters.TakeAttributes(prefixes, suffixes, attributeCount);
@@ -129,22 +129,22 @@ namespace MelviNex.Services.Data
             var minLevel = character.level - levelMinus;
             var maxLevel = character.level + levelPlus;
 
-            IEnumerable<ItemCategoryType> itemTypes = null;
+            IEnumerable<ItemCategoryType> itemCategories = null;
                 // A higher classItemWeight favours categories the character's class uses.
                 // Otherwise only categories the class does not use are tried.
                 if (Math.RandomInRange(0, 1) <= classItemWeight)
                 {
-                    itemTypes = Env.DataSet.GetSet<ItemCategoryType>().Where(i => character.characterClass.entity.items.Any(c => c.itemCategory == i)).Shuffle();
+                    itemCategories = Env.DataSet.GetSet<ItemCategoryType>().Where(i => character.characterClass.entity.items.Any(c => c.itemCategory == i)).Shuffle();
                 }
                 else
                 {
-                    itemTypes = Env.DataSet.GetSet<ItemCategoryType>().Where(i => !character.characterClass.entity.items.Any(c => c.itemCategory == i)).Shuffle();
+                    itemCategories = Env.DataSet.GetSet<ItemCategoryType>().Where(i => !character.characterClass.entity.items.Any(c => c.itemCategory == i)).Shuffle();
                 }
 
             // Categories are tried in shuffled order and the first one that yields an item wins.
-            foreach(var itemtype in itemTypes)
+            foreach(var itemCategory in itemCategories)
             {
-                var item = BuildItem(itemtype, rarity, minLevel, maxLevel);
+                var item = BuildItem(itemCategory, rarity, minLevel, maxLevel);
                 if (item != null) return item;
             }
 
@@ -185,8 +185,8 @@ namespace MelviNex.Services.Data
 
         public ItemData BuildItem(RarityType rarity, int minLevel, int maxLevel)
         {
-            var itemCategorys = Env.DataSet.GetSet<ItemCategoryType>().Shuffle();
-            foreach(var itemCategory in itemCategorys)
+            var itemCategories = Env.DataSet.GetSet<ItemCategoryType>().Shuffle();
+            foreach(var itemCategory in itemCategories)
             {
                 var item = BuildItem(itemCategory, rarity, minLevel, maxLevel);
                 if (item != null) return item;

@@ -56,13 +56,13 @@ namespace MelviNex.Services.Data
 		/// </summary>
 		public int CalculatedWaitTime(CharacterData character)
 		{
-			int num = GameProperties.Instance.summons.summonsTime[character.level - 1].time;
+			int waitTime = GameProperties.Instance.summons.summonsTime[character.level - 1].time;
 			ArtifactData artifactData = Core.Service.Data.GameState.Profile.artifactLoadout.Artifacts.Where((ArtifactData a) => a != null && (a.type.entity as SummonsArtifactType) != null).FirstOrDefault();
 			if (artifactData != null)
 			{
-				num = (int)((artifactData.type.entity as SummonsArtifactType).summonsPercentage * (float)num);
+				waitTime = (int)((artifactData.type.entity as SummonsArtifactType).summonsPercentage * (float)waitTime);
 			}
-			return num;
+			return waitTime;
 		}
 
 		/// <summary>
@@ -126,26 +126,26 @@ namespace MelviNex.Services.Data
 					// in place.
 					if (waitTime > 0)
 					{
-						string numNotificationText = $"{Core.Service.GetLocalisedString(questType.summonsTitle)} - {Core.Service.GetLocalisedString(questType.summonsDescription)}";
-						character.summonsSlot.localNotification = SummonsNotification(numNotificationText, Core.Service.GetLocalisedString("SUMMONS_NOTIFICATION_ACTION"), Core.Env.Clock.Now.AddSeconds(waitTime), questChainType.entityId);
+						string notificationText = $"{Core.Service.GetLocalisedString(questType.summonsTitle)} - {Core.Service.GetLocalisedString(questType.summonsDescription)}";
+						character.summonsSlot.localNotification = SummonsNotification(notificationText, Core.Service.GetLocalisedString("SUMMONS_NOTIFICATION_ACTION"), Core.Env.Clock.Now.AddSeconds(waitTime), questChainType.entityId);
 						// The previous nags are cancelled by their stored ids, so at most one day
 						// nag and one week nag are pending across all characters.
-						string text = Core.Env.DiskStorage.Get("SUMMONS_NOTIFICATION_DAY_NAG");
-						if (!string.IsNullOrEmpty(text))
+						string dayNagId = Core.Env.DiskStorage.Get("SUMMONS_NOTIFICATION_DAY_NAG");
+						if (!string.IsNullOrEmpty(dayNagId))
 						{
-							Core.Env.LocalNotifier.removeNotification(text);
+							Core.Env.LocalNotifier.removeNotification(dayNagId);
 						}
-						string text2 = Core.Env.DiskStorage.Get("SUMMONS_NOTIFICATION_WEEK_NAG");
-						if (!string.IsNullOrEmpty(text2))
+						string weekNagId = Core.Env.DiskStorage.Get("SUMMONS_NOTIFICATION_WEEK_NAG");
+						if (!string.IsNullOrEmpty(weekNagId))
 						{
-							Core.Env.LocalNotifier.removeNotification(text2);
+							Core.Env.LocalNotifier.removeNotification(weekNagId);
 						}
 						// 86400 s is one day and 604800 s is seven days. Both count from now, not
 						// from when the summons becomes ready.
-						text = SummonsNotification(Core.Service.GetLocalisedString("SUMMONS_NOTIFICATION_DAY_NAG"), Core.Service.GetLocalisedString("SUMMONS_NOTIFICATION_ACTION"), Core.Env.Clock.Now.AddSeconds(86400.0), questChainType.entityId);
-						Core.Env.DiskStorage.Set("SUMMONS_NOTIFICATION_DAY_NAG", text);
-						text2 = SummonsNotification(Core.Service.GetLocalisedString("SUMMONS_NOTIFICATION_WEEK_NAG"), Core.Service.GetLocalisedString("SUMMONS_NOTIFICATION_ACTION"), Core.Env.Clock.Now.AddSeconds(604800.0), questChainType.entityId);
-						Core.Env.DiskStorage.Set("SUMMONS_NOTIFICATION_WEEK_NAG", text2);
+						dayNagId = SummonsNotification(Core.Service.GetLocalisedString("SUMMONS_NOTIFICATION_DAY_NAG"), Core.Service.GetLocalisedString("SUMMONS_NOTIFICATION_ACTION"), Core.Env.Clock.Now.AddSeconds(86400.0), questChainType.entityId);
+						Core.Env.DiskStorage.Set("SUMMONS_NOTIFICATION_DAY_NAG", dayNagId);
+						weekNagId = SummonsNotification(Core.Service.GetLocalisedString("SUMMONS_NOTIFICATION_WEEK_NAG"), Core.Service.GetLocalisedString("SUMMONS_NOTIFICATION_ACTION"), Core.Env.Clock.Now.AddSeconds(604800.0), questChainType.entityId);
+						Core.Env.DiskStorage.Set("SUMMONS_NOTIFICATION_WEEK_NAG", weekNagId);
 					}
 					return true;
 				}
@@ -159,11 +159,11 @@ namespace MelviNex.Services.Data
 			QuestChainType result = null;
 			// This is lazy, so Count and Math.Random each re-run the filter. Finished chains and
 			// chains whose next quest is out of level range are excluded.
-			IEnumerable<QuestChainData> enumerable = from a in character.activeChains
+			IEnumerable<QuestChainData> continuableChains = from a in character.activeChains
 				where !a.allQuestsComplete && a.GetNext().quest.entity.isInLevelRange(character.level)
 				select a;
-			bool flag = enumerable.Count() > 0;
-			if (!flag)
+			bool hasContinuableChains = continuableChains.Count() > 0;
+			if (!hasContinuableChains)
 			{
 				Core.Env.Logger.Log("We have no chains we can continue with, let's pick one");
 				// With nothing to continue, a new chain is taken only while unfinished chains
@@ -192,11 +192,11 @@ namespace MelviNex.Services.Data
 				if (Core.Env.Random.Range(0, MaxActiveChains) >= character.activeChains.Where((QuestChainData q) => !q.allQuestsComplete).Count())
 				{
 					Core.Env.Logger.Log("We've decided to pick a new chain instead of an existing");
-					QuestChainType questChainType2 = SelectNewQuestChain(character);
-					if (questChainType2 != null)
+					QuestChainType newQuestChain = SelectNewQuestChain(character);
+					if (newQuestChain != null)
 					{
-						Core.Env.Logger.Log("Picked the new chain " + questChainType2.name);
-						result = questChainType2;
+						Core.Env.Logger.Log("Picked the new chain " + newQuestChain.name);
+						result = newQuestChain;
 					}
 					else
 					{
@@ -206,7 +206,7 @@ namespace MelviNex.Services.Data
 				// If no new chain was wanted or found, a random continuable chain is used instead.
 				if (result == null)
 				{
-					result = Core.Helpers.Math.Random(enumerable).questChain;
+					result = Core.Helpers.Math.Random(continuableChains).questChain;
 					Core.Env.Logger.Log("We aren't using a new chain, let's just run with " + result.name);
 				}
 			}
@@ -252,21 +252,20 @@ namespace MelviNex.Services.Data
 		}
 
 		/// <summary>
-		/// timeDelay is an absolute fire time. The returned id is what removeNotification later
+		/// fireTime is an absolute fire time. The returned id is what removeNotification later
 		/// takes, and the chain id travels in the payload under "questChainId".
 		/// </summary>
-		private static string SummonsNotification(string notificationText, string actionText, DateTime timeDelay, string questID)
+		private static string SummonsNotification(string notificationText, string actionText, DateTime fireTime, string questID)
 		{
 			Notification notification = new Notification
 			{
-				time = timeDelay,
+				time = fireTime,
 				action = actionText,
 				text = notificationText,
 				badgeCount = 0
 			};
 			notification.data["questChainId"] = questID;
-			string result = Core.Env.LocalNotifier.scheduleLocalNotification(notification);
-			return result;
+			return Core.Env.LocalNotifier.scheduleLocalNotification(notification);
 		}
 
 		/// <summary>
@@ -331,16 +330,16 @@ namespace MelviNex.Services.Data
 			{
 				return null;
 			}
-			IEnumerable<QuestChainType> values = Core.Env.DataSet.GetSet<QuestChainType>().HasQuests().InLevelRange(character.level)
+			IEnumerable<QuestChainType> candidateChains = Core.Env.DataSet.GetSet<QuestChainType>().HasQuests().InLevelRange(character.level)
 				.IsNotActiveChain(character)
 				.MeetsClassRestriction(character.characterClass);
 			// Null when no chain has quests, fits the level, is not already active and meets the
 			// class restriction.
-			if (values.Count() == 0)
+			if (candidateChains.Count() == 0)
 			{
 				return null;
 			}
-			return Core.Helpers.Math.Random(values);
+			return Core.Helpers.Math.Random(candidateChains);
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace MelviNex.Services.Remoting
 		/// <summary>
 		/// Gets the private profile url
 		/// </summary>
-		private string PrivateProfileUrl {
+		private string PublicProfileUrlFormat {
 			get {
 				return GameProperties.Instance.server.profileStoreUrl;
 			}
@@ -175,7 +175,7 @@ namespace MelviNex.Services.Remoting
 							Env.Logger.LogWarning("Could not connect to the server to update friend " + closureFriend.profileId);
 						}
 					},
-					string.Format(PrivateProfileUrl, closureFriend.publicToken));
+					string.Format(PublicProfileUrlFormat, closureFriend.publicToken));
 				}
 			}
 				Env.Logger.LogInfo("Friend update requests started");
