@@ -180,7 +180,7 @@ public abstract class AI : MonoBehaviour
 	void Flee(Actor a_actor)
 	{
 		SpawnRoom spawnRoom = Encounter.SpawnRoom;
-		Vector3 fleeOffset = Actor.SpawnPoint.transform.position;
+		Vector3 fleeDestination = Actor.SpawnPoint.transform.position;
 		
 		if (spawnRoom.IsActorInRoom(Actor))
 		{
@@ -193,16 +193,16 @@ public abstract class AI : MonoBehaviour
 			float z = ((Mathf.Cos(angle)*direction.x) + (Mathf.Sin(angle)*direction.z));
 			
 			direction = new Vector3(x, 0.0f, z);
-			fleeOffset = transform.position + direction * FleeDistance;
+			fleeDestination = transform.position + direction * FleeDistance;
 
-			Vector3 localPosition = spawnRoom.transform.InverseTransformPoint(fleeOffset);
+			Vector3 localPosition = spawnRoom.transform.InverseTransformPoint(fleeDestination);
 
 			if (!spawnRoom.Bounds.Contains(localPosition))
 			{
 				float dist = Mathf.Sqrt(spawnRoom.Bounds.SqrDistance(localPosition));
 
 				// A point 2 units outside the bounds shortens the 5-unit move to 3.
-				fleeOffset = transform.position + direction * (FleeDistance - dist);
+				fleeDestination = transform.position + direction * (FleeDistance - dist);
 			}
 		}
 		else
@@ -212,7 +212,7 @@ public abstract class AI : MonoBehaviour
 			Invoke("OnFleeExpired", FleeDuration);
 		}
 		
-		Actor.MoveTo(fleeOffset);
+		Actor.MoveTo(fleeDestination);
 		m_isFleeing = true;
 	}
 

@@ -43,10 +43,10 @@ public class AbilityButton : MonoBehaviour
         {
             if (m_tier != null)
             {
-                Color level = new Color(1f,1f,1f, value ? 0.25f : 1f);
-                if (m_icon != null && level != m_icon.Sprite.Color)
+                Color tint = new Color(1f,1f,1f, value ? 0.25f : 1f);
+                if (m_icon != null && tint != m_icon.Sprite.Color)
                 {
-                    m_icon.Sprite.Color = level;
+                    m_icon.Sprite.Color = tint;
                 }
             }
         }

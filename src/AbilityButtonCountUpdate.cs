@@ -12,16 +12,16 @@ public class AbilityButtonCountUpdate : MonoBehaviour
     void OnEnable()
     {
         // Get the localised base string for this, then append the number of abilities to this
-        string atText = Core.Service.GetLocalisedString("ABILITIES");
-        int apts = Core.Service.Data.GameState.Profile.activeCharacter.abilityPoints;
+        string label = Core.Service.GetLocalisedString("ABILITIES");
+        int abilityPoints = Core.Service.Data.GameState.Profile.activeCharacter.abilityPoints;
         // Zero or negative points show the bare label. Example: 3 points appends " (3)".
-        if (apts > 0)
+        if (abilityPoints > 0)
         {
-            atText += " (" + apts + ")";
+            label += " (" + abilityPoints + ")";
         }
         if (m_text != null)
         {
-            m_text.Text = atText;
+            m_text.Text = label;
         }
     }
 }

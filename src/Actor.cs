@@ -437,12 +437,12 @@ public class Actor : MonoBehaviour
 	{
 		if( Destroyable.health > 0 && amount > 0 )
 		{
-			float healthBefore = Destroyable.health / ( float )Destroyable.maxHealth;
-			float healthAfter = Mathf.Floor( ( Destroyable.health + amount ) / ( float )Destroyable.maxHealth / 0.2f );
-			float healthBeforeFloored = Mathf.Floor( healthBefore / 0.2f );
-			if( healthAfter != healthBeforeFloored )
+			float healthNow = Destroyable.health / ( float )Destroyable.maxHealth;
+			float bandBeforeHit = Mathf.Floor( ( Destroyable.health + amount ) / ( float )Destroyable.maxHealth / 0.2f );
+			float bandNow = Mathf.Floor( healthNow / 0.2f );
+			if( bandBeforeHit != bandNow )
 			{
-				EffectSet.SendEvent( "damage_inc", Model.EffectSource, 1 - ( healthBefore * 0.75f ) );
+				EffectSet.SendEvent( "damage_inc", Model.EffectSource, 1 - ( healthNow * 0.75f ) );
 			}
 		}
 	}

@@ -70,8 +70,7 @@ public class ActorAbilities : MonoBehaviour
 		// powerRegenMultiplier; a rate of zero skips the call.
 		if ((float)powerRegenRate != 0.0f)
 		{
-			var power = (float)powerRegenRate * Time.fixedDeltaTime;
-			GivePower(power);
+			GivePower((float)powerRegenRate * Time.fixedDeltaTime);
 		}
 	}
 	#endregion

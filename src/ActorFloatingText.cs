@@ -89,9 +89,9 @@ public class ActorFloatingText
         // Only a positive heal total is shown; zero or a negative sum shows nothing.
         if (m_heal > 0f)
         {
-            FloatingText.Category category2 = (!m_isPlayer) ? FloatingText.Category.Healing : FloatingText.Category.PlayerHealing;
-            FloatingText floatingText2 = FloatingTextManager.Instance.Create(category2, FloatingTextPosition);
-            floatingText2.Text = Mathf.CeilToInt(m_heal).ToString();
+            FloatingText.Category healCategory = (!m_isPlayer) ? FloatingText.Category.Healing : FloatingText.Category.PlayerHealing;
+            FloatingText healText = FloatingTextManager.Instance.Create(healCategory, FloatingTextPosition);
+            healText.Text = Mathf.CeilToInt(m_heal).ToString();
             m_heal = 0f;
         }
     }

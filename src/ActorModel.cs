@@ -457,37 +457,37 @@ public class ActorModel : MonoBehaviour, IEffectSource, IAttachable
 			{
 				if (templateChild.collider != null)
 				{
-					var modelSidekick = modelChild.gameObject.GetComponent<Collider>();
-					if (!modelSidekick)
+					var modelCollider = modelChild.gameObject.GetComponent<Collider>();
+					if (!modelCollider)
 					{
-						modelSidekick = modelChild.gameObject.AddComponent(templateChild.collider.GetType()) as Collider;
+						modelCollider = modelChild.gameObject.AddComponent(templateChild.collider.GetType()) as Collider;
 						// Only added components are pushed, so components already on the model are
 						// overwritten but survive RemoveRagdoll.
-						m_ragdollComponents.Push(modelSidekick);
+						m_ragdollComponents.Push(modelCollider);
 					}
 					
-					modelSidekick.material = templateChild.collider.material;
+					modelCollider.material = templateChild.collider.material;
 					
-					if (modelSidekick is BoxCollider)
+					if (modelCollider is BoxCollider)
 					{
-						var modelBox = modelSidekick as BoxCollider;
+						var modelBox = modelCollider as BoxCollider;
 						var templateBox = templateChild.collider as BoxCollider;
 						modelBox.center = templateBox.center;
 						modelBox.extents = templateBox.extents;
 						modelBox.size = templateBox.size;
 					}
-					else if (modelSidekick is CapsuleCollider)
+					else if (modelCollider is CapsuleCollider)
 					{
-						var modelCapsule = modelSidekick as CapsuleCollider;
+						var modelCapsule = modelCollider as CapsuleCollider;
 						var templateCapsule = templateChild.collider as CapsuleCollider;
 						modelCapsule.center = templateCapsule.center;
 						modelCapsule.direction = templateCapsule.direction;
 						modelCapsule.height = templateCapsule.height;
 						modelCapsule.radius = templateCapsule.radius;
 					}
-					else if (modelSidekick is SphereCollider)
+					else if (modelCollider is SphereCollider)
 					{
-						var modelSphere = modelSidekick as SphereCollider;
+						var modelSphere = modelCollider as SphereCollider;
 						var templateSphere = templateChild.collider as SphereCollider;
 						modelSphere.center = templateSphere.center;
 						modelSphere.radius = templateSphere.radius;
@@ -500,47 +500,47 @@ public class ActorModel : MonoBehaviour, IEffectSource, IAttachable
 				
 				if (templateChild.rigidbody != null)
 				{
-					var modelSidekick = modelChild.gameObject.GetComponent<Rigidbody>();
-					if (!modelSidekick)
+					var modelRigidbody = modelChild.gameObject.GetComponent<Rigidbody>();
+					if (!modelRigidbody)
 					{
-						modelSidekick = modelChild.gameObject.AddComponent<Rigidbody>();
-						m_ragdollComponents.Push(modelSidekick);
+						modelRigidbody = modelChild.gameObject.AddComponent<Rigidbody>();
+						m_ragdollComponents.Push(modelRigidbody);
 					}
 					
 					var templateRigidbody = templateChild.rigidbody;
-					modelSidekick.mass = templateRigidbody.mass;
-					modelSidekick.drag = templateRigidbody.drag;
-					modelSidekick.angularDrag = templateRigidbody.angularDrag;
-					modelSidekick.useGravity = templateRigidbody.useGravity;
-					modelSidekick.isKinematic = templateRigidbody.isKinematic;
-					modelSidekick.interpolation = templateRigidbody.interpolation;
-					modelSidekick.collisionDetectionMode = templateRigidbody.collisionDetectionMode;
-					modelSidekick.constraints = templateRigidbody.constraints;
+					modelRigidbody.mass = templateRigidbody.mass;
+					modelRigidbody.drag = templateRigidbody.drag;
+					modelRigidbody.angularDrag = templateRigidbody.angularDrag;
+					modelRigidbody.useGravity = templateRigidbody.useGravity;
+					modelRigidbody.isKinematic = templateRigidbody.isKinematic;
+					modelRigidbody.interpolation = templateRigidbody.interpolation;
+					modelRigidbody.collisionDetectionMode = templateRigidbody.collisionDetectionMode;
+					modelRigidbody.constraints = templateRigidbody.constraints;
 				}
 				
 				if (templateChild.GetComponent<CharacterJoint>())
 				{
-					var modelSidekick = modelChild.gameObject.GetComponent<CharacterJoint>();
-					if (!modelSidekick)
+					var modelJoint = modelChild.gameObject.GetComponent<CharacterJoint>();
+					if (!modelJoint)
 					{
-						modelSidekick = modelChild.gameObject.AddComponent<CharacterJoint>();
-						m_ragdollComponents.Push(modelSidekick);
+						modelJoint = modelChild.gameObject.AddComponent<CharacterJoint>();
+						m_ragdollComponents.Push(modelJoint);
 					}
 					
 					var templateJoint = templateChild.GetComponent<CharacterJoint>();
-					modelSidekick.highTwistLimit = templateJoint.highTwistLimit;
-					modelSidekick.lowTwistLimit = templateJoint.lowTwistLimit;
-					modelSidekick.rotationDrive = templateJoint.rotationDrive;
-					modelSidekick.swing1Limit = templateJoint.swing1Limit;
-					modelSidekick.swing2Limit = templateJoint.swing2Limit;
-					modelSidekick.swingAxis = templateJoint.swingAxis;
-					modelSidekick.targetAngularVelocity = templateJoint.targetAngularVelocity;
-					modelSidekick.targetRotation = templateJoint.targetRotation;
+					modelJoint.highTwistLimit = templateJoint.highTwistLimit;
+					modelJoint.lowTwistLimit = templateJoint.lowTwistLimit;
+					modelJoint.rotationDrive = templateJoint.rotationDrive;
+					modelJoint.swing1Limit = templateJoint.swing1Limit;
+					modelJoint.swing2Limit = templateJoint.swing2Limit;
+					modelJoint.swingAxis = templateJoint.swingAxis;
+					modelJoint.targetAngularVelocity = templateJoint.targetAngularVelocity;
+					modelJoint.targetRotation = templateJoint.targetRotation;
 					
-					modelSidekick.anchor = templateJoint.anchor;
-					modelSidekick.axis = templateJoint.axis;
-					modelSidekick.breakForce = templateJoint.breakForce;
-					modelSidekick.breakTorque = templateJoint.breakTorque;
+					modelJoint.anchor = templateJoint.anchor;
+					modelJoint.axis = templateJoint.axis;
+					modelJoint.breakForce = templateJoint.breakForce;
+					modelJoint.breakTorque = templateJoint.breakTorque;
 					
 					// The connected body is found by walking up from the current model node to a
 					// node named like the template's connected body; if none matches,
@@ -548,7 +548,7 @@ public class ActorModel : MonoBehaviour, IEffectSource, IAttachable
 					var modelConnectedNode = FindAssociatedNodeAscending(a_model, templateJoint.connectedBody.transform);
 					if (modelConnectedNode != null)
 					{
-						modelSidekick.connectedBody = modelConnectedNode.rigidbody;
+						modelJoint.connectedBody = modelConnectedNode.rigidbody;
 					}
 				}
 				

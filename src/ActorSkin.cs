@@ -60,10 +60,10 @@ public class ActorSkin : MonoBehaviour {
             }
             // Only children of accessory nodes are destroyed, so each call replaces the previous
             // skin's accessories instead of stacking them.
-            foreach (Transform accessories in node.transform) {
+            foreach (Transform accessory in node.transform) {
                 // Destroy is deferred to the end of the frame, so the old accessories still exist
                 // while the new ones are added below.
-                Destroy(accessories.gameObject);
+                Destroy(accessory.gameObject);
             }
         }
         if (m_accessories == null) {

@@ -104,21 +104,21 @@ public class AdManager : MonoBehaviour {
 			return false;
 		}
 		
-		MarketingType input = Core.Service.Data.MarketingService.GetNextOfType<T>();
-		if (input == null)
+		MarketingType marketing = Core.Service.Data.MarketingService.GetNextOfType<T>();
+		if (marketing == null)
 		{
 			Env.Logger.Log("No marketing found for ad (" + a_advert.name + ")");
 			return false;
 		}
 		
-		if (input.imageUrl == null)
+		if (marketing.imageUrl == null)
 		{
 			Env.Logger.Log("No image url found for ad (" + a_advert.name + ")");
 			return false;
 		}
 		
-		Env.Logger.Log("Showing " + input.entityId + " ad (" + a_advert.name + ")");
-		a_advert.ShowAd(input, a_showActionButton, a_isVerifying);
+		Env.Logger.Log("Showing " + marketing.entityId + " ad (" + a_advert.name + ")");
+		a_advert.ShowAd(marketing, a_showActionButton, a_isVerifying);
 		return true;
 	}
 
@@ -132,9 +132,9 @@ public class AdManager : MonoBehaviour {
 		return ShowAd<T>(m_advertFullScreen, a_showActionButton, a_isVerifying);
 	}
 	
-	public bool ShowFullScreen(bool a_showActionButton = false, bool loadOnEvent = false)
+	public bool ShowFullScreen(bool a_showActionButton = false, bool a_isVerifying = false)
 	{
-		return ShowFullScreen<MarketingType>(a_showActionButton, loadOnEvent);
+		return ShowFullScreen<MarketingType>(a_showActionButton, a_isVerifying);
 	}
 	
 	private string SetLocalReminder(MarketingType marketingType)

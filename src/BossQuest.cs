@@ -35,9 +35,9 @@ public class BossQuest : Quest
 			m_encounterType = BossQuestType.bossEncounterVariations.OrderBy(e => e.entity.level).FirstOrDefault();
 		}
 
-		foreach(var actor in m_encounterType.actors.Select(a => a.entity.category))
+		foreach(var category in m_encounterType.actors.Select(a => a.entity.category))
 		{
-			AddActorCategoryToWhiteList(actor);
+			AddActorCategoryToWhiteList(category);
 		}
 	}
 

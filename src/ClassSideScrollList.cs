@@ -301,12 +301,12 @@ public class ClassSideScrollList : MonoBehaviour
             else
             {
                 // Create character
-                CharacterData cd = Service.Data.CharacterManager.CreateAndAddToProfile(classType, m_difficultySelect.SelectedDifficulty);
+                CharacterData character = Service.Data.CharacterManager.CreateAndAddToProfile(classType, m_difficultySelect.SelectedDifficulty);
 
                 // A null result skips activation and quest loading, leaving the screen unchanged.
-                if (cd != null)
+                if (character != null)
                 {
-                    Service.Data.CharacterManager.SetActive(cd);
+                    Service.Data.CharacterManager.SetActive(character);
                     Service.Data.GameState.Commit( CommitPolicyType.CreateCharacter );
 
                     QuestData activeQuest = Service.Data.SummonsManager.GetActiveQuest(Service.Data.GameState.Profile.activeCharacter);
@@ -359,11 +359,11 @@ public class ClassSideScrollList : MonoBehaviour
     {
         if (a_item != null)
         {
-            ClassType item = a_item.ClassType;
+            ClassType classType = a_item.ClassType;
 
-            if (item != null)
+            if (classType != null)
             {
-                UpdateClass(item);
+                UpdateClass(classType);
             }
             else if (a_item.FutureClassType != null)
             {

@@ -82,7 +82,7 @@ public class CoreController : MonoBehaviour, ICallbackDispatcher, IJobManager {
 		
         DontDestroyOnLoad(this);
 		
-		OnDataLoadComplete += HandleHandleOnDataLoadComplete;
+		OnDataLoadComplete += HandleOnDataLoadComplete;
 		
 		Env.Reset();
 		
@@ -93,31 +93,31 @@ public class CoreController : MonoBehaviour, ICallbackDispatcher, IJobManager {
         ));
 
 #if UNITY_IPHONE || UNITY_ANDROID
-		IFacebookClient f = new iOSFacebookClient (facebookAppId);
-        ILocalNotifier l = new AndroidLocalNotifier ();
+		IFacebookClient facebookClient = new iOSFacebookClient (facebookAppId);
+        ILocalNotifier localNotifier = new AndroidLocalNotifier ();
 #else
-		IFacebookClient f = new EditorFacebookClient (facebookAppId);
-        ILocalNotifier l = new CoreLocalNotifier ();
+		IFacebookClient facebookClient = new EditorFacebookClient (facebookAppId);
+        ILocalNotifier localNotifier = new CoreLocalNotifier ();
 #endif
 		
 #if UNITY_IPHONE
-		ITwitterClient t = new iOSTwitterClient(twitterConsumerKey, twitterConsumerSecret); 
+		ITwitterClient twitterClient = new iOSTwitterClient(twitterConsumerKey, twitterConsumerSecret); 
 #elif UNITY_ANDROID
-		ITwitterClient t = new AndroidTwitterClient(twitterConsumerKey, twitterConsumerSecret); 
+		ITwitterClient twitterClient = new AndroidTwitterClient(twitterConsumerKey, twitterConsumerSecret); 
 #else
-		ITwitterClient t = new EditorTwitterClient(twitterConsumerKey, twitterConsumerSecret);
+		ITwitterClient twitterClient = new EditorTwitterClient(twitterConsumerKey, twitterConsumerSecret);
 #endif
 		
 #if UNITY_IPHONE
-        ICloudStorage c = new iOsCloudStorage();
+        ICloudStorage cloudStorage = new iOsCloudStorage();
 #else
-        ICloudStorage c = new EditorCloudStorage();
+        ICloudStorage cloudStorage = new EditorCloudStorage();
 #endif
 		
 #if UNITY_IPHONE || UNITY_ANDROID
-		IReporting r = new iOSApsalarReporting();
+		IReporting reporting = new iOSApsalarReporting();
 #else
-		IReporting r = new EditorReporting();
+		IReporting reporting = new EditorReporting();
 #endif
 		
 #if UNITY_IPHONE
@@ -126,7 +126,7 @@ public class CoreController : MonoBehaviour, ICallbackDispatcher, IJobManager {
 		IRemoteNotificationsManager remotenotifications = new EditorRemoteNotificationsManager();
 #endif
 
-        Env.RegisterSystems(new SystemsFactory(new CoreSystems(this, this, l, f, t, r, c, remotenotifications)), clientVersion);
+        Env.RegisterSystems(new SystemsFactory(new CoreSystems(this, this, localNotifier, facebookClient, twitterClient, reporting, cloudStorage, remotenotifications)), clientVersion);
 		
 		if (!useGamePropertiesServerUrl)
 			MelviNexDataSet.SetServerUrl(MelviNexDataSet.ServerDefaultUrl);
@@ -137,7 +137,7 @@ public class CoreController : MonoBehaviour, ICallbackDispatcher, IJobManager {
 		Callbacks = new Queue<CallbackData>();
 	}
 	
-	void HandleHandleOnDataLoadComplete (bool success) {
+	void HandleOnDataLoadComplete (bool success) {
 		Env.RemoteNotificationsManager.OnRemoteNotificationRegistrationStart += delegate {
 			Env.Logger.Log("Starting notification registration");
 		};

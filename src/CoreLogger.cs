@@ -19,16 +19,16 @@ public class CoreLogger : ILogger {
 			if (!includeTimestamp)
 				return string.Empty;
 			
-			string l = string.Empty;
+			string elapsed = string.Empty;
 			
-			DateTime d = DateTime.Now;
+			DateTime now = DateTime.Now;
 			if (lastTimestamp != null)
-				l = string.Format(" ({0}s)", (d - lastTimestamp.Value).TotalSeconds);
+				elapsed = string.Format(" ({0}s)", (now - lastTimestamp.Value).TotalSeconds);
 			
-			lastTimestamp = d;
+			lastTimestamp = now;
 			
 			// "hh" is the 12-hour clock, and no AM/PM marker is added.
-			return d.ToString("dd/MM/yy hh:mm:ss.fff") + l + " - ";
+			return now.ToString("dd/MM/yy hh:mm:ss.fff") + elapsed + " - ";
 		}
 	}
 	

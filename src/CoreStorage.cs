@@ -76,9 +76,9 @@ public class CoreStorage : IStorage {
 		
 		string val = this.Get(key);
 		
-		bool i = false;
-		if (bool.TryParse(val, out i))
-			return i;
+		bool parsed = false;
+		if (bool.TryParse(val, out parsed))
+			return parsed;
 		
 		return null;
 	}

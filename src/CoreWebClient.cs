@@ -67,7 +67,7 @@ public class CoreWebClient : IWebClient {
 	private static byte[] GetMultipartFormData(Dictionary<string, object> postParameters, string boundary)
     {
         Stream formDataStream = new System.IO.MemoryStream();
-		bool needsCLRF = false;
+		bool needsCRLF = false;
 		
 		Encoding encoding = Encoding.UTF8;
     
@@ -75,10 +75,10 @@ public class CoreWebClient : IWebClient {
         {
 			// The CRLF goes before every part except the first, so it closes the previous part's
 			// content.
-			if (needsCLRF)
+			if (needsCRLF)
                 formDataStream.Write(encoding.GetBytes("\r\n"), 0, encoding.GetByteCount("\r\n"));
 
-            needsCLRF = true;
+            needsCRLF = true;
 			
 			
             if (param.Value is byte[])
@@ -188,17 +188,17 @@ public class CoreWebClient : IWebClient {
 	/// Copies a stream to its end in bufferSize chunks; a read that returns 0 marks the end.
 	/// </summary>
 	private byte [] ReadAllBytes(Stream stream, int bufferSize = 1024) {
-		MemoryStream ms = new MemoryStream();
-		byte [] d = new byte[bufferSize];
-		int r = 0;
+		MemoryStream result = new MemoryStream();
+		byte [] buffer = new byte[bufferSize];
+		int bytesRead = 0;
 		
 		do {
-			r = stream.Read(d, 0, bufferSize);
-			if (r > 0)
-				ms.Write(d, 0, r);
-		} while (r > 0);
+			bytesRead = stream.Read(buffer, 0, bufferSize);
+			if (bytesRead > 0)
+				result.Write(buffer, 0, bytesRead);
+		} while (bytesRead > 0);
 		
-		return ms.ToArray();
+		return result.ToArray();
 	}
 
 	public byte[] GetBytes (string url) {

@@ -43,7 +43,7 @@ public class HeroSymbol : MonoBehaviour
     /// Lerps the alpha over half a second after the delay. The loop exits before timer reaches the
     /// duration, so the final step does not land exactly on the end alpha.
     /// </summary>
-    private IEnumerator FadeSymbol(bool inOut, float delay)
+    private IEnumerator FadeSymbol(bool fadeIn, float delay)
     {
         m_symbol.renderer.enabled = true;
         float delayTimer = 0f;
@@ -58,7 +58,7 @@ public class HeroSymbol : MonoBehaviour
         float timer = 0f;
 
         Color startColour = m_symbol.Sprite.Color;
-        Color endColour = inOut ? new Color(m_symbol.Sprite.Color.r, m_symbol.Sprite.Color.g, m_symbol.Sprite.Color.b, 1f) : new Color(m_symbol.Sprite.Color.r, m_symbol.Sprite.Color.g, m_symbol.Sprite.Color.b, 0f);
+        Color endColour = fadeIn ? new Color(m_symbol.Sprite.Color.r, m_symbol.Sprite.Color.g, m_symbol.Sprite.Color.b, 1f) : new Color(m_symbol.Sprite.Color.r, m_symbol.Sprite.Color.g, m_symbol.Sprite.Color.b, 0f);
 
         while (timer < duration)
         {

@@ -190,7 +190,7 @@ public class InputManager : MonoBehaviour
 
 		float distance = Mathf.Infinity;
 		Ray r = GameManager.Instance.playerCamera.ScreenPointToRay(screenPos);
-		bool hit = plane.Raycast(r, out distance);
+		plane.Raycast(r, out distance);
 		Vector3 screenPosWorldPt = r.GetPoint(distance);
 
 		NavMeshHit navHit;
@@ -474,8 +474,7 @@ public class InputManager : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		UIManager uiManager = UIManager.instance;
-		uiManager.AddMouseTouchPtrListener(HandleInput);
+		UIManager.instance.AddMouseTouchPtrListener(HandleInput);
 		
 		//combine targetable layermasks
 		targetableLayerMask = 0;

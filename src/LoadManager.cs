@@ -64,18 +64,18 @@ public class LoadManager : MonoBehaviour {
 
     public static void StartQuest(QuestData quest) {
         var playerProfile = Core.Service.Data.GameState.Profile;
-        var profile = playerProfile.activeCharacter;
+        var character = playerProfile.activeCharacter;
         
         // Each reporting step sends two events. This one carries quest, level and difficulty as
         // arguments. The next has the level appended to the event name, so level 7 gives
         // QuestStart followed by "7".
-        Core.Env.Reporting.Event(quest.isComplete ? ReportingEvents.QuestReplayStart : ReportingEvents.QuestStart, ReportingArgs.QuestId, quest.quest.entityId, ReportingArgs.PlayerLevel, profile.level.ToString(), ReportingArgs.PlayerDiffiulty, profile.difficulty.ToString());
+        Core.Env.Reporting.Event(quest.isComplete ? ReportingEvents.QuestReplayStart : ReportingEvents.QuestStart, ReportingArgs.QuestId, quest.quest.entityId, ReportingArgs.PlayerLevel, character.level.ToString(), ReportingArgs.PlayerDiffiulty, character.difficulty.ToString());
         // Must be set before the loader scene loads so its Start takes the new-quest branch.
         m_state = State.Start;
 
-        Core.Env.Reporting.Event((quest.isComplete ? ReportingEvents.QuestReplayStart : ReportingEvents.QuestStart) + profile.level.ToString(), ReportingArgs.PlayerDiffiulty, profile.difficulty.ToString());
+        Core.Env.Reporting.Event((quest.isComplete ? ReportingEvents.QuestReplayStart : ReportingEvents.QuestStart) + character.level.ToString(), ReportingArgs.PlayerDiffiulty, character.difficulty.ToString());
         // The result is not kept. Later steps reach the generator through QuestGenerator.Instance.
-        new QuestGenerator(playerProfile, profile, playerProfile.DrawManifestCard(quest), quest);
+        new QuestGenerator(playerProfile, character, playerProfile.DrawManifestCard(quest), quest);
         Application.LoadLevel("loader");
     }
 
@@ -85,14 +85,14 @@ public class LoadManager : MonoBehaviour {
     /// </summary>
     public static void CompleteQuest() {
         var playerProfile = Core.Service.Data.GameState.Profile;
-        var profile = playerProfile.activeCharacter;
+        var character = playerProfile.activeCharacter;
 
-        Core.Env.Reporting.Event(ReportingEvents.QuestCompleted, ReportingArgs.QuestId, QuestGenerator.Instance.questData.quest.entityId, ReportingArgs.PlayerLevel, profile.level.ToString(), ReportingArgs.PlayerDiffiulty, profile.difficulty.ToString());
-        Core.Env.Reporting.Event(ReportingEvents.QuestCompleted + profile.level.ToString(), ReportingArgs.PlayerDiffiulty, profile.difficulty.ToString());
+        Core.Env.Reporting.Event(ReportingEvents.QuestCompleted, ReportingArgs.QuestId, QuestGenerator.Instance.questData.quest.entityId, ReportingArgs.PlayerLevel, character.level.ToString(), ReportingArgs.PlayerDiffiulty, character.difficulty.ToString());
+        Core.Env.Reporting.Event(ReportingEvents.QuestCompleted + character.level.ToString(), ReportingArgs.PlayerDiffiulty, character.difficulty.ToString());
         m_state = State.Complete;
 
         // Transfer stash to profile
-        Player.Instance.Inventory.Stash.CopyTo(profile.stash);
+        Player.Instance.Inventory.Stash.CopyTo(character.stash);
 
         // Only an item reward that has a gold value is sold into the player's wallet.
         if(Quest.Instance.ItemRewardContainer != null)
@@ -104,37 +104,37 @@ public class LoadManager : MonoBehaviour {
         }
 
         // Transfer gold to profile
-        profile.gold += Player.Instance.Inventory.Gold;
+        character.gold += Player.Instance.Inventory.Gold;
 
         // Profile gold grows by picked-up gold plus the quest reward. For example, 120 picked up
         // and a reward of 50 adds 170.
-        profile.gold += Quest.Instance.GoldReward;
+        character.gold += Quest.Instance.GoldReward;
 
         // Zeroed after the transfer so a second transfer cannot add the same gold again.
         Player.Instance.Inventory.Gold = 0;
         Player.Instance.Inventory.IdentifyScrolls = 0;
         
         // Transfer inventory to profile
-        profile.paperDoll.items = new System.Collections.Generic.List<ItemData>(Player.Instance.Inventory.ItemData);
-        profile.newActiveAbilities.Clear();
+        character.paperDoll.items = new System.Collections.Generic.List<ItemData>(Player.Instance.Inventory.ItemData);
+        character.newActiveAbilities.Clear();
 
         // Transfer consumable kit
-        profile.consumables = new System.Collections.Generic.List<ConsumableData>(Player.Instance.Inventory.ConsumableData);
+        character.consumables = new System.Collections.Generic.List<ConsumableData>(Player.Instance.Inventory.ConsumableData);
         // The saved quantity of each consumable takes its transientQuantity.
-        profile.consumables.ForEach(c => c.quantity = c.transientQuantity);
+        character.consumables.ForEach(c => c.quantity = c.transientQuantity);
 
         // Reset xp & level-up tokens
-        profile.ResetXPLevelTokens();
+        character.ResetXPLevelTokens();
 
         // Flag quest as completed, but don't complete it twice
         var quest = QuestGenerator.Instance.questData;
         // A replayed quest skips follower return, social posts and class tracking.
         if(! quest.isComplete) {
             quest.Complete();
-            profile.CompleteQuest();
+            character.CompleteQuest();
 
             // Return follower to the pool
-            Core.Service.Data.SummonsManager.Complete(profile);
+            Core.Service.Data.SummonsManager.Complete(character);
             // Share on social network
             Core.Service.Remote.SocialService.PostToTimeline(quest);
 
@@ -142,23 +142,23 @@ public class LoadManager : MonoBehaviour {
             if(quest.questChain != null && quest.questChain.entity.quests.Last().entityId == quest.quest.entityId) {
                 // SingleOrDefault throws if more than one active chain matches and gives null when
                 // none does.
-                var chain = profile.activeChains.SingleOrDefault(c => c.questChain.entityId == quest.questChain.entityId);
+                var chain = character.activeChains.SingleOrDefault(c => c.questChain.entityId == quest.questChain.entityId);
                 if(chain != null) {
                     Core.Service.Remote.SocialService.PostToTimeline(chain);
                 }
             }
 
             // Class-based manifest challenges for example: complete the hellgate with each class on normal difficulty
-            if(profile.summonsSlot.isEmpty) {
-                switch(profile.difficulty) {
+            if(character.summonsSlot.isEmpty) {
+                switch(character.difficulty) {
                     case Difficulty.NORMAL:
-                        if(! playerProfile.finishedClassesNormal.Contains(profile.characterClass)) {
-                            playerProfile.finishedClassesNormal.Add(profile.characterClass);
+                        if(! playerProfile.finishedClassesNormal.Contains(character.characterClass)) {
+                            playerProfile.finishedClassesNormal.Add(character.characterClass);
                         }
                         break;
                     case Difficulty.HARD:
-                        if(! playerProfile.finishedClassesHell.Contains(profile.characterClass)) {
-                            playerProfile.finishedClassesHell.Add(profile.characterClass);
+                        if(! playerProfile.finishedClassesHell.Contains(character.characterClass)) {
+                            playerProfile.finishedClassesHell.Add(character.characterClass);
                         }
                         break;
                 }
@@ -179,10 +179,10 @@ public class LoadManager : MonoBehaviour {
     /// </summary>
     public static void FailQuest() {
         var playerProfile = Core.Service.Data.GameState.Profile;
-        var profile = playerProfile.activeCharacter;
+        var character = playerProfile.activeCharacter;
 
-        Core.Env.Reporting.Event(ReportingEvents.QuestFailed, ReportingArgs.QuestId, QuestGenerator.Instance.questData.quest.entityId, ReportingArgs.PlayerLevel, profile.level.ToString(), ReportingArgs.PlayerDiffiulty, profile.difficulty.ToString());
-        Core.Env.Reporting.Event(ReportingEvents.QuestFailed + profile.level.ToString(), ReportingArgs.PlayerDiffiulty, profile.difficulty.ToString());
+        Core.Env.Reporting.Event(ReportingEvents.QuestFailed, ReportingArgs.QuestId, QuestGenerator.Instance.questData.quest.entityId, ReportingArgs.PlayerLevel, character.level.ToString(), ReportingArgs.PlayerDiffiulty, character.difficulty.ToString());
+        Core.Env.Reporting.Event(ReportingEvents.QuestFailed + character.level.ToString(), ReportingArgs.PlayerDiffiulty, character.difficulty.ToString());
         m_state = State.Fail;
         Destroy(Quest.Instance.gameObject);
         Application.LoadLevel("loader");
@@ -198,12 +198,12 @@ public class LoadManager : MonoBehaviour {
         }
 
         var playerProfile = Core.Service.Data.GameState.Profile;
-        var profile = playerProfile.activeCharacter;
+        var character = playerProfile.activeCharacter;
 
         Destroy(Quest.Instance.gameObject);
         
         Core.Env.Reporting.Event(ReportingEvents.QuestRetried, ReportingArgs.QuestId, QuestGenerator.Instance.questData.quest.entityId);
-        Core.Env.Reporting.Event(ReportingEvents.QuestRetried + profile.level.ToString());
+        Core.Env.Reporting.Event(ReportingEvents.QuestRetried + character.level.ToString());
         Application.LoadLevel("loader");
     }
 

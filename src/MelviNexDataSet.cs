@@ -75,10 +75,10 @@ public static class MelviNexDataSet
                         }
                         else
                         {
-                            var dataSteam = new MemoryStream(bytes);
+                            var zipStream = new MemoryStream(bytes);
                             Env.Logger.Log("Downloaded " + bytes.Length + " bytes");
 
-                            var zip = ZipFile.Read(dataSteam);
+                            var zip = ZipFile.Read(zipStream);
                             if (!Env.File.DirectoryExists(dataPath))
                             {
                                 Env.Logger.Log("No datapath exists on the device, creating now");
@@ -132,7 +132,7 @@ public static class MelviNexDataSet
     }
 	
 	public static IDatabase New(string location,SourceType source,Func<string,string> jsonPreprocessor,Func<string,string> jsonPostprocessor) {
-		DB result=new DB(new IDataProvider[]{
+		return new DB(new IDataProvider[]{
 			// In order of dependency
 			new JsonProvider<CommitPolicySettings>(location,source,true,jsonPreprocessor,jsonPostprocessor),
 			new JsonProvider<GameProperties>(location,source,true,jsonPreprocessor,jsonPostprocessor),
@@ -177,6 +177,5 @@ public static class MelviNexDataSet
             new JsonProvider<SkinType>(location, source, true, jsonPreprocessor, jsonPostprocessor),
             new JsonProvider<RewardType>(location, source, true, jsonPreprocessor, jsonPostprocessor)
         });
-        return result;
     }
 }

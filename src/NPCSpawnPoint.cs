@@ -16,8 +16,7 @@ public class NPCSpawnPoint : SpawnPoint
         base.OnQueueActorInstance(actor);
         
         actor.gameObject.AddComponent<ProximitySensor>();
-        NPCInteractable npcInteractable = actor.gameObject.AddComponent<NPCInteractable>();
-        npcInteractable.SpawnTalkParticle(npcTalkParticle);
+        actor.gameObject.AddComponent<NPCInteractable>().SpawnTalkParticle(npcTalkParticle);
     }
     
     void OnDrawGizmos()

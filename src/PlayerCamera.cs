@@ -43,7 +43,7 @@ public class PlayerCamera : MonoBehaviour
                 float shortestSide = Mathf.Min(Screen.width, Screen.height);
                 // For example, 720 px at 320 dpi is 2.25 in, which is under the limit and gives
                 // the closest distance.
-                float shortestSideInInches = (float)(shortestSide / dpi);
+                float shortestSideInInches = shortestSide / dpi;
                 if (shortestSideInInches < 3.2)
                 {
                     return 0.0f;

@@ -60,9 +60,8 @@ public class ProtectArtifactQuest : Quest
         // case, become protected.
         goals = goalTargets.Where(t => ProtectArtifactQuestType.protectTargets.Any(g => string.Equals(g.targetName, t.protectTargetName, StringComparison.OrdinalIgnoreCase))).ToList();
     
-        foreach (var goal in goals)
+        foreach (var target in goals)
         {
-            ProtectionQuestTarget target = goal;
             Targetable t = target.gameObject.AddComponent<Targetable>();
             Destroyable d = target.gameObject.AddComponent<Destroyable>();
 

@@ -464,8 +464,7 @@ public class Quest : MonoBehaviour
 			rootRoom = rooms[ 0 ];
 		}
 
-		var go = new GameObject( "Spawn Graph" );
-		m_spawnGraph = go.AddComponent<SpawnGraph>();
+		m_spawnGraph = new GameObject( "Spawn Graph" ).AddComponent<SpawnGraph>();
 		m_spawnGraph.Setup( rootRoom, ref rooms );
 
 		return playerPos;

@@ -347,11 +347,11 @@ public class SkinShop : MonoBehaviour
 			m_text.Text = Service.GetLocalisedString("SKIN_EQUIP");
 			m_button.SetValueChangedDelegate(del);
 		}
-		public void Hide(bool tf)
+		public void Hide(bool hide)
 		{
-			m_button.Hide(tf);
-			m_text.Hide(tf);
-			m_goldSprite.Hide(tf);
+			m_button.Hide(hide);
+			m_text.Hide(hide);
+			m_goldSprite.Hide(hide);
 		}
 	}
 	#endregion

@@ -94,10 +94,10 @@ public class SpawnGraph : MonoBehaviour
         queue.Enqueue(m_startingNode);
         while (queue.Count > 0)
         {
-            var sg = queue.Dequeue();
-            m_sortedNodes.Add(sg);
-            var obj = sg.room.GetComponent<SnapObject>();
-            foreach (var snapNode in obj.nodes)
+            var node = queue.Dequeue();
+            m_sortedNodes.Add(node);
+            var snapObject = node.room.GetComponent<SnapObject>();
+            foreach (var snapNode in snapObject.nodes)
             {
                 if (snapNode.nodeType == SnapNode.NodeType.Building)
                 {
@@ -115,7 +115,7 @@ public class SpawnGraph : MonoBehaviour
                                 rooms.Remove(otherRoom);
                                 var link = new Link(snapNode, otherSnapNode, otherRoom);
                                 queue.Enqueue(link.node);
-                                sg.links.Add(link);
+                                node.links.Add(link);
                             }
                         }
                     }

@@ -103,8 +103,7 @@ public class SpawnPoint : MonoBehaviour
     /// </summary>
     public void QueueActor(MelviNex.DataEntities.ActorType actorType)
     {
-        QueuedSpawnPointActor queuedActor = new QueuedSpawnPointActor(actorType, this.transform);
-        m_queuedActors.Add(queuedActor);
+        m_queuedActors.Add(new QueuedSpawnPointActor(actorType, this.transform));
     }
 
     /// <summary>
@@ -115,8 +114,7 @@ public class SpawnPoint : MonoBehaviour
     public Actor SpawnActor(MelviNex.DataEntities.ActorType actorType)
     {
         // Spawn actors are only created on demand, this immediately spawns the first queued actor into the game world
-        QueuedSpawnPointActor queuedActor = new QueuedSpawnPointActor(actorType, this.transform);
-        m_queuedActors.Add(queuedActor);
+        m_queuedActors.Add(new QueuedSpawnPointActor(actorType, this.transform));
         return TrySpawn();
     }
 

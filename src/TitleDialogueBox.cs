@@ -78,10 +78,10 @@ public class TitleDialogueBox : MonoBehaviour
 	/// <summary>
 	/// Single-button variant. Button 1 is centred and button 2 is hidden with no delegate.
 	/// </summary>
-	public void ShowDialogueBox(string a_text, DialogueDelegate a_button1Action, string a_button1Text, bool isCancelable)
+	public void ShowDialogueBox(string a_text, DialogueDelegate a_button1Action, string a_button1Text, bool prioritise)
 	{
 		m_button1.transform.localPosition = m_button1DefaultPos.localPosition;
-		if (m_panel.State != UIBistateInteractiveState.On || isCancelable)
+		if (m_panel.State != UIBistateInteractiveState.On || prioritise)
 		{
 			m_text.Text = a_text;
 

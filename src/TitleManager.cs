@@ -66,12 +66,12 @@ public class TitleManager : MonoBehaviour {
         if(Core.Service.Data.GameState.ClientUpdateRequired) {
             restartRequired = true;
             Core.Service.Data.GameState.Commit(CommitPolicyType.LocalOnly);
-            dialogBox.ShowDialogueBox(String.Format(Core.Service.GetLocalisedString("CLIENT_UPDATE_REQUIRED")), CoreController.Instance.PerformClientUpdate, Core.Service.GetLocalisedString("UPDATE"), isCancelable: true);
+            dialogBox.ShowDialogueBox(String.Format(Core.Service.GetLocalisedString("CLIENT_UPDATE_REQUIRED")), CoreController.Instance.PerformClientUpdate, Core.Service.GetLocalisedString("UPDATE"), prioritise: true);
         }
         else if(Core.Service.Data.GameState.DataUpdateRequired) {
             restartRequired = true;
             Core.Service.Data.GameState.Commit(CommitPolicyType.LocalOnly);
-            dialogBox.ShowDialogueBox(String.Format(Core.Service.GetLocalisedString("DATA_UPDATE_REQUIRED")), CoreController.Instance.ResetToPreloader, Core.Service.GetLocalisedString("RESTART"), isCancelable: true);
+            dialogBox.ShowDialogueBox(String.Format(Core.Service.GetLocalisedString("DATA_UPDATE_REQUIRED")), CoreController.Instance.ResetToPreloader, Core.Service.GetLocalisedString("RESTART"), prioritise: true);
         }
         return restartRequired;
     }
@@ -144,7 +144,7 @@ public class TitleManager : MonoBehaviour {
                 if(Application.internetReachability != NetworkReachability.NotReachable && ! Core.Service.Data.GameState.BlockVerifyOnResume && ! Core.Service.Data.GameState.CommitInProgress && ! Core.Service.Data.GameState.ProfileCheckInProgress && ! Core.Service.Data.GameState.LinkToFacebookInProgress && TitleDialogueBox.Instance != null && AdManager.Instance != null) {
                     Core.Env.Logger.Log("OnApplicationPause_resume is triggering a ProfileCheck");
                     // The verifying dialog appears only when no full-screen advert is shown.
-                    if(! AdManager.Instance.ShowFullScreen(loadOnEvent: true)) {
+                    if(! AdManager.Instance.ShowFullScreen(a_isVerifying: true)) {
                         TitleDialogueBox.Instance.ShowDialogueBox(Core.Service.GetLocalisedString("VERIFYING_PROFILE"));
                     }
                     if(Core.Service.Data.GameState.Profile.activeCharacter != null) {

@@ -40,8 +40,8 @@ public class TitlePreLoader : MonoBehaviour
 		{
 			// A missing key counts as 0. The counter runs 0 to 5 and syncs when it reads 5, so
 			// with the threshold of 5 the sync falls on every sixth registered load.
-			int syncThreshold = PlayerPrefs.HasKey(iCloudSyncLoadThresholdKey) == true ? PlayerPrefs.GetInt(iCloudSyncLoadThresholdKey) : 0;
-			if (syncThreshold >= iCloudSyncLoadThreshold) {
+			int loadsSinceSync = PlayerPrefs.HasKey(iCloudSyncLoadThresholdKey) == true ? PlayerPrefs.GetInt(iCloudSyncLoadThresholdKey) : 0;
+			if (loadsSinceSync >= iCloudSyncLoadThreshold) {
 				Core.Env.Logger.Log ("Syncing with iCloud for regular maintenance");
 				if (m_statusText != null) {
 					m_statusText.Text = "Saving to iCloud...";
@@ -49,7 +49,7 @@ public class TitlePreLoader : MonoBehaviour
 				Core.Service.Data.GameState.SyncWithCloud();				
 				PlayerPrefs.SetInt(iCloudSyncLoadThresholdKey, 0);
 			} else {
-				PlayerPrefs.SetInt(iCloudSyncLoadThresholdKey, syncThreshold + 1);
+				PlayerPrefs.SetInt(iCloudSyncLoadThresholdKey, loadsSinceSync + 1);
 			}
 		}
 

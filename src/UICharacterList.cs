@@ -36,10 +36,10 @@ public class UICharacterList : MonoBehaviour
 		}
 
 		// & new character
-		var button2 = Instantiate(m_buttonPrefab) as UICharacterButton;
+		var newCharacterButton = Instantiate(m_buttonPrefab) as UICharacterButton;
 		// An index one past the last character marks the new-character entry.
-		button2.Initialise(Core.Service.GetLocalisedString(m_newCharacterStringKey), profile.characters.Count);
-		m_scrollList.AddItem(button2.gameObject);
+		newCharacterButton.Initialise(Core.Service.GetLocalisedString(m_newCharacterStringKey), profile.characters.Count);
+		m_scrollList.AddItem(newCharacterButton.gameObject);
 
 		m_scrollList.AddItemSnappedDelegate(OnSnap);
 		m_scrollList.RepositionItems();

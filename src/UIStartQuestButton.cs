@@ -98,10 +98,10 @@ public class UIStartQuestButton : MonoBehaviour {
 		if(slot.isReady) {
 			var character = Core.Service.Data.GameState.Profile.activeCharacter;
 			var questChain = slot.questChain;
-			var firstUnfinishedChain = character.activeChains.FirstOrDefault(c => c.questChain == questChain);
+			var activeChain = character.activeChains.FirstOrDefault(c => c.questChain == questChain);
 			// Takes the next quest of the character's active chain, or the first quest when the
 			// chain hasn't been started.
-			var quest = firstUnfinishedChain != null ? firstUnfinishedChain.GetNext().quest : questChain.entity.quests.First();
+			var quest = activeChain != null ? activeChain.GetNext().quest : questChain.entity.quests.First();
 			var chainName = Core.Service.GetLocalisedString(questChain.entity.name);
 			var questName = Core.Service.GetLocalisedString(quest.entity.name);
 			int index = questChain.entity.quests.FindIndex(qt => qt == quest);

@@ -25,10 +25,10 @@ public class VisitLocationQuest : Quest
         VisitLocationQuestGoal[] goalsArray = FindObjectsOfType(typeof(VisitLocationQuestGoal)) as VisitLocationQuestGoal[];
         // Only scene goals whose name matches a data goal, ignoring case, take part. Unmatched
         // scene goals get no components and never count.
-        goals = goalsArray.Where(go =>
+        goals = goalsArray.Where(sceneGoal =>
         {
 			return VisitLocationQuestType.goals.Any(goal => { 
-				return String.Equals(goal.goalName, go.goalName, StringComparison.OrdinalIgnoreCase); 
+				return String.Equals(goal.goalName, sceneGoal.goalName, StringComparison.OrdinalIgnoreCase); 
 			}); 
 		}).ToList();
 		
@@ -46,10 +46,10 @@ public class VisitLocationQuest : Quest
             Targetable t = g.gameObject.AddComponent<Targetable>();
             t.radius = 2.0f;
             
-			Interactable i = g.gameObject.AddComponent<Interactable>();
-			if (i != null)
+			Interactable interactable = g.gameObject.AddComponent<Interactable>();
+			if (interactable != null)
 			{
-				i.OnInteractableEvent += interactable_OnInteractableEvent;
+				interactable.OnInteractableEvent += interactable_OnInteractableEvent;
 			}
 			else
 			{
