@@ -60,18 +60,19 @@ public class ActorSkin : MonoBehaviour {
             }
             // Only children of accessory nodes are destroyed, so each call replaces the previous
             // skin's accessories instead of stacking them.
-            foreach (Transform accessories in node.transform) {
+            foreach (Transform accessory in node.transform) {
                 // Destroy is deferred to the end of the frame, so the old accessories still exist
                 // while the new ones are added below.
-                Destroy(accessories.gameObject);
+                Destroy(accessory.gameObject);
             }
         }
         if (m_accessories == null) {
             return;
         }
         foreach (SkinAccessory accessory in m_accessories) {
-            Transform parent =
-                a_actorModel.attachNodes.FirstOrDefault(n => n.name == accessory.NodeName).transform;
+            ActorModel.AttachNode attachNode =
+                a_actorModel.attachNodes.FirstOrDefault(n => n.name == accessory.NodeName);
+            Transform parent = attachNode != null ? attachNode.transform : null;
             if (parent == null) {
                 Debug.LogError("Could not find accessory node " + accessory.NodeName + " for " +
                                a_actorModel.transform.name);

@@ -43,7 +43,8 @@ public class CoreStorage : IStorage {
 		if (!HasKey(key))
 			return null;
 		
-		return GetValue(key).ToString();
+		object value = GetValue(key);
+		return value != null ? value.ToString() : null;
 	}
 	public int? GetInt (string key) {
 		if (!HasKey(key))
@@ -75,9 +76,9 @@ public class CoreStorage : IStorage {
 		
 		string val = this.Get(key);
 		
-		bool i = false;
-		if (bool.TryParse(val, out i))
-			return i;
+		bool parsed = false;
+		if (bool.TryParse(val, out parsed))
+			return parsed;
 		
 		return null;
 	}

@@ -25,16 +25,18 @@ public class VisitLocationQuest : Quest
         VisitLocationQuestGoal[] goalsArray = FindObjectsOfType(typeof(VisitLocationQuestGoal)) as VisitLocationQuestGoal[];
         // Only scene goals whose name matches a data goal, ignoring case, take part. Unmatched
         // scene goals get no components and never count.
-        goals = goalsArray.Where(go =>
+        goals = goalsArray.Where(sceneGoal =>
         {
 			return VisitLocationQuestType.goals.Any(goal => { 
-				return String.Equals(goal.goalName, go.goalName, StringComparison.OrdinalIgnoreCase); 
+				return String.Equals(goal.goalName, sceneGoal.goalName, StringComparison.OrdinalIgnoreCase); 
 			}); 
 		}).ToList();
 		
-		// The total comes from the matched scene objects, not from the data list. Two scene
-		// objects sharing one matching name both count.
-		totalGoals = goals.Count;
+		// Unordered, the total comes from the matched scene objects and two scene objects sharing
+		// one matching name both count. Ordered, it is the data goals that have a scene object.
+		totalGoals = VisitLocationQuestType.ordered
+			? VisitLocationQuestType.goals.Count(dg => goals.Any(g => String.Equals(dg.goalName, g.goalName, StringComparison.OrdinalIgnoreCase)))
+			: goals.Count;
         
         Debug.LogWarning(String.Format("This number goals {0}: ", totalGoals));
 
@@ -44,10 +46,10 @@ public class VisitLocationQuest : Quest
             Targetable t = g.gameObject.AddComponent<Targetable>();
             t.radius = 2.0f;
             
-			Interactable i = g.gameObject.AddComponent<Interactable>();
-			if (i != null)
+			Interactable interactable = g.gameObject.AddComponent<Interactable>();
+			if (interactable != null)
 			{
-				i.OnInteractableEvent += interactable_OnInteractableEvent;
+				interactable.OnInteractableEvent += interactable_OnInteractableEvent;
 			}
 			else
 			{
@@ -74,18 +76,21 @@ public class VisitLocationQuest : Quest
             
 		}
 		
-		// In ordered mode the data goals are queued in list order, and the first becomes the
-		// current target. An empty goals list makes Dequeue throw here.
+		// In ordered mode the data goals that have a scene object are queued in list order, and
+		// the first becomes the current target. An empty queue leaves no current target.
 		if (VisitLocationQuestType.ordered)
 		{
 			questGoalData = new Queue<VisitLocationQuestType.Goal>();
 			
 			for (int i = 0; i < VisitLocationQuestType.goals.Count; i++)
 			{
-				questGoalData.Enqueue(VisitLocationQuestType.goals[i]);
+				if (goals.Any(g => String.Equals(VisitLocationQuestType.goals[i].goalName, g.goalName, StringComparison.OrdinalIgnoreCase)))
+				{
+					questGoalData.Enqueue(VisitLocationQuestType.goals[i]);
+				}
 			}
 			
-			currGoal = questGoalData.Dequeue();
+			currGoal = questGoalData.Count > 0 ? questGoalData.Dequeue() : null;
 		}
 		
 		Core.Env.Logger.LogInfo(String.Format("Info: I have found {0} interactables for Visit Quest", totalGoals));

@@ -9,7 +9,7 @@ using static Game.Tests.ItemsTests;
 
 namespace Game.Tests
 {
-	// Issue 8: an item identified at once for gold from its stash slot, the gold pack menu when gold is short, and the
+	// An item identified at once for gold from its stash slot, the gold pack menu when gold is short, and the
 	// blacksmith's three identify slots beside the stash (an item dropped from the stash, hurried, collected; a slot unlocked).
 	public class IdentifyTests : IDisposable
 	{
@@ -94,6 +94,24 @@ namespace Game.Tests
 			Assert.True(sword.isIdentified);
 			Assert.Equal(1000 - sword.hurryGold, hero.gold);
 			Assert.True(identify.IsHidden());
+		}
+
+		[Fact]
+		public void InAQuestTheWalletPaysFirstAndTheHeroTheRest()
+		{
+			Player player = Arena.Build();
+			CharacterData hero = Service.Data.GameState.Profile.activeCharacter;
+			hero.gold = 1000;
+			player.Inventory.Gold = 10;
+			ItemData sword = Unidentified("tpl_shop_sword_4");
+			hero.stash.Add(sword, 0, 0);
+			StockMenu stash = Menu(Panel("stash"), "stash");
+
+			Press(Get<UIButton>(stash.GetMenuItem(0), "m_identifyButton"));
+			Answer(1);
+			Assert.True(sword.isIdentified);
+			Assert.Equal(0, player.Inventory.Gold);
+			Assert.Equal(1010 - sword.hurryGold, hero.gold);
 		}
 
 		[Fact]

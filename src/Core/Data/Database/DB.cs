@@ -223,13 +223,13 @@ namespace Core.Data.Database
 
         public void Deref(Object entity, bool removeBrokenRefs)
         {
-            var cache = new ObjDeref(this.Version);
-            foreach (EntityCache set in this.Caches)
+            var objDeref = new ObjDeref(this.Version);
+            foreach (EntityCache cache in this.Caches)
             {
-                cache.ReadList(set.Data);
+                objDeref.ReadList(cache.Data);
             }
 
-            cache.Deref(entity, removeBrokenRefs);
+            objDeref.Deref(entity, removeBrokenRefs);
         }
 
         /// <summary>
@@ -461,7 +461,7 @@ namespace Core.Data.Database
 
         public void Remove(IRootEntity entity)
         {
-            this.Remove(entity, entity.GetType());
+            this.Remove(entity, this.GetCache(entity.GetType()).DataType);
         }
 
         /// <summary>

@@ -308,8 +308,7 @@ namespace MelviNex.GameState.Entities
                 return false;
             }
 
-            var removedSlot = slot.Remove();
-            return removedSlot != null;
+            return slot.Remove() != null;
         }
 
         /// <summary>
@@ -362,7 +361,7 @@ namespace MelviNex.GameState.Entities
         {
             a_to.SetInitValues();
             
-            for (var i = 0; i < pages.Count; i ++)
+            for (var i = 0; i < pages.Count && i < a_to.pages.Count; i ++)
             {
                 if (pages[i].isUnlocked)
                 {
