@@ -23,7 +23,7 @@ namespace MelviNex.Services.Remoting
 		#region REST Service Methods
 				
 		/// <summary>
-		/// Gets the private profile url
+		/// The profile store url, formatted with a friend's public token
 		/// </summary>
 		private string PublicProfileUrlFormat {
 			get {
