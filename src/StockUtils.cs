@@ -7,8 +7,8 @@ using UnityEngine;
 
 public static class StockUtils {
 	/// <summary>
-	/// Only one mail move can be pending at a time. A later one replaces these two values before
-	/// the earlier one completes.
+	/// Only one mail move can be pending at a time. A later one is ignored while the earlier one is
+	/// being sent.
 	/// </summary>
 	static StockItem m_mailTo;
 	static StockItem m_mailFrom;
@@ -148,8 +148,9 @@ public static class StockUtils {
 
 		if(destination != null && destination.Value.IsValid) {
 			// For mailboxes, the transaction waits for the send to complete. The item stays put
-			// until OnSendMailComplete reports no error.
+			// until OnSendMailComplete reports no error. Moves are ignored while a send is in progress.
 			if(destination.Value.Container is Mailbox) {
+				if(Core.Service.Data.MailService.isSending) return;
 				m_mailTo = destination.Value;
 				m_mailFrom = a_item;
 

@@ -125,6 +125,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASecondMoveToTheMailboxWhileTheFirstIsSentLeavesItsItemAndTheFirstLeavesTheStash()
+		{
+			Friends(out Guid first);
+			StashData stash = Game.Profile.activeCharacter.stash;
+			stash.Add(Env.DataSet.Get<ItemTemplateType>("tpl_shop_sword_1").BuildItem(), 0, 1);
+			FriendList list = Tavern();
+			ItemsTests.Press(Buttons(list).Single().Button);
+			// Each item is selected, then moved from the description.
+			var shown = Get<StockMenuItem>(Get<StockDescription>(Get<StockManager>(list, "m_stockManager"), "m_description"), "m_item");
+			Action<int> move = slot => {
+				ItemsTests.Press(Stash(list).GetMenuItem(slot).UIButton);
+				ItemsTests.Press(Get<UIButton>(shown, "m_moveButton"));
+			};
+
+			move(0);
+			Assert.True(Service.Data.MailService.isSending);
+			move(1);
+			Assert.True(Program.RunUntil(() => !Service.Data.MailService.isSending, 10));
+			Assert.Null(stash.GetSlot(0, 0).item);
+			Assert.NotNull(stash.GetSlot(0, 1).item);
+			Assert.Single(server.GetProfile(first).Mail);
+		}
+
+		[Fact]
 		public void AGiftSentWhileAwayAddsItsGoldAtTheNextStart()
 		{
 			string root = Device();
